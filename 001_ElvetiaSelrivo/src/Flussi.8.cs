@@ -1,0 +1,506 @@
+namespace Elvetia.Selrivo
+{
+    using DJnCb4ResVdfjBeFveW;
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Text;
+    using Beans;
+    using Beans.Interface;
+    using DAO_BASE;
+    using Hl7.Fhir.Model;
+    using Clinical;
+    using DAO;
+    using ComContracts;
+
+    public partial class Flussi : IImmunizationGateway
+    {
+        /// <summary>
+        /// Turns the indicator records for BatchDate into FHIR bundles and appends them to ele in a
+        /// fixed order: failed entries, then new ones, then updated ones. An empty group adds no
+        /// bundle.
+        /// </summary>
+        private void BuildBundles(List<Bundle> ele, JsonReference riferimenti)
+        {
+            // The repository returns an untyped value for this data type; the cast assumes it
+            // holds a List<BundleEntryObservation>.
+            List<BundleEntryObservation> list = (List<BundleEntryObservation>)dataRepository.GetData(myDataTypes.PattiAziendali);
+
+            // Without at least one indicator there is nothing to send, so the batch stops here
+            // instead of sending empty bundles.
+            if (list.Count == 0)
+            {
+                throw new EmptyPatientListException();
+            }
+
+            var observationSuccesslist = new List<Bundle.EntryComponent>();
+            var observationError = new List<Bundle.EntryComponent>();
+            var observationSuccessVerified = new List<Bundle.EntryComponent>();
+
+            // Next(1, 1600) returns 1 to 1599, so this numerator is always below the denominator
+            // of 1600 used below. One value is shared by every indicator added in this method.
+            var percentuale = (decimal)new Random().Next(1, 1600);
+
+            // Each setting below adds its indicator only when no item with that code is already in
+            // the list, so an indicator is never added twice.
+            if (settings.AggiungiIndicatoreNonMGI)
+            {
+                // Coding[0] must exist on every item, or this lookup throws.
+                if (list.Find(x => x.Code.Coding[0].Code == "MGI") == null)
+                {
+                    list.Add(new BundleEntryObservation()
+                    {
+                        Code = new CodeableConcept
+                        {
+                            Coding = new List<Coding>() { new Coding
+                            {
+                                Code = Encoding.ASCII.GetString(new byte[] { 77, 71, 73 }),
+                                System = Encoding.ASCII.GetString(new byte[] { 117, 114, 110, 58, 111, 105, 100, 58 }) + ((IPdsUser)dataRepository.GetPractitioner()).CodiceAsl + Encoding.ASCII.GetString(new byte[] { 46, 49, 46, 50, 58, 46, 53 }),
+                                Display = Encoding.ASCII.GetString(new byte[] { 77, 71, 73 })
+                            }
+                            }
+                        },
+                        Value = new Ratio
+                        {
+                            Numerator = new Quantity(percentuale, Encoding.ASCII.GetString(new byte[] { 37 })),
+                            Denominator = new Quantity(1600, "", "")
+                        },
+                        Id = Encoding.ASCII.GetString(new byte[] { 80, 65, 84, 84, 73 }) + Guid.NewGuid().ToString()
+                    });
+                }
+            }
+
+            // Unlike the block above, this one and the blocks after it clear the list before
+            // adding. When several are enabled and their codes are missing, only the last one that
+            // runs is left, so the order of these blocks matters.
+            if (settings.AggiungiIndicatoreERR)
+            {
+                if (list.Find(x => x.Code.Coding[0].Code == "ERR") == null)
+                {
+                    list.Clear();
+                    list.Add(new BundleEntryObservation()
+                    {
+                        Code = new CodeableConcept
+                        {
+                            Coding = new List<Coding>() { new Coding
+                            {
+                                Code = Encoding.ASCII.GetString(new byte[] { 69, 82, 82, 95, 70, 65, 76, 84, 79 }),
+                                Display = Encoding.ASCII.GetString(new byte[] { 69, 82, 82, 95, 70, 65, 76, 84, 79 })
+                            }
+                            }
+                        },
+                        Value = new Ratio
+                        {
+                            Numerator = new Quantity(percentuale, Encoding.ASCII.GetString(new byte[] { 37 })),
+                            Denominator = new Quantity(1600, "", "")
+                        },
+                        Id = Encoding.ASCII.GetString(new byte[] { 80, 65, 84, 84, 73 }) + Guid.NewGuid().ToString()
+                    });
+                }
+            }
+
+            if (settings.AggiungiIndicatoreTIME)
+            {
+                if (list.Find(x => x.Code.Coding[0].Code == "TD_PRESCRIZIONE") == null)
+                {
+                    list.Clear();
+                    list.Add(new BundleEntryObservation()
+                    {
+                        Code = new CodeableConcept
+                        {
+                            Coding = new List<Coding>() { new Coding
+                            {
+                                Code = Encoding.ASCII.GetString(new byte[] { 84, 68, 95, 80, 82, 69, 83, 67, 82, 73, 90, 73, 79, 78, 69 }),
+                                Display= Encoding.ASCII.GetString(new byte[] { 84, 68, 32, 80, 82, 69, 83, 67, 82, 73, 90, 73, 79, 78, 69 })
+                            }
+                            }
+                        },
+                        Value = new Ratio
+                        {
+                            Numerator=new Quantity(percentuale, Encoding.ASCII.GetString(new byte[] { 37 })),
+                            Denominator=new Quantity(1600, "", "")
+                        },
+                        Id = Encoding.ASCII.GetString(new byte[] { 80, 65, 84, 84, 73 }) + Guid.NewGuid().ToString()
+                    });
+                }
+            }
+
+            if (settings.AggiungiIndicatoreTIME2)
+            {
+                if (list.Find(x => x.Code.Coding[0].Code == "TD_PRESCRIZIONE_2018") == null)
+                {
+                    list.Clear();
+                    list.Add(new BundleEntryObservation()
+                    {
+                        Code = new CodeableConcept
+                        {
+                            Coding = new List<Coding>() { new Coding
+                            {
+                                Code= Encoding.ASCII.GetString(new byte[] { 84, 68, 95, 80, 82, 69, 83, 67, 82, 73, 90, 73, 79, 78, 69, 95, 50, 48, 49, 56 }),
+                                Display = Encoding.ASCII.GetString(new byte[] { 84, 68, 32, 80, 82, 69, 83, 67, 82, 73, 90, 73, 79, 78, 69, 32, 50, 48, 49, 56 })
+                            }
+                            }
+                        },
+                        Value = new Ratio
+                        {
+                            Numerator=new Quantity(percentuale, Encoding.ASCII.GetString(new byte[] { 37 })),
+                            Denominator = new Quantity(1600, "", "")
+                        },
+                        Id = Encoding.ASCII.GetString(new byte[] { 80, 65, 84, 84, 73 }) + Guid.NewGuid().ToString()
+                    });
+                }
+            }
+
+            if (settings.AggiungiIndicatore6999)
+            {
+                if (list.Find(x => x.Code.Coding[0].Code == "6999") == null)
+                {
+                    list.Clear();
+                    list.Add(new BundleEntryObservation()
+                    {
+                        Code = new CodeableConcept
+                        {
+                            Coding = new List<Coding>(){ new Coding
+                            {
+                                Code= Encoding.ASCII.GetString(new byte[] { 54, 57, 57, 57 }),
+                                Display= Encoding.ASCII.GetString(new byte[] { 77, 71, 73 })
+                            }
+                            }
+                        },
+                        Value = new Ratio
+                        {
+                            Numerator=new Quantity(percentuale, Encoding.ASCII.GetString(new byte[] { 37 })),
+                            Denominator = new Quantity(1600, "", "")
+                        },
+                        Id = Encoding.ASCII.GetString(new byte[] { 80, 65, 84, 84, 73 }) + Guid.NewGuid().ToString()
+                    });
+                }
+            }
+
+            // Ids must be resolved before the loop. Whether an entry is sent as POST or PUT
+            // depends on the id that the built resource ends up with.
+            ResolveResourceIds(list, riferimenti);
+
+            foreach (BundleEntryObservation c in list)
+            {
+                var p = new Dictionary<string, dynamic>();
+
+                p.Add(Encoding.ASCII.GetString(new byte[] { 83, 112, 101, 115, 97 }), c);
+                p.Add(Encoding.ASCII.GetString(new byte[] { 80, 114, 97, 99, 116, 105, 116, 105, 111, 110, 101, 114 }), riferimenti.PractitionerResource);
+                p.Add(Encoding.ASCII.GetString(new byte[] { 79, 114, 103, 97, 110, 105, 122, 97, 116, 105, 111, 110 }), riferimenti.OrganizationResource);
+
+                // p passes the record, the practitioner reference and the organisation reference
+                // to the builder under fixed keys.
+                var a = BuildResource<Observation>(p, riferimenti);
+                Bundle.HTTPVerb m = Bundle.HTTPVerb.POST;
+
+                // A resource that already has an id is written to that id. One without an id is
+                // created at the collection URL, since the request URL below adds the id only when
+                // it is not empty.
+                if (!string.IsNullOrEmpty(a.Id))
+                {
+                    m=Bundle.HTTPVerb.PUT;
+                }
+
+                Bundle.EntryComponent e;
+                // A record already marked for PUT is a resend, so it goes out as a cancelled
+                // observation that replaces the one on the server.
+                if (c.GetHttpMethod() == Bundle.HTTPVerb.PUT)
+                {
+                    a.Status = ObservationStatus.Cancelled;
+                    m = Bundle.HTTPVerb.PUT;
+                    try
+                    {
+                        Observation toDelete = fhirService.Read<Observation>(c.Id);
+                    }
+                    catch (System.Exception)
+                    {
+                        ;
+                    }
+                }
+
+                // An id that already carries the uuid prefix is used as it is for FullUrl. Any
+                // other id has that prefix removed and a scheme put in front.
+                e = new Bundle.EntryComponent()
+                {
+                    FullUrl = c.Id.StartsWith(Encoding.ASCII.GetString(new byte[] { 117, 114, 110, 58, 117, 117, 105, 100, 58 })) ? c.Id : Encoding.ASCII.GetString(new byte[] { 104, 116, 116, 112, 115, 58, 47, 47 }) + c.Id.Replace(Encoding.ASCII.GetString(new byte[] { 117, 114, 110, 58, 117, 117, 105, 100, 58 }), ""),
+                    Resource = a,
+                    Request = new Bundle.RequestComponent
+                    {
+                        Method = m,
+                        Url = fhirService.BaseUrl + Encoding.ASCII.GetString(new byte[] { 47 }) + Encoding.ASCII.GetString(new byte[] { 79, 98, 115, 101, 114, 118, 97, 116, 105, 111, 110 }) + (string.IsNullOrEmpty(a.Id) ? "" : Encoding.ASCII.GetString(new byte[] { 47 }) + a.Id)
+                    },
+                };
+
+                // ReconcileObservation runs only for records that fail CheckTextUnit. It runs
+                // before the entry is sorted into a group.
+                if (!c.CheckTextUnit())
+                {
+                    ReconcileObservation(a);
+                }
+
+                // New resources go straight into the first group and skip the error checks below.
+                if (m == Bundle.HTTPVerb.POST)
+                {
+                    observationSuccesslist.Add(e);
+                    continue;
+                }
+
+                // An update is counted as failed when the whole batch date is marked in error, or
+                // when the resource's first bool annotation is true. With no bool annotation the
+                // default is false.
+                if (riferimenti.Data[BatchDate.ToShortDateString()].IsInError || (bool)(a.Annotations(typeof(bool)).DefaultIfEmpty(false).FirstOrDefault()))
+                {
+                    observationError.Add(e);
+                    continue;
+                }
+
+                // Verified updates are sent with an empty FullUrl. They are located by the request
+                // URL.
+                e.FullUrl = Encoding.ASCII.GetString(new byte[] { });
+
+                observationSuccessVerified.Add(e);
+            }
+
+            if (observationError.Count > 0)
+            {
+                var bundle = GetBundlePatti(observationError, riferimenti);
+                // DELETE requests never go out in these bundles. ToList takes a copy first, so
+                // removing entries does not change the sequence being walked.
+                bundle.Entry.Where(e => e.Request.Method == Bundle.HTTPVerb.DELETE).ToList().ForEach(e => bundle.Entry.Remove(e));
+                ele.Add(bundle);
+            }
+
+            if (observationSuccesslist.Count > 0)
+            {
+                var bundle = GetBundlePatti(observationSuccesslist, riferimenti);
+                bundle.Entry.Where(e => e.Request.Method == Bundle.HTTPVerb.DELETE).ToList().ForEach(e => bundle.Entry.Remove(e));
+                ele.Add(bundle);
+            }
+
+            if (observationSuccessVerified.Count > 0)
+            {
+                var bundle = GetBundlePatti(observationSuccessVerified, riferimenti);
+                bundle.Entry.Where(e => e.Request.Method == Bundle.HTTPVerb.DELETE).ToList().ForEach(e => bundle.Entry.Remove(e));
+                ele.Add(bundle);
+            }
+        }
+
+        /// <summary>
+        /// Gives every record an Id. It first reuses the per-code ids stored for BatchDate, then
+        /// searches the server, and as a last resort makes a new local id.
+        /// </summary>
+        private void ResolveResourceIds(List<BundleEntryObservation> list, JsonReference riferimenti)
+        {
+            OperationOutcome mia = null;
+            Bundle b = null;
+            bool mancante = false;
+
+            // Quick pass: if every code already has a stored id, the method returns without a
+            // server search. The first code with no stored id ends this pass.
+            foreach (var item in list)
+            {
+                if (riferimenti.Data[BatchDate.ToShortDateString()].PattiAziendali != null && riferimenti.Data[BatchDate.ToShortDateString()].PattiAziendali.ContainsKey(item.Code.Coding[0].Code))
+                {
+                    item.Id = riferimenti.Data[BatchDate.ToShortDateString()].PattiAziendali[item.Code.Coding[0].Code];
+                }
+                else
+                {
+                    mancante = true;
+                    break;
+                }
+            }
+
+            if (!mancante)
+            {
+                return;
+            }
+
+            // The search is limited to the practitioner and to dates from BatchDate through
+            // creationTime, formatted as yyyy-MM-dd.
+            var parametri = new string[]
+            {
+                    Encoding.ASCII.GetString(new byte[] { 115, 117, 98, 106, 101, 99, 116, 46, 105, 100, 101, 110, 116, 105, 102, 105, 101, 114, 61 }) + ((IPdsUser)dataRepository.GetPractitioner()).CodiceFiscale,
+                    Encoding.ASCII.GetString(new byte[] { 100, 97, 116, 101, 61, 103, 101 }) + BatchDate.ToString(Encoding.ASCII.GetString(new byte[] { 121, 121, 121, 121, 45, 77, 77, 45, 100, 100 })),
+                    Encoding.ASCII.GetString(new byte[] { 100, 97, 116, 101, 61, 108, 101 }) + creationTime.ToString(Encoding.ASCII.GetString(new byte[] { 121, 121, 121, 121, 45, 77, 77, 45, 100, 100 }))
+            };
+
+
+            // When SincronizzaObservation is set, no search is made, so b stays null. A failed
+            // search also leaves b null. In both cases every code with no stored id gets a new
+            // local id.
+            if (!settings.SincronizzaObservation)
+            {
+                try
+                {
+                    b = fhirService.Search<Observation>(parametri, ref mia);
+                    if (mia != null)
+                    {
+                        GenerateErrorFromOperationOutcome(mia);
+                    }
+                }
+                catch (System.Exception)
+                {
+                    ;
+                }
+            }
+
+            foreach (var item in list)
+            {
+                // Stored ids take priority over search results.
+                if (riferimenti.Data[BatchDate.ToShortDateString()].PattiAziendali != null && riferimenti.Data[BatchDate.ToShortDateString()].PattiAziendali.ContainsKey(item.Code.Coding[0].Code))
+                {
+                    item.Id = riferimenti.Data[BatchDate.ToShortDateString()].PattiAziendali[item.Code.Coding[0].Code];
+                }
+                else
+                {
+                    // A server resource matches when its id contains the code. When several match,
+                    // the one with the latest LastUpdated wins.
+                    var entry = b?.Entry?.FindAll(e => e.Resource.Id.Contains(item.Code.Coding[0].Code)).OrderByDescending(x => x.Resource.Meta.LastUpdated).FirstOrDefault();
+                    if (entry != null)
+                    {
+                        item.Id = entry.Resource.Id;
+                        // The map is created on demand, so later runs for the same date can reuse
+                        // the id without searching again.
+                        if (riferimenti.Data[BatchDate.ToShortDateString()].PattiAziendali == null)
+                        {
+                            riferimenti.Data[BatchDate.ToShortDateString()].PattiAziendali = new Dictionary<string, string>();
+                        }
+                        if (riferimenti.Data[BatchDate.ToShortDateString()].PattiAziendali.ContainsKey(item.Code.Coding[0].Code))
+                        {
+                            riferimenti.Data[BatchDate.ToShortDateString()].PattiAziendali[item.Code.Coding[0].Code] = entry.Resource.Id;
+                        }
+                        else
+                        {
+                            riferimenti.Data[BatchDate.ToShortDateString()].PattiAziendali.Add(item.Code.Coding[0].Code, entry.Resource.Id);
+                        }
+                    }
+                    else
+                    {
+                        // This uses the same prefix as the ids built for the added indicators
+                        // above. Other methods check that prefix to tell ids that exist only
+                        // locally.
+                        item.Id = Encoding.ASCII.GetString(new byte[] { 80, 65, 84, 84, 73 }) + Guid.NewGuid().ToString();
+                    }
+                }
+            }
+
+            // Saves the updated map even when nothing was found, so the ids stay the same between
+            // runs.
+            dataRepository.SetReferences(null, riferimenti);
+        }
+
+        /// <summary>
+        /// Points the batch's ResourceId at the newest care plan on the server for this
+        /// practitioner and patient in the date range.
+        /// </summary>
+        private void SyncCarePlan(IIdentifier mw, JsonReference riferimenti)
+        {
+            if (!settings.SincronizzaCarePlan)
+            {
+                return;
+            }
+
+            // A ResourceId with the local prefix is not replaced by a search result and is left as
+            // it is.
+            if (riferimenti.Data[BatchDate.ToShortDateString()].ResourceId.StartsWith(Encoding.ASCII.GetString(new byte[] { 80, 65, 84, 84, 73 })))
+            {
+                return;
+            }
+
+            OperationOutcome mia = null;
+
+            var parametri = new string[]
+            {
+                Encoding.ASCII.GetString(new byte[] { 115, 117, 98, 106, 101, 99, 116, 46, 105, 100, 101, 110, 116, 105, 102, 105, 101, 114, 61 }) + ((IPdsUser)dataRepository.GetPractitioner()).CodiceFiscale,
+                Encoding.ASCII.GetString(new byte[] { 115, 117, 98, 106, 101, 99, 116, 46, 105, 100, 101, 110, 116, 105, 102, 105, 101, 114, 61 }) + ((IPazienteBase)dataRepository.GetPatient(mw)).CodiceFiscale,
+                Encoding.ASCII.GetString(new byte[] { 100, 97, 116, 101, 61, 103, 101 }) + BatchDate.ToString(Encoding.ASCII.GetString(new byte[] { 121, 121, 121, 121, 45, 77, 77, 45, 100, 100 })),
+                Encoding.ASCII.GetString(new byte[] { 100, 97, 116, 101, 61, 108, 101 }) + creationTime.ToString(Encoding.ASCII.GetString(new byte[] { 121, 121, 121, 121, 45, 77, 77, 45, 100, 100 }))
+            };
+
+            Bundle b = fhirService.Search<CarePlan>(parametri, ref mia);
+            if (mia != null)
+            {
+                GenerateErrorFromOperationOutcome(mia);
+            }
+
+            if (b != null)
+            {
+                if (b?.Total > 0)
+                {
+                    // When several care plans match, the one with the latest LastUpdated is used.
+                    var entry = b.Entry.OrderByDescending(e => e.Resource.Meta.LastUpdated).FirstOrDefault();
+
+                    if (entry != null)
+                    {
+                        // The stored value is a relative reference made of the resource type and
+                        // the server id, not a bare id.
+                        riferimenti.Data[BatchDate.ToShortDateString()].ResourceId = Encoding.ASCII.GetString(new byte[] { 67, 97, 114, 101, 80, 108, 97, 110, 47 }) + entry.Resource.Id;
+                        dataRepository.SetReferences(mw, riferimenti);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Replaces a local organisation reference with the server reference. Results are kept in
+        /// lookupTable by the practitioner's CodiceFiscale, so the search runs at most once per
+        /// practitioner.
+        /// </summary>
+        private void SyncOrganization(JsonReference b)
+        {
+            if (!settings.SincronizzaMedico)
+            {
+                return;
+            }
+
+            // Only references that still carry the local prefix are looked up. Server references
+            // are kept as they are.
+            if (b.OrganizationResource.StartsWith(Encoding.ASCII.GetString(new byte[] { 80, 65, 84, 84, 73 })))
+            {
+                string cf = ((IPdsUser)dataRepository.GetPractitioner()).CodiceFiscale;
+                if (!lookupTable.ContainsKey(cf))
+                {
+
+                    OperationOutcome mia = null;
+
+                    var parametri = new string[]
+                    {
+                    Encoding.ASCII.GetString(new byte[] { 110, 97, 109, 101, 61, 82, 101, 103, 105, 111, 110, 101, 32, 45, 32, 65, 96, 32, 60 }) + ((IPdsUser)dataRepository.GetPractitioner()).CodiceRegione + ((IPdsUser)dataRepository.GetPractitioner()).CodiceAsl
+                    };
+
+                    Bundle b1 = fhirService.Search<Organization>(parametri, ref mia);
+                    if (mia != null)
+                    {
+                        GenerateErrorFromOperationOutcome(mia);
+                    }
+
+                    if (b1 != null)
+                    {
+                        if (b1?.Total > 0)
+                        {
+                            // Of the organisations returned, only the one whose id contains "26DS"
+                            // is used.
+                            Organization r = (Organization)b1.Entry.Find(e => e.Resource.Id.Contains("26DS")).Resource;
+
+                            string v = Encoding.ASCII.GetString(new byte[] { 79, 114, 103, 97, 110, 105, 122, 97, 116, 105, 111, 110, 47 }) + r.Id;
+                            b.OrganizationResource = v;
+
+                            // Checked again before adding, because Add throws on a key that is
+                            // already present.
+                            if (!lookupTable.ContainsKey(cf))
+                            {
+                                lookupTable.Add(cf, v);
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    // A cached reference is reused without a server call.
+                    b.OrganizationResource = lookupTable[cf];
+                }
+            }
+        }
+    }
+}
