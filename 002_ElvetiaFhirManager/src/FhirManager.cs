@@ -140,7 +140,7 @@ namespace Elvetia.FhirManager
         /// <param name="criteria">Search parameters.</param>
         /// <param name="operationOutcome">Operation outcome.</param>
         /// <returns>List of document references</returns>
-        public Bundle Search<TResource> (string[] criteria, out OperationOutcome operationOutcome) where TResource : Resource, new()
+        public Bundle Search<TResource> (string[] criteria, ref OperationOutcome operationOutcome) where TResource : Resource, new()
         {
             Bundle res = null;
             operationOutcome = null;
@@ -385,7 +385,10 @@ namespace Elvetia.FhirManager
             {
                 OperationOutcome operationOutcome = null;
 
-                response = fhirManager.Search<Patient>(criteria, out operationOutcome);                
+                object[] searchArgs = { criteria, null };
+                try { response = (Bundle)typeof(FhirManager).GetMethod(nameof(Search)).MakeGenericMethod(resourceType).Invoke(fhirManager, searchArgs); }
+                catch (System.Reflection.TargetInvocationException tie) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(tie.InnerException).Throw(); throw; }
+                operationOutcome = (OperationOutcome)searchArgs[1];
                 if (response == null && operationOutcome != null)
                 {                    
                         FhirXmlSerializer serializer = new FhirXmlSerializer();
