@@ -1,9 +1,6 @@
 using Eu.Dedalus.MilleCommons.Beans;
-using Eu.Dedalus.MilleCommons.Core;
-using Eu.Dedalus.MilleCommons.FhirManager;
 using Hl7.Fhir.Model;
 using Beans.Interface;
-using FhirFaults;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -18,13 +15,15 @@ using Bundle = Hl7.Fhir.Model.Bundle;
 
 namespace Elvetia.Selrivo
 {
+    using FhirManager = Elvetia.FhirManager.FhirManager;
+
     public class FhirService : FhirManager
     {
         #region Costruttore
         public FhirService(
             string baseUrl,
             LogExFunction delegateLog,
-            LogFileFunction delegateLogFile) : base(baseUrl, delegateLog, delegateLogFile)
+            LogFileFunction delegateLogFile) : base(baseUrl, (m, l, s) => delegateLog(s, (LogLevel)l, m, null), (c, f, a) => delegateLogFile(c, f, a))
         {
 
         }

@@ -1,12 +1,7 @@
 using DAO;
-using DAO_BASE;
-using DJnCb4ResVdfjBeFveW;
-using Eu.Dedalus.MilleCommons.FhirManager;
 using StringLookup;
 using Hl7.Fhir.Model;
 using Clinical;
-using Elvetia.Selrivo.Bridge;
-using QueueConsumerClient.Model;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -15,8 +10,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
-using Composition = Hl7.Fhir.Model.Composition;
-using DateTimeServices = Utility.DateTimeServices;
 
 namespace Elvetia.Selrivo
 {

@@ -1,11 +1,8 @@
 using DAO.Millewin;
-using Eu.Dedalus.MilleCommons.FhirManager;
 using Hl7.Fhir.Model;
 using Hl7.Fhir.Rest;
 using log4net;
 using MilleBridge;
-using MilleBridge.Beans;
-using MilleBridge.Constants;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -269,6 +269,11 @@ namespace Elvetia.Selrivo
             return org;
         }
 
+        private bool MatchesVisitPatient(Visita visita, IIdentifier patientId)
+        {
+            return visita.IdPaziente.Equals(patientId);
+        }
+
         private void AddCarePlanActivities(IIdentifier patientId, CarePlan fhirCarePlan, JsonReference footprint)
         {
             try

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Elvetia.CommonAlgos;
 using Beans;
-using Elvetia.Selrivo.Beans;
 using Hl7.Fhir.Model;
 using Hl7.Fhir.Serialization;
 using log4net;
@@ -225,7 +223,7 @@ namespace Elvetia.Selrivo
 			{
 				return;
 			}
-			patti = patti.FindAll(item => item.Subject.FirstOrDefault().Reference == IdMw.IdStr);
+			patti = patti.FindAll(item => item.Subject.Reference == IdMw.IdStr);
 			if (patti.FirstOrDefault() == null)
 			{
 				return;

@@ -7,8 +7,6 @@ namespace Elvetia.Selrivo
     using Utility;
     using Beans;
     using Beans.Interface;
-    using DAO.cpn;
-    using Eu.Dedalus.MilleCommons.FhirManager;
     using Hl7.Fhir.Model;
     using Hl7.Fhir.Serialization;
     using Enumerable = System.Linq.Enumerable;

@@ -1,13 +1,11 @@
 namespace Elvetia.Selrivo
 {
-    using DJnCb4ResVdfjBeFveW;
     using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Text;
     using Beans;
     using Beans.Interface;
-    using DAO_BASE;
     using Hl7.Fhir.Model;
     using Clinical;
     using DAO;
@@ -211,7 +209,7 @@ namespace Elvetia.Selrivo
                     m = Bundle.HTTPVerb.PUT;
                     try
                     {
-                        Observation toDelete = fhirService.Read<Observation>(c.Id);
+                        Observation toDelete = (Observation)fhirService.Read<Observation>(c.Id);
                     }
                     catch (System.Exception)
                     {

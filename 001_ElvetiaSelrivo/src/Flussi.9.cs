@@ -15,29 +15,19 @@ using DAO.Millewin;
 using Eu.Dedalus.MilleCommons.Beans;
 using Hl7.Fhir.Rest;
 using Utility;
-using DAO_BASE;
 
 using Eu.Dedalus.MilleCommons.Utility;
 using Millennium.Millewin.Contract;
 using MilleBridge;
-using ContractTessera = MilleBridge.ContractContainer.Contract;
-using UtilityTessera = MilleBridge.Utility.Utility;
-using T_GESTIONE_ANAG_ASL = MilleBridge.DatasetContainer.T_GESTIONE_ANAG_ASL;
 using Newtonsoft.Json;
 using Hl7.Fhir.Serialization;
-using MilleBridge.Bean;
 using MilleBridge.Adapter.Interface;
 using MilleBridge.Adapter;
-using Logger;
-using FhirManager;
-using FhirManager.DynamicContracts;
-using FhirManager.Operation;
 using Utility.SoapClient;
 
-using VenetoCommon.Authentication.Profile;
-using VenetoCommon.Authentication;
 using VenetoCommon;
 using log4net;
+using RestSharp;
 using Task = System.Threading.Tasks.Task;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -379,7 +369,7 @@ namespace Elvetia.Selrivo
 
             string msgResult = "Immunizzazioni inviate correttamente";
 
-            g.LoadData(IdMwPatient.GetIdMw(patientId), Convert.ToDateTime(dtCorrente), OraVacc: null);
+            g.LoadData(IdMwPatient.GetIdMw(patientId), Convert.ToDateTime(dtCorrente), dataFine: null);
 
             try
             {

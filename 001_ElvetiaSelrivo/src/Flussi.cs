@@ -2,11 +2,7 @@ using Beans;
 using Beans.Interface;
 using ComContracts;
 using DAO;
-using DAO.Acn;
-using DAO.Acn.Veneto;
-using DAO_BASE;
 using Eu.Dedalus.MilleCommons.Beans;
-using Eu.Dedalus.MilleCommons.FhirManager;
 using Eu.Dedalus.MilleCommons.Utility;
 using Hl7.Fhir.Model;
 using log4net;
@@ -17,7 +13,6 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using Utility;
 using VenetoCommon;
-using Validation = Eu.Dedalus.MilleCommons.Beans.Validation;
 
 namespace Elvetia.Selrivo
 {

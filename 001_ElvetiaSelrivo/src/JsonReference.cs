@@ -1,7 +1,6 @@
 using Beans;
 using System;
 using System.Collections.Generic;
-using Utility.DateUtility;
 
 
 namespace Elvetia.Selrivo

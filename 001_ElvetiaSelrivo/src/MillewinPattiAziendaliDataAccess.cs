@@ -13,7 +13,7 @@ namespace Elvetia.Selrivo
     {
         Utility.DBConnectionParams conn;
         List<Clinical.BundleEntryObservation> patiAziendali;
-        public override object GetData(FlussiAcnVeneto.tools.myDataTypes dataType)
+        public override object GetData(myDataTypes dataType)
         {
             return patiAziendali;
         }

@@ -4,8 +4,6 @@ using Hl7.Fhir.Rest;
 using Millennium.Common;
 using Elvetia.Selrivo;
 using Eu.Dedalus.MilleCommons.Beans;
-using Eu.Dedalus.MilleCommons.FhirManager;
-using Eu.Dedalus.MilleCommons.Log;
 using Eu.Dedalus.MilleCommons.Utility;
 using log4net;
 using MilleBridge.Adapter.Interface;
@@ -272,10 +270,10 @@ namespace Elvetia.Selrivo
         {
             // The Tag holds either a date or a text starting with "PDS o MMG sconosciuto"; the
             // tooltip shows which case applies.
-            if (string.IsNullOrWhiteSpace((string)sTgJbbse9Z.Tag)) { toolTip.SetToolTip(sender as Control, "PDS o MMG non selezionato da iti 41"); return; }
-            if (((string)sTgJbbse9Z.Tag).StartsWith("PDS o MMG sconosciuto")) { toolTip.SetToolTip(sender as Control, "PDS o MMG sconosciuto"); return; }
+            if (string.IsNullOrWhiteSpace((string)mgiLink.Tag)) { toolTip.SetToolTip(sender as Control, "PDS o MMG non selezionato da iti 41"); return; }
+            if (((string)mgiLink.Tag).StartsWith("PDS o MMG sconosciuto")) { toolTip.SetToolTip(sender as Control, "PDS o MMG sconosciuto"); return; }
 
-            toolTip.SetToolTip(sender as Control, "PDS o MMG selezionato da iti 41 in data : " + (string)sTgJbbse9Z.Tag);
+            toolTip.SetToolTip(sender as Control, "PDS o MMG selezionato da iti 41 in data : " + (string)mgiLink.Tag);
         }
 
         private void OnPractitionerLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
@@ -316,7 +314,7 @@ namespace Elvetia.Selrivo
 
 				// The stored reference is read, edited through the dialog and written back, so the
 				// new code is saved even if the dialog is closed without choosing.
-				PractitionerReference res = agreementDataAccess.GetReferences("", null);
+				JsonReference res = agreementDataAccess.GetReferences("", null);
 
 				frmMGI frmMgi = new frmMGI(res.PractitionerMGI, currentUser.CodiceAsl);
                 frmMgi.ShowDialog();

@@ -1,14 +1,10 @@
 using Beans;
 using Beans.Interface;
-using Eu.Dedalus.MilleCommons.FhirManager.Operations.Get;
 using Eu.Dedalus.MilleCommons.Utility;
 using Hl7.Fhir.Model;
 using log4net;
 using MilleBridge.Adapter.Interface;
-using Millewin.Contract;
-using Millewin.Contract.Query.Builder.Dictionary;
 using Newtonsoft.Json;
-using QueueConsumerClient.Beans;
 using RestSharp;
 using System;
 using System.Collections.Generic;
@@ -17,6 +13,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
+using FlussiAcnVeneto.data;
 using Utility;
 
 namespace Elvetia.Selrivo

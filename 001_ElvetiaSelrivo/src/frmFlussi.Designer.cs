@@ -362,7 +362,7 @@ namespace Elvetia.Selrivo
             this.mgiLink.TabIndex = 23;
             this.mgiLink.TabStop = true;
             this.mgiLink.Text = "...";
-            this.mgiLink.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel1_LinkClicked);
+            this.mgiLink.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.LinkLabelMGI_LinkClicked);
             // 
             // label8
             // 
@@ -394,7 +394,7 @@ namespace Elvetia.Selrivo
             this.linkLabel2.TabIndex = 20;
             this.linkLabel2.TabStop = true;
             this.linkLabel2.Text = "Altro complesso";
-            this.linkLabel2.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel2_LinkClicked);
+            this.linkLabel2.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkRefreshPDS_LinkClicked);
             // 
             // lblAppart
             // 
@@ -478,7 +478,7 @@ namespace Elvetia.Selrivo
             this.btnStampa.TabIndex = 1;
             this.btnStampa.Text = "Esporta";
             this.btnStampa.UseVisualStyleBackColor = true;
-            this.btnStampa.Click += new System.EventHandler(this.btnExportXls_Click);
+            this.btnStampa.Click += new System.EventHandler(this.btnExportList_Click);
             // 
             // actionButton
             // 
@@ -680,5 +680,57 @@ namespace Elvetia.Selrivo
             this.PerformLayout();
 
         }
+
+        private System.ComponentModel.IContainer components = null;
+        private System.Windows.Forms.TabControl tabControl;
+        private System.Windows.Forms.TabPage TBP0;
+        private System.Windows.Forms.TabPage TBP1;
+        private System.Windows.Forms.DataGridViewCheckBoxColumn dataGridViewCheckBoxColumn1;
+        private System.Windows.Forms.DataGridViewTextBoxColumn dataGridViewTextBoxColumn1;
+        private System.Windows.Forms.DataGridViewTextBoxColumn dataGridViewTextBoxColumn2;
+        private System.Windows.Forms.DataGridViewTextBoxColumn dataGridViewTextBoxColumn3;
+        private System.Windows.Forms.Panel pnlGrid;
+        private System.Windows.Forms.SplitContainer mainSplitter;
+        private System.Windows.Forms.DataGridView patientsGrid;
+        private System.Windows.Forms.DataGridView observationsGrid;
+        private System.Windows.Forms.DataGridViewTextBoxColumn dataGridViewTextBoxColumn4;
+        private System.Windows.Forms.Panel panelFiltri;
+        private System.Windows.Forms.GroupBox groupBox3;
+        private System.Windows.Forms.RadioButton noFilterRadio;
+        private System.Windows.Forms.RadioButton radioSearchByCode;
+        private System.Windows.Forms.RadioButton allPatientsRadio;
+        private System.Windows.Forms.TextBox filterTextBox;
+        private System.Windows.Forms.Label filterCaptionLabel;
+        private System.Windows.Forms.Label filterLabel;
+        private System.Windows.Forms.Label label6;
+        private System.Windows.Forms.DateTimePicker monthPicker;
+        private System.Windows.Forms.GroupBox groupBox1;
+        private System.Windows.Forms.LinkLabel mgiLink;
+        private System.Windows.Forms.Label label8;
+        private System.Windows.Forms.LinkLabel practitionerLink;
+        private System.Windows.Forms.LinkLabel linkLabel2;
+        private System.Windows.Forms.Label lblAppart;
+        private System.Windows.Forms.Label lblReparto;
+        private System.Windows.Forms.Button btnConferma;
+        private System.Windows.Forms.CheckBox confirmCheck;
+        private System.Windows.Forms.Panel controlsPanel;
+        private System.Windows.Forms.Label filterLabel2;
+        private System.Windows.Forms.Button btnStampa;
+        private System.Windows.Forms.Button actionButton;
+        private System.Windows.Forms.StatusStrip statusStripTemplate;
+        private System.Windows.Forms.ToolStripDropDownButton btnMenu;
+        private System.Windows.Forms.ToolStripMenuItem selFlussoCorrente;
+        private System.Windows.Forms.ToolStripMenuItem segnaPazienteComeDaCancellare;
+        private System.Windows.Forms.ToolStripMenuItem EliminaFlussoCorrente;
+        private System.Windows.Forms.ToolStripStatusLabel statusLabel;
+        private System.Windows.Forms.ToolStripStatusLabel _lblStato;
+        private System.Windows.Forms.ToolStripStatusLabel _CuritextLabel;
+        private System.Windows.Forms.ImageList statusIcons;
+        private System.Windows.Forms.ContextMenuStrip rowContextMenu;
+        private System.Windows.Forms.ToolStripMenuItem sceltaFlussi;
+        private System.Windows.Forms.GroupBox progressGroup;
+        private System.Windows.Forms.Label labelAvanzamento;
+        private System.Windows.Forms.LinkLabel Annulla;
+        private System.Windows.Forms.ProgressBar progressBar;
     }
 }

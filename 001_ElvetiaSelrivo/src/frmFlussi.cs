@@ -6,6 +6,7 @@ namespace Elvetia.Selrivo {
 	using System.Diagnostics;
 	using System.Drawing;
 	using System.Linq;
+	using System.Threading;
 	using System.Windows.Forms;
 	using System.Xml.Linq;
 	
@@ -24,9 +25,61 @@ namespace Elvetia.Selrivo {
 	
 	using Beans;
 	
-	using Common;
+	using FlussiAcnVeneto.data;
+	
+	using Millennium.Millewin.Contract;
+	
+	using MilleBridge.Adapter;
+	
+	using Utility;
+	
 	
 	public partial class frmFlussi : Form {
+		
+		private static readonly ILog logger = LogManager.GetLogger(typeof(frmFlussi));
+		
+		private readonly IPdsUser currentUser;
+		private readonly DBConnectionParams connectionParams;
+		private System.Data.Common.DbProviderFactory providerFactory;
+		private readonly IPatientAdapter<IPaziente> patientAdapter;
+		private readonly Settings appSettings = new Settings();
+		private readonly MillewinFlussiDataAccess dataAccess;
+		private readonly MillewinPattiAziendaliDataAccess agreementDataAccess;
+		/// <summary>The care flows: CarePlans read, built and sent.</summary>
+		private readonly Flussi fhirGateway;
+		/// <summary>The company agreements: Observations read, built and sent.</summary>
+		private readonly Flussi observationFlussi;
+		private List<Bundle> bundles = new List<Bundle>();
+		private readonly Dictionary<string, Patient> patientCache = new Dictionary<string, Patient>();
+		/// <summary>The patient Ricerca is limited to; null for all patients.</summary>
+		private IdMwPatient patientId;
+		private CancellationTokenSource cancellationSource = new CancellationTokenSource();
+		private readonly BindingSource bindingSource = new BindingSource();
+		private readonly BindingSource activityBindings = new BindingSource();
+		private readonly ToolTip toolTip = new ToolTip();
+		private readonly RichTextBox consoleRichTextBox = new RichTextBox();
+		private FormWindowState previousWindowState;
+		private string sortState = "ASC";
+		private bool forceResendAll;
+		private bool isBusy;
+		private bool hasPendingRows;
+		/// <summary>Set once the practitioner's patients have been imported from the regional server.</summary>
+		private bool dataLoaded;
+		
+		public frmFlussi(IMillewin millewin) {
+			InitializeComponent();
+			currentUser = millewin.User;
+			connectionParams = GenericUtils.GetParamsFromMillePs_dsn(GenericUtils.MilleDbCnnString());
+			patientAdapter = new PatientAdapter(connectionParams);
+			dataAccess = new MillewinFlussiDataAccess(currentUser.IdMw);
+			agreementDataAccess = new MillewinPattiAziendaliDataAccess(currentUser.IdMw);
+			// The regional server's address is kept in the host's settings under the practitioner's region.
+			string baseUrl = (string)DAO.Millewin.ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("FhirManager", "Regions", currentUser.CodiceRegione);
+			var assertion = VenetoCommon.VenetoCommon.GetSamlAssertionByCF_VENETO(baseUrl, currentUser.CodiceFiscale, currentUser.CodiceFiscale, millewin, null, null, null).Assertion;
+			string tokenSaml = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(assertion));
+			fhirGateway = new Flussi(currentUser.IdMw, baseUrl, appSettings, dataAccess, tokenSaml, logger);
+			observationFlussi = new Flussi(currentUser.IdMw, baseUrl, appSettings, agreementDataAccess, tokenSaml, logger);
+		}
 		
 		private void RefreshPatients() {
 			var inviaEnabled = false;
@@ -190,8 +243,8 @@ namespace Elvetia.Selrivo {
 							practitionerLink.Tag = resourceReference.Reference;
 						}
 						if (resourceReference.Reference.Contains("Organization")) {
-							organizationLink.LinkColor = Color.Green;
-							organizationLink.Tag = resourceReference.Reference;
+							linkLabel2.LinkColor = Color.Green;
+							linkLabel2.Tag = resourceReference.Reference;
 						}
 					}
 					actionButton.Enabled = inviaEnabled;
@@ -421,6 +474,158 @@ namespace Elvetia.Selrivo {
 		private void OnGridDataError(object sender, DataGridViewDataErrorEventArgs e) {
 			// Bad cell values are ignored so the grid does not raise its default error dialog.
 			e.ThrowException = false;
+		}
+		
+		private void btnConferma_Click(object sender, EventArgs e) {
+			Estrai(true, tabControl.SelectedIndex == 1);
+		}
+		
+		/// <summary>
+		/// Ricerca: lists the chosen month's flows from the regional server, the care plans or, on
+		/// the second tab, the company agreements. The practitioner's patients are imported first,
+		/// once, when importaPazienti is set.
+		/// </summary>
+		private void Estrai(bool importaPazienti, bool pattiAziendali) {
+			DateTime dataIni = new DateTime(monthPicker.Value.Year, monthPicker.Value.Month, 1);
+			DateTime dataFin = dataIni.AddMonths(1).AddDays(-1);
+			SetBusyState(true);
+			try {
+				if (importaPazienti && !dataLoaded) {
+					ImportPatientsToDatabase();
+				}
+				if (pattiAziendali) {
+					LoadObservations(dataIni, dataFin);
+					LoadObservations();
+				} else {
+					patientCache.Clear();
+					LoadCarePlans(dataIni, dataFin);
+					RefreshPatients();
+				}
+			} catch (EmptyPatientListException) {
+				bindingSource.Clear();
+				activityBindings.Clear();
+				SetBusyState(false);
+				TopMostMessageBox.Show("Nessun utente trovato", "Millennium Integrazioni", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+			} catch (Exception ex) {
+				logger.Error(ex);
+				SetBusyState(false);
+				TopMostMessageBox.Show("Errore nella ricerca dei flussi: " + ex.Message, "Millennium Integrazioni", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
+		}
+		
+		/// <summary>
+		/// Invia: builds the chosen month's flows from the host's data and sends them, one bundle
+		/// at a time, until Annulla is pressed; each outcome is stored in the references and the
+		/// list is read again.
+		/// </summary>
+		private void btnInvio_Click(object sender, EventArgs e) {
+			DateTime dataIni = new DateTime(monthPicker.Value.Year, monthPicker.Value.Month, 1);
+			string key = dataIni.ToShortDateString();
+			bool pattiAziendali = tabControl.SelectedIndex == 1;
+			Flussi flussi = pattiAziendali ? observationFlussi : fhirGateway;
+			cancellationSource = new CancellationTokenSource();
+			SetBusyState(true);
+			try {
+				flussi.LoadData(patientId, dataIni, null);
+				foreach (Bundle bundle in flussi.GetBundleList(!pattiAziendali, true, cancellationSource.Token)) {
+					Application.DoEvents();
+					if (cancellationSource.IsCancellationRequested) {
+						break;
+					}
+					if (pattiAziendali) {
+						flussi.fhirService.InviaPattiAziendali(bundle, currentUser.IdMw, key, agreementDataAccess);
+						continue;
+					}
+					var carePlan = (CarePlan)bundle.Entry.Find(x => x.Resource is CarePlan).Resource;
+					var idMwPatient = IdMwPatient.FromIdStr((string)carePlan.Subject.Annotations(typeof(string)).FirstOrDefault());
+					try {
+						flussi.fhirService.SendBundleAndStoreId(bundle, idMwPatient, currentUser.IdMw, key, dataAccess);
+					} catch (StopProcessingException) {
+						throw;
+					} catch (Exception ex) {
+						// A refused or failed send marks that patient's month; the others still go.
+						logger.Error(ex);
+						dataAccess.SetError(ex.Message, idMwPatient, key);
+					}
+				}
+			} catch (EmptyPatientListException) {
+				TopMostMessageBox.Show("Nessun utente trovato", "Millennium Integrazioni", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+			} catch (Exception ex) {
+				logger.Error(ex);
+				TopMostMessageBox.Show("Errore nell'invio dei flussi: " + ex.Message, "Millennium Integrazioni", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			} finally {
+				SetBusyState(false);
+			}
+			Estrai(false, pattiAziendali);
+		}
+		
+		/// <summary>
+		/// Limits Ricerca to the patient of the selected row.
+		/// </summary>
+		private void selFlussoCorrente_Click(object sender, EventArgs e) {
+			if (patientsGrid.SelectedCells.Count == 0) {
+				return;
+			}
+			var row = (PatientRow)patientsGrid.Rows[patientsGrid.SelectedCells[0].RowIndex].DataBoundItem;
+			patientId = IdMwPatient.FromIdStr(row.PatientId);
+			radioSearchByCode.Text = row.Nome;
+			Estrai(false, false);
+		}
+		
+		/// <summary>
+		/// Lifts the patient filter: Ricerca lists all the patients of the month's flow.
+		/// </summary>
+		private void sceltaFlussi_Click(object sender, EventArgs e) {
+			allPatientsRadio.Checked = true;
+			patientId = null;
+			radioSearchByCode.Text = "...";
+			Estrai(false, false);
+		}
+		
+		/// <summary>
+		/// The state of a flow from its CarePlan: the image index, and its text in label.
+		/// </summary>
+		private int GetInfoFromBundle(Bundle bundle, ref string label, ref CarePlan carePlan, ref Bundle.EntryComponent entry) {
+			entry = bundle.Entry.Find(x => x.Resource is CarePlan);
+			carePlan = (CarePlan)entry.Resource;
+			switch (carePlan.Status) {
+				case CarePlan.CarePlanStatus.Active:
+				case CarePlan.CarePlanStatus.Completed:
+					label = "Pubblicato";
+					return 1;
+				case CarePlan.CarePlanStatus.Cancelled:
+					label = "Annullato";
+					return 3;
+				default:
+					label = "Da Inviare";
+					return 0;
+			}
+		}
+		
+		/// <summary>
+		/// The kind of an assessment activity: the code of its first coding.
+		/// </summary>
+		private string GetCodeANOSA(CarePlan.ActivityComponent item, ref int index) {
+			return item.Detail.Code.Coding[0].Code;
+		}
+		
+		/// <summary>
+		/// Reads the care plans of the period; true when there is something to show.
+		/// </summary>
+		private System.Threading.Tasks.Task<bool> getAllMessages(string dataInizioPeriodo, CancellationToken cts) {
+			return System.Threading.Tasks.Task.Run(() => {
+				DateTime dataIni = DateTime.Parse(dataInizioPeriodo);
+				LoadCarePlans(dataIni, dataIni.AddMonths(1).AddDays(-1));
+				return !cts.IsCancellationRequested;
+			}, cts);
+		}
+		
+		private void fillDGV1() {
+			observationsGrid.DataSource = activityBindings;
+		}
+		
+		private void fillDGV2() {
+			RefreshPatients();
 		}
 	}
 }

@@ -2,10 +2,8 @@ using System.Dynamic;
 using Beans.Interface;
 using Hl7.Fhir.Model;
 using Elvetia.Selrivo;
-using Millewin.VenetoCOMMON;
 using Utility;
 using VenetoCommon;
-using Eu.Dedalus.MilleCommons.Core;
 using Newtonsoft.Json;
 using Bundle = Hl7.Fhir.Model.Bundle;
 
@@ -93,6 +91,14 @@ namespace Clinical
         public void SetHttpMethod(Bundle.HTTPVerb? value)
         {
             httpMethod = value;
+        }
+
+        /// <summary>
+        /// True when the value is a quantity that states its unit.
+        /// </summary>
+        public bool CheckTextUnit()
+        {
+            return Value is Quantity quantity && !string.IsNullOrEmpty(quantity.Unit);
         }
     }
 }

@@ -1,8 +1,6 @@
 using Elvetia.Selrivo;
-using Millewin.VenetoCOMMON;
 using Beans;
 using Eu.Dedalus.MilleCommons.Beans;
-using Eu.Dedalus.MilleDatabase;
 
 namespace Placeholders
 {

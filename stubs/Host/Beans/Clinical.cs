@@ -1,4 +1,4 @@
-// Stand-in for the host's clinical beans (Beans: Visita, PPIP, Accertamento, Impegnativa).
+// Stand-in for the host's clinical beans (Beans: Visita, Accertamento, Impegnativa).
 using System;
 using Beans.Interface;
 
@@ -16,18 +16,6 @@ namespace Beans
         /// <summary>Final diagnosis as "[code] description".</summary>
         public string Icd9Diagnosi { get; set; }
         public string Nota { get; set; }
-    }
-
-    /// <summary>A service of the care programmes (prestazioni: home care ADI/ADP and specialist services).</summary>
-    public class PPIP : Visita
-    {
-        /// <summary>The patient's id as text (same value as IdPaziente.IdStr).</summary>
-        public string IdPersona { get; set; }
-        public string IdPrestazione { get; set; }
-        /// <summary>Id of the user who gave the service.</summary>
-        public string Esecutore { get; set; }
-        public string Branca { get; set; }
-        public DateTime DataPrestazione { get; set; }
     }
 
     /// <summary>A hospital stay or a health check (ricoveri, bilanci_salute).</summary>

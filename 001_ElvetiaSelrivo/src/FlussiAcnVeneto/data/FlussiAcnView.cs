@@ -5,7 +5,7 @@ namespace FlussiAcnVeneto.data
     /// <summary>
     /// Row model for the patient list: status, error and document icons side by side.
     /// </summary>
-    class FlussiAcnView
+    class PatientRow
     {
         public Image StatoImg { get; set; }
         public string Nome { get; set; }
@@ -23,6 +23,7 @@ namespace FlussiAcnVeneto.data
         public Image xml { get; set; }
         public bool DaInviare { get; set; }
         public Image Elimina { get; set; }
+        public Image StatoConsenso { get; set; }
         /// <summary>
         /// Errore holds the message text that goes with this flag.
         /// </summary>
