@@ -279,7 +279,7 @@ namespace Elvetia.Selrivo
                 // patient outside the SSN agreement or whose affiliation is terminated,
                 // deregistered, expired or revoked. An empty activity list also counts as all
                 // prohibited, because both counts are zero.
-                if (cp.Activity.Count == cp.Activity.FindAll(x => x.Detail.Prohibited.Value == true).Count)
+                if (cp.Activity.Count == cp.Activity.FindAll(x => x.Detail.Prohibited == true).Count)
                 {                    
                 var interfTronco = dataRepository.GetPatient((Beans.Interface.IIdentifier)parameters["patientId"]);
 
