@@ -1,8 +1,9 @@
 // Stand-in for the host program: does the host's part and no more.
 //   gui <username> <password>      signs the user in, opens the plug-in's window and runs the message loop until it closes
-//   lotto <CodiceMinsan> <codiceMwVaccino> <codiceAsl> <patientId> <userId>
-//   vaccinazioni <xml file> <patientId hex> <userId> <date> <username> <password>
+//   lotto <CodiceMinsan> <codiceMwVaccino> <codiceAsl> <patientId hex> <userId hex>
+//   vaccinazioni <xml file> <patientId hex> <userId hex> <date dd/MM/yyyy> <username> <password>
 //                                  call the FlussiCom class as the host does and print what it returns
+//                                  (the host hands ids in hex form, two digits a character: user 1 is 31, patient 1001 is 31303031)
 using System;
 using System.IO;
 using System.Linq;
@@ -38,7 +39,7 @@ namespace HostProgram
                     Console.WriteLine(CallFlussiCom("SendPatientImmunizations", new object[] { File.ReadAllText(args[1]) }.Concat(args.Skip(2).Take(5)).ToArray()));
                     return 0;
                 default:
-                    Console.Error.WriteLine("usage: HostProgram gui <username> <password> | lotto <CodiceMinsan> <codiceMwVaccino> <codiceAsl> <patientId> <userId> | vaccinazioni <xml file> <patientId hex> <userId> <date> <username> <password>");
+                    Console.Error.WriteLine("usage: HostProgram gui <username> <password> | lotto <CodiceMinsan> <codiceMwVaccino> <codiceAsl> <patientId hex> <userId hex> | vaccinazioni <xml file> <patientId hex> <userId hex> <date dd/MM/yyyy> <username> <password>");
                     return 2;
             }
         }
