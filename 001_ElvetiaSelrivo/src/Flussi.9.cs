@@ -334,10 +334,9 @@ namespace Elvetia.Selrivo
             // at DateTime.MinValue and the code carries on without reporting it.
             DateTime.TryParseExact(dataVaccinazione, Settings.DATE_FORMAT, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dtSubmission);
 
-            // The date is turned into text with the current culture and its first three characters
-            // are dropped before the "datein=ge" prefix is added. Line 330 parses this same string
-            // back through Convert.ToDateTime, so the two lines must be changed together.
-            string dtCorrente = "datein=ge" + dtSubmission.ToString().Substring(3);
+            // The first day of the vaccination's month as a short date, the key of the references
+            // as the window keeps them; Convert.ToDateTime below parses it back.
+            string dtCorrente = new DateTime(dtSubmission.Year, dtSubmission.Month, 1).ToShortDateString();
 
             string codiceRegione = (string)ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("FhirManager", "Regions", database.User.CodiceRegione);
             if (string.IsNullOrEmpty(codiceRegione))

@@ -35,12 +35,28 @@ namespace DAO.Millewin
                 connectionParams.Database = database;
             }
             User = new UserAdapter(connectionParams).GetUserFromCredentials(username, password);
+            if (User != null)
+            {
+                System.Threading.Interlocked.Increment(ref openSessions);
+            }
             return User != null;
         }
 
         public void Disconnetti()
         {
+            if (User != null)
+            {
+                System.Threading.Interlocked.Decrement(ref openSessions);
+            }
             User = null;
+        }
+
+        private static int openSessions;
+
+        /// <summary>Sessions of this process signed in and not yet closed.</summary>
+        public static int OpenSessions
+        {
+            get { return openSessions; }
         }
     }
 }
