@@ -119,7 +119,7 @@ namespace Elvetia.Selrivo
             Bundle bundle = new Bundle();
             if (!string.IsNullOrEmpty(filterTextBox.Text))
             {
-                Resource res = observationFlussi.fhirService.Read<Observation>("FlusVaccinale/" + filterTextBox.Text);
+                Resource res = observationFlussi.fhirService.Read<Observation>("Observation/" + filterTextBox.Text);
                 if (res != null)
                 {
                     if (res is Observation)
