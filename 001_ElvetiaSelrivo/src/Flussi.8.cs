@@ -183,6 +183,9 @@ namespace Elvetia.Selrivo
             {
                 var p = new Dictionary<string, dynamic>();
 
+                p.Add(Encoding.ASCII.GetString(new byte[] { 83, 112, 101, 115, 97 }), c);
+                p.Add(Encoding.ASCII.GetString(new byte[] { 80, 114, 97, 99, 116, 105, 116, 105, 111, 110, 101, 114 }), riferimenti.PractitionerResource);
+                // BuildObservation reads the record and the practitioner under these names.
                 p.Add("FhirObservation", c);
                 p.Add("Author", riferimenti.PractitionerResource);
                 p.Add(Encoding.ASCII.GetString(new byte[] { 79, 114, 103, 97, 110, 105, 122, 97, 116, 105, 111, 110 }), riferimenti.OrganizationResource);
