@@ -536,16 +536,20 @@ namespace Elvetia.Selrivo {
 						flussi.fhirService.InviaPattiAziendali(bundle, currentUser.IdMw, key, agreementDataAccess);
 						continue;
 					}
-					var carePlan = (CarePlan)bundle.Entry.Find(x => x.Resource is CarePlan).Resource;
+					var carePlanEntry = bundle.Entry.Find(x => x.Resource is CarePlan);
+					// A bundle whose build failed has no CarePlan: GetBundleFlussi has recorded that patient's month in error.
+					if (carePlanEntry == null) {
+						continue;
+					}
+					var carePlan = (CarePlan)carePlanEntry.Resource;
 					var idMwPatient = IdMwPatient.FromIdStr((string)carePlan.Subject.Annotations(typeof(string)).FirstOrDefault());
 					try {
 						flussi.fhirService.SendBundleAndStoreId(bundle, idMwPatient, currentUser.IdMw, key, dataAccess);
 					} catch (StopProcessingException) {
 						throw;
 					} catch (Exception ex) {
-						// A refused or failed send marks that patient's month; the others still go.
+						// SendBundleAndStoreId has recorded a refused or failed send on that patient's month, with its description; the others still go.
 						logger.Error(ex);
-						dataAccess.SetError(ex.Message, idMwPatient, key);
 					}
 				}
 			} catch (EmptyPatientListException) {
