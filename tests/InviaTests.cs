@@ -1,0 +1,358 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Beans;
+using Elvetia.Selrivo;
+using Hl7.Fhir.Model;
+using Npgsql;
+using StringLookup;
+using Xunit;
+
+namespace Elvetia.Tests
+{
+    /// <summary>Invia (frmFlussi.btnInvio_Click) on the seeded month, and the rules its care flows rest on.</summary>
+    [Collection("Host")]
+    public class InviaTests
+    {
+        private const string CfSystem = "http://arsenal.it/fhir/NamingSystem/codicefiscale";
+        private static readonly DateTime Month = new DateTime(2026, 11, 1);
+        private static string Key => Month.ToShortDateString();
+
+        private readonly HostFixture _fx;
+
+        public InviaTests(HostFixture fx) { _fx = fx; }
+
+        /// <summary>Sends a transaction to the fixture's server, as the window's own FHIR client does.</summary>
+        private Resource Send(params Bundle.EntryComponent[] entries)
+        {
+            var manager = new Elvetia.FhirManager.FhirManager(_fx.BaseUrl, (m, l, s) => { }, (c, f, a) => { }) { Base64SamlToken = "PGEvPg==" };
+            return manager.SendBundle(new Bundle { Type = Bundle.BundleType.Transaction, Entry = entries.ToList() });
+        }
+
+        private static Bundle.EntryComponent Put(Resource resource, string url) =>
+            new Bundle.EntryComponent { Resource = resource, Request = new Bundle.RequestComponent { Method = Bundle.HTTPVerb.PUT, Url = url } };
+
+        private static Bundle.EntryComponent Delete(string url) =>
+            new Bundle.EntryComponent { Request = new Bundle.RequestComponent { Method = Bundle.HTTPVerb.DELETE, Url = url } };
+
+        private static frmFlussi Window()
+        {
+            frmFlussi form = null;
+            HostFixture.Dialogs("OK", () => form = new frmFlussi(HostFixture.Login()));
+            HostFixture.Field<DateTimePicker>(form, "monthPicker").Value = new DateTime(2026, 11, 13);
+            return form;
+        }
+
+        [Fact]
+        public void Invia_SeededMonth_RecordsEachPatientsMonthInErrorWhereTheBuildStops()
+        {
+            HostFixture.ResetDatabase();
+            // Ricerca enables Invia only for a plan of the month still to send: on the server, not completed, pointing to a DocumentReference.
+            var plan = new CarePlan
+            {
+                Status = CarePlan.CarePlanStatus.Draft,
+                Intent = CarePlan.CarePlanIntent.Plan,
+                Subject = new ResourceReference { Reference = "Patient/pz-anna", Identifier = new Identifier { System = CfSystem, Value = "TSTMDC70A01L736A" } },
+                Period = new Period { Start = "2026-11-01", End = "2026-11-30" },
+                Activity = { new CarePlan.ActivityComponent { Reference = new ResourceReference { Reference = "DocumentReference/invia-doc" } } }
+            };
+            Send(Put(plan, "CarePlan/invia-plan"));
+            int stored = _fx.Server.Count;
+            try
+            {
+                frmFlussi form = Window();
+                HostFixture.Dialogs("OK", () => HostFixture.Call(form, "btnConferma_Click", null, EventArgs.Empty));
+                Assert.True(HostFixture.Field<Button>(form, "actionButton").Enabled);
+
+                string said = HostFixture.Dialogs("OK", () => HostFixture.Call(form, "btnInvio_Click", null, EventArgs.Empty));
+
+                Assert.DoesNotContain("Errore", said);
+                // Every build stops at its CarePlan (hidden dictionary keys), so nothing is sent.
+                Assert.Equal(stored, _fx.Server.Count);
+                var data = new MillewinFlussiDataAccess(IdMwUser.FromIdStr("1"));
+                foreach (var (id, onServer) in new[] { ("1001", "pz-anna"), ("1002", "pz-bruno"), ("1003", "pz-carla") })
+                {
+                    JsonReference refs = data.GetReferences(Key, IdMwPatient.FromIdStr(id));
+                    Assert.True(refs.Data[Key].IsInError);
+                    Assert.Equal(StringDecoder.pCjQryxVRs(-982375986 >> 5 ^ -30678820), refs.Data[Key].ErrorDescription);
+                    Assert.Equal("urn:uuid:" + onServer, refs.PatientResource);
+                    // The server's plan of the month is found for Anna (Flussi.8 SyncCarePlan); the others keep a new one.
+                    Assert.StartsWith(id == "1001" ? "CarePlan/invia-plan" : "urn:uuid:", refs.Data[Key].ResourceId);
+                }
+                Assert.True(HostFixture.Field<Button>(form, "actionButton").Enabled);
+                form.Dispose();
+            }
+            finally
+            {
+                Send(Delete("CarePlan/invia-plan"));
+                HostFixture.ResetDatabase();
+            }
+        }
+
+        /// <summary>What the window joins for its care flows, and the seeded practitioner and patients.</summary>
+        private sealed class Parts
+        {
+            public Flussi Flussi;
+            public FhirService Service;
+            public MillewinFlussiDataAccess Data;
+            public readonly IdMwUser User = IdMwUser.FromIdStr("1");
+            public readonly IdMwPatient Anna = IdMwPatient.FromIdStr("1001"), Bruno = IdMwPatient.FromIdStr("1002");
+        }
+
+        private static Parts Of(frmFlussi form)
+        {
+            var flussi = HostFixture.Field<Flussi>(form, "fhirGateway");
+            return new Parts { Flussi = flussi, Service = flussi.fhirService, Data = HostFixture.Field<MillewinFlussiDataAccess>(form, "dataAccess") };
+        }
+
+        [Fact]
+        public void SendBundleAndStoreId_AcceptedTransaction_StoresWhatComesBackInThePatientsMonth()
+        {
+            HostFixture.ResetDatabase();
+            try
+            {
+                var p = Of(Window());
+                p.Data.SetError("earlier failure", p.Anna, Key);
+                JsonReference refs = p.Data.GetReferences(Key, p.Anna);
+                string planUrl = refs.Data[Key].ResourceId, patientUrl = refs.PatientResource;
+                var bundle = new Bundle { Type = Bundle.BundleType.Transaction };
+                bundle.Entry.Add(Entry(new MessageHeader { Event = new Coding { Code = "invia" } }, "urn:uuid:" + Guid.NewGuid(), "MessageHeader"));
+                bundle.Entry.Add(Entry(new Patient { Identifier = { new Identifier { System = CfSystem, Value = "TSTPZA80A01L736B" } } }, patientUrl, "Patient"));
+                bundle.Entry.Add(Entry(new CarePlan { Status = CarePlan.CarePlanStatus.Active, Intent = CarePlan.CarePlanIntent.Proposal, Subject = new ResourceReference { Reference = patientUrl } }, planUrl, "CarePlan"));
+
+                p.Service.SendBundleAndStoreId(bundle, p.Anna, p.User, Key, p.Data);
+
+                refs = p.Data.GetReferences(Key, p.Anna);
+                Assert.False(refs.Data[Key].IsInError);
+                Assert.Equal("", refs.Data[Key].ErrorDescription);
+                Assert.Matches("^Patient/[^/]+$", refs.PatientResource);
+                Assert.Matches("^MessageHeader/[^/]+$", refs.Data[Key].MessageHeader);
+                string planId = refs.Data[Key].ResourceId;
+                Assert.Matches("^CarePlan/[^/]+$", planId);
+                // The server stored the plan pointing at the patient it stored in the same transaction.
+                Assert.Equal(refs.PatientResource, (string)_fx.Server.Get("CarePlan", planId.Split('/')[1])["subject"]["reference"]);
+            }
+            finally
+            {
+                HostFixture.ResetDatabase();
+            }
+        }
+
+        private static Bundle.EntryComponent Entry(Resource resource, string fullUrl, string url) =>
+            new Bundle.EntryComponent { FullUrl = fullUrl, Resource = resource, Request = new Bundle.RequestComponent { Method = Bundle.HTTPVerb.POST, Url = url } };
+
+        [Fact]
+        public void SendBundleAndStoreId_RefusedOrNotDelivered_RecordsThatPatientsMonthInErrorWithItsDescription()
+        {
+            HostFixture.ResetDatabase();
+            try
+            {
+                var p = Of(Window());
+                // The server refuses a transaction whose entry has no resource, with an OperationOutcome saying why.
+                var refused = new Bundle { Type = Bundle.BundleType.Transaction };
+                refused.Entry.Add(new Bundle.EntryComponent { Request = new Bundle.RequestComponent { Method = Bundle.HTTPVerb.POST, Url = "CarePlan" } });
+                Exception ex = Assert.ThrowsAny<Exception>(() => p.Service.SendBundleAndStoreId(refused, p.Anna, p.User, Key, p.Data));
+                Assert.Equal("Sae operation error", ex.Message);
+                JsonMonthReference anna = p.Data.GetReferences(Key, p.Anna).Data[Key];
+                Assert.True(anna.IsInError);
+                Assert.StartsWith("Entry 0: unsupported request POST", anna.ErrorDescription);
+
+                // Nothing listens on the address: the send fails before any answer.
+                p.Service.BaseUrl = "http://127.0.0.1:" + FhirServerFixture.FreePort() + "/";
+                ex = Assert.ThrowsAny<Exception>(() => p.Service.SendBundleAndStoreId(refused, p.Bruno, p.User, Key, p.Data));
+                Assert.Equal("Appointment not found", ex.Message);
+                JsonMonthReference bruno = p.Data.GetReferences(Key, p.Bruno).Data[Key];
+                Assert.True(bruno.IsInError);
+                Assert.Equal("Appointment not found", bruno.ErrorDescription);
+                Assert.StartsWith("Entry 0: unsupported request POST", p.Data.GetReferences(Key, p.Anna).Data[Key].ErrorDescription);
+            }
+            finally
+            {
+                HostFixture.ResetDatabase();
+            }
+        }
+
+        [Fact]
+        public void ProcessOperationOutcomeResponse_DuplicateIsAcceptedAndKeepsTheHeader_OtherIssuesMarkTheMonth()
+        {
+            HostFixture.ResetDatabase();
+            try
+            {
+                var p = Of(Window());
+                var duplicate = new OperationOutcome();
+                duplicate.Issue.Add(new OperationOutcome.IssueComponent { Code = OperationOutcome.IssueType.Duplicate, Location = { "MessageHeader/mh-1" } });
+                var invalid = new OperationOutcome();
+                invalid.Issue.Add(new OperationOutcome.IssueComponent { Code = OperationOutcome.IssueType.Invalid, Details = new CodeableConcept { Coding = { new Coding { Display = "Codice fiscale errato" }, new Coding { Display = "Data mancante" } } } });
+
+                p.Data.SetError("earlier failure", p.Anna, Key);
+                p.Data.ProcessOperationOutcomeResponse(duplicate, p.Anna, Key);
+                p.Data.ProcessOperationOutcomeResponse(invalid, p.Bruno, Key);
+
+                JsonMonthReference anna = p.Data.GetReferences(Key, p.Anna).Data[Key], bruno = p.Data.GetReferences(Key, p.Bruno).Data[Key];
+                Assert.False(anna.IsInError);
+                Assert.Equal("", anna.ErrorDescription);
+                Assert.Equal("MessageHeader/mh-1", anna.MessageHeader);
+                Assert.True(bruno.IsInError);
+                Assert.Equal("Codice fiscale errato\r\nData mancante\r\n", bruno.ErrorDescription);
+            }
+            finally
+            {
+                HostFixture.ResetDatabase();
+            }
+        }
+
+        private static CarePlan.ActivityComponent Activity(string code, CarePlan.CarePlanActivityStatus status, string description = null) =>
+            new CarePlan.ActivityComponent
+            {
+                Detail = new CarePlan.DetailComponent
+                {
+                    Status = status,
+                    Description = description,
+                    Code = new CodeableConcept { Coding = { new Coding { System = "http://codesystems.example/fhir/CodeSystem/ppip", Code = code } } }
+                }
+            };
+
+        /// <summary>Runs Flussi.6's SyncCarePlan on a bundle holding local, with serverPlan (if any) on the server as the month's plan.</summary>
+        private CarePlan Sync(CarePlan local, CarePlan serverPlan)
+        {
+            var p = Of(Window());
+            JsonReference refs = p.Data.GetReferences(Key, p.Anna);
+            if (serverPlan != null)
+            {
+                Send(Put(serverPlan, "CarePlan/sync-plan"));
+                refs.Data[Key].ResourceId = "CarePlan/sync-plan";
+            }
+            var bundle = new Bundle { Type = Bundle.BundleType.Transaction };
+            bundle.Entry.Add(new Bundle.EntryComponent { Resource = local });
+            try
+            {
+                HostFixture.Call(p.Flussi, "SyncCarePlan", bundle, Month, refs, p.Anna);
+            }
+            finally
+            {
+                if (serverPlan != null) Send(Delete("CarePlan/sync-plan"));
+                HostFixture.ResetDatabase();
+            }
+            return (CarePlan)bundle.Entry.Single().Resource;
+        }
+
+        private static bool IsNew(CarePlan.ActivityComponent activity) => activity.Annotations(typeof(bool)).Cast<bool>().FirstOrDefault();
+
+        [Fact]
+        public void SyncCarePlan_SameCount_MatchesOnCodeTakesOnHoldAnswersAndFlagsTheRest()
+        {
+            var server = new CarePlan { Status = CarePlan.CarePlanStatus.Active, Activity = { Activity("A", CarePlan.CarePlanActivityStatus.OnHold, "risposta"), Activity("B", CarePlan.CarePlanActivityStatus.Completed, "fatto") } };
+            var local = new CarePlan { Status = CarePlan.CarePlanStatus.Active, Activity = { Activity("A", CarePlan.CarePlanActivityStatus.Completed), Activity("C", CarePlan.CarePlanActivityStatus.Completed) } };
+
+            CarePlan sent = Sync(local, server);
+
+            Assert.Equal(CarePlan.CarePlanActivityStatus.OnHold, sent.Activity[0].Detail.Status);
+            Assert.Equal("risposta", sent.Activity[0].Detail.Description);
+            Assert.False(IsNew(sent.Activity[0]));
+            Assert.True(IsNew(sent.Activity[1]));
+        }
+
+        [Fact]
+        public void SyncCarePlan_CompletedOnServer_CompletesTheLocalPlan()
+        {
+            var server = new CarePlan { Status = CarePlan.CarePlanStatus.Completed, Activity = { Activity("A", CarePlan.CarePlanActivityStatus.Completed) } };
+            var local = new CarePlan { Status = CarePlan.CarePlanStatus.Active, Activity = { Activity("A", CarePlan.CarePlanActivityStatus.Completed), Activity("C", CarePlan.CarePlanActivityStatus.Completed) } };
+
+            CarePlan sent = Sync(local, server);
+
+            Assert.Equal(CarePlan.CarePlanStatus.Completed, sent.Status);
+            Assert.All(sent.Activity, a => Assert.False(IsNew(a)));
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void SyncCarePlan_NoServerPlanOrAnotherCount_FlagsEveryActivityAsNew(bool onServer)
+        {
+            var server = new CarePlan { Status = CarePlan.CarePlanStatus.Active, Activity = { Activity("A", CarePlan.CarePlanActivityStatus.OnHold, "risposta") } };
+            var local = new CarePlan { Status = CarePlan.CarePlanStatus.Active, Activity = { Activity("A", CarePlan.CarePlanActivityStatus.Completed), Activity("C", CarePlan.CarePlanActivityStatus.Completed) } };
+
+            CarePlan sent = Sync(local, onServer ? server : null);
+
+            Assert.All(sent.Activity, a => Assert.True(IsNew(a)));
+            Assert.Equal(CarePlan.CarePlanActivityStatus.Completed, sent.Activity[0].Detail.Status);
+        }
+
+        [Theory]
+        [InlineData(10, "1001", "MMG", "Attivo", true)]
+        [InlineData(10, "1001", "SSN", "TERMINATO", true)]
+        [InlineData(10, "1001", "SSN", "Attivo", false)]
+        [InlineData(11, "1001", "MMG", "Attivo", false)]
+        public void BuildCarePlan_EveryActivityProhibitedOutsideSsnOrRegistration_DropsThePlan(int month, string id, string convenzione, string stato, bool dropped)
+        {
+            HostFixture.ResetDatabase();
+            try
+            {
+                using (var connection = new NpgsqlConnection(Utility.GenericUtils.GetParamsFromMillePs_dsn(Utility.GenericUtils.MilleDbCnnString()).ConnectionString()))
+                using (var command = new NpgsqlCommand("UPDATE pazienti SET convenzione = @c, stato_revoca = @s WHERE id = @id", connection))
+                {
+                    connection.Open();
+                    command.Parameters.AddWithValue("c", convenzione);
+                    command.Parameters.AddWithValue("s", stato);
+                    command.Parameters.AddWithValue("id", int.Parse(id));
+                    command.ExecuteNonQuery();
+                }
+                var p = Of(Window());
+                var start = new DateTime(2026, month, 1);
+                p.Flussi.LoadData(null, start, null);
+                var patient = IdMwPatient.FromIdStr(id);
+                JsonReference refs = p.Data.GetReferences(start.ToShortDateString(), patient);
+                // GetBundleFlussi passes the patient under a hidden key; BuildResource is given it under the key BuildCarePlan reads.
+                MethodInfo build = typeof(Flussi).GetMethod("BuildResource", BindingFlags.Instance | BindingFlags.NonPublic).MakeGenericMethod(typeof(CarePlan));
+                var plan = (CarePlan)build.Invoke(p.Flussi, new object[] { new Dictionary<string, object> { { "patientId", patient } }, refs });
+
+                // No activity counts as every activity prohibited (October has none); the built activities are never prohibited.
+                Assert.Equal(dropped, plan == null);
+                Assert.True(dropped || (plan.Activity.Count > 0) == (month == 11));
+            }
+            finally
+            {
+                HostFixture.ResetDatabase();
+            }
+        }
+
+        [Theory]
+        [InlineData(true, "urn:uuid:local", "^urn:uuid:pz-anna$")]
+        [InlineData(true, "Patient/on-server", "^Patient/on-server$")]
+        [InlineData(false, "Patient/on-server", "^urn:uuid:[0-9a-f-]{36}$")]
+        public void ResolvePatientReference_FindsANewPatientInTheRegistryByItsRegionalCode(bool sync, string stored, string expected)
+        {
+            var p = Of(Window());
+            HostFixture.Field<Settings>(p.Flussi, "settings").SincronizzaPaziente = sync;
+            var refs = new JsonReference { PatientResource = stored };
+
+            Assert.True((bool)HostFixture.Call(p.Flussi, "ResolvePatientReference", p.Anna, refs));
+            Assert.Matches(expected, refs.PatientResource);
+        }
+
+        [Theory]
+        [InlineData("Practitioner/old", true, "urn:uuid:pr-medico", false)]
+        [InlineData("urn:uuid:local", true, "urn:uuid:local", true)]
+        [InlineData("Practitioner/old", false, "Practitioner/old", false)]
+        public void ResolvePractitionerReference_LooksThePractitionerUpOncePerSession(string stored, bool sessionOpen, string expected, bool openAfter)
+        {
+            try
+            {
+                var p = Of(Window());
+                p.Flussi.isSessionOpen = sessionOpen;
+                var refs = new JsonReference { PractitionerResource = stored };
+
+                HostFixture.Call(p.Flussi, "ResolvePractitionerReference", refs, p.Anna, p.User);
+
+                Assert.Equal(expected, refs.PractitionerResource);
+                Assert.Equal(openAfter, p.Flussi.isSessionOpen);
+            }
+            finally
+            {
+                HostFixture.ResetDatabase();
+            }
+        }
+    }
+}
