@@ -560,19 +560,6 @@ namespace Elvetia.Selrivo {
 		}
 		
 		/// <summary>
-		/// Limits Ricerca to the patient of the selected row.
-		/// </summary>
-		private void selFlussoCorrente_Click(object sender, EventArgs e) {
-			if (patientsGrid.SelectedCells.Count == 0) {
-				return;
-			}
-			var row = (PatientRow)patientsGrid.Rows[patientsGrid.SelectedCells[0].RowIndex].DataBoundItem;
-			patientId = IdMwPatient.FromIdStr(row.PatientId);
-			radioSearchByCode.Text = row.Nome;
-			Estrai(false, false);
-		}
-		
-		/// <summary>
 		/// Lifts the patient filter: Ricerca lists all the patients of the month's flow.
 		/// </summary>
 		private void sceltaFlussi_Click(object sender, EventArgs e) {
