@@ -43,12 +43,13 @@ namespace Elvetia.Tests
             Form impostazioni = null;
             EventHandler idle = (sender, e) =>
             {
-                impostazioni = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Impostazioni" && f.Visible);
-                if (impostazioni != null)
+                Form open = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Impostazioni" && f.Visible);
+                if (open != null && impostazioni == null)
                 {
-                    object edited = impostazioni.Controls.OfType<PropertyGrid>().Single().SelectedObject;
+                    impostazioni = open;
+                    object edited = open.Controls.OfType<PropertyGrid>().Single().SelectedObject;
                     TypeDescriptor.GetProperties(edited)["DisservizioSuSearch"].SetValue(edited, true);
-                    impostazioni.Close();
+                    open.Close();
                 }
             };
             Application.Idle += idle;
