@@ -58,6 +58,11 @@ namespace Elvetia.Selrivo
                     }
                 }
 
+                if (patientsGrid.Columns[e.ColumnIndex].Name.ToLower() == "elimina")
+                {
+                    download_button_Click(sender, e);
+                }
+
                 // Shows the stored message header for the selected stay. The same month key as
                 // above is used to find it.
                 if (patientsGrid.Columns[e.ColumnIndex].Name.ToLower() == "mostra_messaggio")
@@ -86,11 +91,8 @@ namespace Elvetia.Selrivo
                     if (!references.Data[data].IsInError)
                     {
                         var ricovero = (string)patientsGrid.Rows[ss].DataBoundItem.GetType().GetProperty("IdCasoVen").GetValue(patientsGrid.Rows[ss].DataBoundItem, null);
-                        // The bundle is matched on the source endpoint, split by '|': field 0 must
-                        // equal the stay id, and field 3, before its first '_', must be
-                        // "FlussoSDOEsitoRicovero". An endpoint with fewer than four fields throws
-                        // here.
-                        var evento = bundles.Find(x => x.MessageHeader.Source.Endpoint.Split('|')[0] == ricovero && x.MessageHeader.Source.Endpoint.Split('|')[3].Split('_')[0] == "FlussoSDOEsitoRicovero");
+                        // The bundle is the one that holds the row's CarePlan (IdCasoVen is its id).
+                        var evento = bundles.Find(x => x.Entry.Exists(y => y.Resource is CarePlan && y.Resource.Id == ricovero));
                         var serializer = new FhirXmlSerializer(new SerializerSettings());
                         filetostamp = serializer.SerializeToString(evento);
                     }
@@ -184,7 +186,7 @@ namespace Elvetia.Selrivo
             activityBindings.Clear();
             int ss = patientsGrid.SelectedCells[0].RowIndex;
             var value = (string)patientsGrid.Rows[ss].DataBoundItem.GetType().GetProperty("IdCasoVen").GetValue(patientsGrid.Rows[ss].DataBoundItem);
-            var evento = bundles.Find(x => x.MessageHeader.Source.Endpoint.Split('|')[0] == value && x.MessageHeader.Source.Endpoint.Split('|')[3].Split('_')[0] == "FlussoSDOEsitoRicovero");
+            var evento = bundles.Find(x => x.Entry.Exists(y => y.Resource is CarePlan && y.Resource.Id == value));
             CarePlan careplandata = evento?.Entry.Find(x => x.Resource.ResourceType == ResourceType.CarePlan)?.Resource as CarePlan;
             // No matching bundle, no CarePlan, or a CarePlan with no activities all end here with
             // a log entry.
@@ -295,6 +297,10 @@ namespace Elvetia.Selrivo
                 catch (Exception) { }
                 activityBindings.Add(new { Image = statusIcons.Images[15], Data = data, Tipo = StringLookup.StringDecoder.pCjQryxVRs(17872), Precisazioni = item.Detail.Description, Motivazi = "", Descrizione = valore + StringLookup.StringDecoder.pCjQryxVRs(9042) + unita, Scartato = (bool)item.Annotations(typeof(bool)).DefaultIfEmpty(false).FirstOrDefault(), Referenze = item.Detail.Status == CarePlan.CarePlanActivityStatus.OnHold ? "REFERENZA" : "" });
             }
+            // Bound again now that the list holds typed rows: Mono's grid builds no columns for the
+            // empty, untyped list it was bound to.
+            observationsGrid.DataSource = null;
+            observationsGrid.DataSource = activityBindings;
             // Column widths are recalculated only once all groups have been added.
             AutoFitColumns();
         }

@@ -25,7 +25,7 @@ namespace Elvetia.Selrivo
                     string.Format("Vuoi cancellare l'invio del paziente {0}?", patientsGrid.Rows[dataGridRowIndex].Cells[1].Value), "Attenzione",
                     MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes)
             {
-                var idMwPatient = new IdMwPatient((String)patientsGrid.Rows[dataGridRowIndex].DataBoundItem.GetType().GetProperty("Id")
+                var idMwPatient = new IdMwPatient((String)patientsGrid.Rows[dataGridRowIndex].DataBoundItem.GetType().GetProperty("IdMW")
                     .GetValue(patientsGrid.Rows[dataGridRowIndex].DataBoundItem));
 
                 var codiceRegionale = (String)patientsGrid.Rows[dataGridRowIndex].DataBoundItem.GetType().GetProperty("CodiceRegionale")
@@ -35,8 +35,8 @@ namespace Elvetia.Selrivo
                 // CarePlan subject reference and an Immunization patient reference in the same
                 // bundle.
                 var filtro = new Predicate<Bundle>(x =>
-                    x.Entry.Exists(y => ((CarePlan)y.Resource).Subject.Reference.EndsWith(codiceRegionale))
-                    && x.Entry.Exists(y => ((Immunization)y.Resource).Patient.Reference.EndsWith(codiceRegionale))
+                    x.Entry.Exists(y => y.Resource is CarePlan && ((CarePlan)y.Resource).Subject.Reference.EndsWith(codiceRegionale))
+                    && x.Entry.Exists(y => y.Resource is Immunization && ((Immunization)y.Resource).Patient.Reference.EndsWith(codiceRegionale))
                 );
 
                 var bundle = bundles.Find(filtro);

@@ -91,7 +91,6 @@ namespace Elvetia.Selrivo {
 			activityBindings.ResumeBinding();
 			
 			var list = new List<PatientRow>();
-			patientsGrid.DataSource = bindingSource;
 			try {
 				foreach (Bundle bundle in bundles) {
 					IPaziente patient = null;
@@ -194,13 +193,17 @@ namespace Elvetia.Selrivo {
 						                 	TipoPaz = tipoPaz,
 						                 	BundleUrl = entry.FullUrl,
 						                 	Id = carePlan.Id,
-						                 	StatoConsenso = statusIcons.Images[12],
-						                 	info = statusIcons.Images[4],
-						                 	xml = statusIcons.Images[13],
+						                 	mostra_scartato = statusIcons.Images[12],
+						                 	mostra_messaggio = statusIcons.Images[4],
+						                 	guarda_xml = statusIcons.Images[13],
 						                 	DaInviare = daInviare,
 						                 	Elimina = statusIcons.Images[14],
 						                 	InErrore = inError,
-						                 	Errore = tooltip
+						                 	Errore = tooltip,
+						                 	IdMW = IdMwPatient.FromIdStr((string)refId)?.IdEsa,
+						                 	IdCasoVen = carePlan.Id,
+						                 	Flag_Scartato = inError,
+						                 	CodiceRegionale = fhirPatient?.Identifier.Find(x => x.System == "https://sanita.regione.veneto.it/idsan-open/codiceRegionale")?.Value
 						                 
 						                 });
 						
@@ -229,6 +232,9 @@ namespace Elvetia.Selrivo {
 					.ThenBy(x => x.Nome).ToList();
 				
 				bindingSource.DataSource = list;
+				// Bound once the source holds typed rows: Mono's grid builds no columns for an
+				// empty, untyped source and does not build them later.
+				patientsGrid.DataSource = bindingSource;
 				
 				hasPendingRows = list.FindIndex(x => x.DaInviare == true) >= 0;
 				

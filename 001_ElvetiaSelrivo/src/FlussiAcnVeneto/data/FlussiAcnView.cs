@@ -18,16 +18,20 @@ namespace FlussiAcnVeneto.data
         /// </summary>
         public string PatientId { get; set; }
         public string BundleUrl { get; set; }
-        public Image pdf { get; set; }
-        public Image info { get; set; }
-        public Image xml { get; set; }
+        public Image conferma { get; set; }
+        public Image mostra_messaggio { get; set; }
+        public Image guarda_xml { get; set; }
         public bool DaInviare { get; set; }
         public Image Elimina { get; set; }
-        public Image StatoConsenso { get; set; }
+        public Image mostra_scartato { get; set; }
         /// <summary>
         /// Errore holds the message text that goes with this flag.
         /// </summary>
         public bool InErrore { get; set; }
         public string Errore { get; set; }
+        public string IdMW { get; set; }
+        public string IdCasoVen { get; set; }
+        public bool Flag_Scartato { get; set; }
+        public string CodiceRegionale { get; set; }
     }
 }
