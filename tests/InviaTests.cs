@@ -49,16 +49,7 @@ namespace Elvetia.Tests
         public void Invia_SeededMonth_RecordsEachPatientsMonthInErrorWhereTheBuildStops()
         {
             HostFixture.ResetDatabase();
-            // Ricerca enables Invia only for a plan of the month still to send: on the server, not completed, pointing to a DocumentReference.
-            var plan = new CarePlan
-            {
-                Status = CarePlan.CarePlanStatus.Draft,
-                Intent = CarePlan.CarePlanIntent.Plan,
-                Subject = new ResourceReference { Reference = "Patient/pz-anna", Identifier = new Identifier { System = CfSystem, Value = "TSTMDC70A01L736A" } },
-                Period = new Period { Start = "2026-11-01", End = "2026-11-30" },
-                Activity = { new CarePlan.ActivityComponent { Reference = new ResourceReference { Reference = "DocumentReference/invia-doc" } } }
-            };
-            Send(Put(plan, "CarePlan/invia-plan"));
+            // The seed's November plan of Bruno is still to send (it points to a DocumentReference), so Ricerca enables Invia.
             int stored = _fx.Server.Count;
             try
             {
@@ -72,21 +63,20 @@ namespace Elvetia.Tests
                 // Every build stops at its CarePlan (hidden dictionary keys), so nothing is sent.
                 Assert.Equal(stored, _fx.Server.Count);
                 var data = new MillewinFlussiDataAccess(IdMwUser.FromIdStr("1"));
-                foreach (var (id, onServer) in new[] { ("1001", "pz-anna"), ("1002", "pz-bruno"), ("1003", "pz-carla") })
+                foreach (var (id, onServer, plan) in new[] { ("1001", "pz-anna", "cp-anna-2026-11"), ("1002", "pz-bruno", "cp-bruno-2026-11"), ("1003", "pz-carla", "cp-carla-2026-11") })
                 {
                     JsonReference refs = data.GetReferences(Key, IdMwPatient.FromIdStr(id));
                     Assert.True(refs.Data[Key].IsInError);
                     Assert.Equal(StringDecoder.pCjQryxVRs(-982375986 >> 5 ^ -30678820), refs.Data[Key].ErrorDescription);
                     Assert.Equal("urn:uuid:" + onServer, refs.PatientResource);
-                    // The server's plan of the month is found for Anna (Flussi.8 SyncCarePlan); the others keep a new one.
-                    Assert.StartsWith(id == "1001" ? "CarePlan/invia-plan" : "urn:uuid:", refs.Data[Key].ResourceId);
+                    // The server's plan of the month is found for each patient (Flussi.8 SyncCarePlan).
+                    Assert.Equal("CarePlan/" + plan, refs.Data[Key].ResourceId);
                 }
                 Assert.True(HostFixture.Field<Button>(form, "actionButton").Enabled);
                 form.Dispose();
             }
             finally
             {
-                Send(Delete("CarePlan/invia-plan"));
                 HostFixture.ResetDatabase();
             }
         }
