@@ -129,6 +129,7 @@ namespace Elvetia.Selrivo {
 							patient.CodiceFiscale = fhirPatient.Identifier.Find(x => x.System == "http://fedoraminio.it/fhir/NamingSystem/codice-fiscale").Value;
 							try {
 								refId = patientAdapter.GetPatientFromCF(currentUser.IdMw.IdStr, patient.CodiceFiscale).Id;
+								carePlan.Subject.AddAnnotation(refId);
 								
 							} catch (Exception) {
 								
