@@ -84,7 +84,8 @@ namespace Elvetia.Tests
         {
             frmFlussi form = Ricerca(new DateTime(2026, 10, 20));
             var rows = (List<PatientRow>)HostFixture.Field<BindingSource>(form, "bindingSource").DataSource;
-            Assert.Equal(Categories.Select(c => "exp-" + c).OrderBy(x => x), rows.Select(r => r.Id).OrderBy(x => x));
+            // The month also holds Anna's completed plan of the Ricerca seed, which has none of these kinds.
+            Assert.Equal(Categories.Select(c => "exp-" + c).Concat(new[] { "cp-anna-2026-10" }).OrderBy(x => x), rows.Select(r => r.Id).OrderBy(x => x));
 
             var (said, logged) = Esporta(form, category => true);
 
