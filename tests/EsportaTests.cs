@@ -83,6 +83,7 @@ namespace Elvetia.Tests
         public void Esporta_SeededMonth_ListsEveryPlanAndStopsAtTheSaveDialogsHiddenFilter()
         {
             frmFlussi form = Ricerca(new DateTime(2026, 10, 20));
+            Assert.True(HostFixture.Field<Button>(form, "btnStampa").Enabled);
             var rows = (List<PatientRow>)HostFixture.Field<BindingSource>(form, "bindingSource").DataSource;
             // The month also holds Anna's completed plan of the Ricerca seed, which has none of these kinds.
             Assert.Equal(Categories.Select(c => "exp-" + c).Concat(new[] { "cp-anna-2026-10" }).OrderBy(x => x), rows.Select(r => r.Id).OrderBy(x => x));

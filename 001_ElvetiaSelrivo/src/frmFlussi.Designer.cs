@@ -469,7 +469,7 @@ namespace Elvetia.Selrivo
             // btnStampa
             // 
             this.btnStampa.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.btnStampa.Enabled = false;
+            this.btnStampa.Enabled = true;
             this.btnStampa.Image = global::FlussiAcnSelrivo.Properties.Resources.printer3;
             this.btnStampa.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.btnStampa.Location = new System.Drawing.Point(765, 6);
