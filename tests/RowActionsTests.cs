@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Windows.Forms;
 using System.Xml.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Elvetia.Tests
@@ -18,19 +20,62 @@ namespace Elvetia.Tests
         }
 
         [Fact]
-        public void EliminaAsksThenEndsInTheLoggedErrorWhenTheListedFlowHoldsNoImmunization()
+        public void EliminaCancelsTheFlowOnTheServerAndResetsTheMonth()
+        {
+            var plan = host.Server.Get("CarePlan", "cp-anna-2026-11");
+            var immunization = host.Server.Get("Immunization", "imm-anna-1");
+            try
+            {
+                using (var window = new FlussiWindow())
+                {
+                    window.SetReferences("1001", month => { month.ResourceId = "CarePlan/cp-anna-2026-11"; month.IsInQueue = true; });
+                    window.Ricerca(2026, 11);
+
+                    string said = window.Click("Elimina", window.Row("Paziente Anna"), "Yes");
+
+                    Assert.Contains("Vuoi cancellare l'invio del paziente Paziente Anna?", said);
+                    Assert.DoesNotContain("Impossibile cancellare", said);
+                    Assert.Equal("cancelled", (string)host.Server.Get("CarePlan", "cp-anna-2026-11")["status"]);
+                    Assert.Equal("entered-in-error", (string)host.Server.Get("Immunization", "imm-anna-1")["status"]);
+                    Assert.StartsWith("urn:uuid:", window.References("1001").ResourceId);
+                    Assert.False(window.References("1001").IsInQueue);
+                    Assert.Equal("Annullato", window.Column(window.Patients, "Stato")[window.Row("Paziente Anna")]);
+                }
+            }
+            finally
+            {
+                Put(plan);
+                Put(immunization);
+            }
+        }
+
+        [Fact]
+        public void AFailedEliminaAsksAndOnlyYesClearsTheMonth()
         {
             using (var window = new FlussiWindow())
             {
+                window.SetReferences("1001", month => month.ResourceId = "CarePlan/cp-sconosciuto");
                 window.Ricerca(2026, 11);
-                window.SetReferences("1001", month => month.ResourceId = "CarePlan/cp-anna-2026-11");
+                int anna = window.Row("Paziente Anna");
 
-                string said = window.Click("Elimina", window.Row("Paziente Anna"), "Yes");
+                Assert.Contains("Impossibile cancellare l'invio del paziente", window.Click("Elimina", anna, "Yes,No"));
+                Assert.Equal("CarePlan/cp-sconosciuto", window.References("1001").ResourceId);
 
-                Assert.Contains("Vuoi cancellare l'invio del paziente Paziente Anna?", said);
-                Assert.True(window.Logged("NullReferenceException"));
+                // The failed attempt has changed the listed flow: the list is read again first.
+                window.Ricerca(2026, 11);
+                Assert.Contains("Impossibile cancellare l'invio del paziente", window.Click("Elimina", anna, "Yes"));
+                Assert.StartsWith("urn:uuid:", window.References("1001").ResourceId);
                 Assert.Equal("active", (string)host.Server.Get("CarePlan", "cp-anna-2026-11")["status"]);
-                Assert.Equal("CarePlan/cp-anna-2026-11", window.References("1001").ResourceId);
+            }
+        }
+
+        /// <summary>Puts a resource back on the shared server as it was.</summary>
+        private void Put(JObject resource)
+        {
+            using (var web = new WebClient())
+            {
+                web.Headers[HttpRequestHeader.ContentType] = "application/fhir+json";
+                web.UploadString(host.BaseUrl + resource["resourceType"] + "/" + resource["id"], "PUT", resource.ToString());
             }
         }
 

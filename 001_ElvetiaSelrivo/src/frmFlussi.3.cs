@@ -28,15 +28,12 @@ namespace Elvetia.Selrivo
                 var idMwPatient = new IdMwPatient((String)patientsGrid.Rows[dataGridRowIndex].DataBoundItem.GetType().GetProperty("IdMW")
                     .GetValue(patientsGrid.Rows[dataGridRowIndex].DataBoundItem));
 
-                var codiceRegionale = (String)patientsGrid.Rows[dataGridRowIndex].DataBoundItem.GetType().GetProperty("CodiceRegionale")
+                var idCasoVen = (String)patientsGrid.Rows[dataGridRowIndex].DataBoundItem.GetType().GetProperty("IdCasoVen")
                     .GetValue(patientsGrid.Rows[dataGridRowIndex].DataBoundItem);
 
-                // The bundle is picked by the patient's regional code, which must end both a
-                // CarePlan subject reference and an Immunization patient reference in the same
-                // bundle.
+                // The bundle is the one that holds the row's CarePlan (IdCasoVen is its id).
                 var filtro = new Predicate<Bundle>(x =>
-                    x.Entry.Exists(y => y.Resource is CarePlan && ((CarePlan)y.Resource).Subject.Reference.EndsWith(codiceRegionale))
-                    && x.Entry.Exists(y => y.Resource is Immunization && ((Immunization)y.Resource).Patient.Reference.EndsWith(codiceRegionale))
+                    x.Entry.Exists(y => y.Resource is CarePlan && y.Resource.Id == idCasoVen)
                 );
 
                 var bundle = bundles.Find(filtro);

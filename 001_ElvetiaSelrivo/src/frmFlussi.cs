@@ -203,8 +203,7 @@ namespace Elvetia.Selrivo {
 						                 	Errore = tooltip,
 						                 	IdMW = IdMwPatient.FromIdStr((string)refId)?.IdEsa,
 						                 	IdCasoVen = carePlan.Id,
-						                 	Flag_Scartato = inError,
-						                 	CodiceRegionale = fhirPatient?.Identifier.Find(x => x.System == "https://sanita.regione.veneto.it/idsan-open/codiceRegionale")?.Value
+						                 	Flag_Scartato = inError
 						                 
 						                 });
 						

@@ -230,8 +230,12 @@ namespace Elvetia.FhirManager
         /// <returns>Transaction Response </returns>
         public Resource DeleteCarePlan(Bundle bundle)
         {
-            CarePlan carePlan = (CarePlan)bundle.Entry.Find(en => en.Resource.GetType() == typeof(CarePlan)).Resource;
+            Bundle.EntryComponent entry = bundle.Entry.Find(en => en.Resource.GetType() == typeof(CarePlan));
+            CarePlan carePlan = (CarePlan)entry.Resource;
             carePlan.Status = CarePlan.CarePlanStatus.Cancelled;
+            // The bundle goes as a transaction that updates the plan where the server holds it.
+            bundle.Type = Bundle.BundleType.Transaction;
+            entry.Request = new Bundle.RequestComponent { Method = Bundle.HTTPVerb.PUT, Url = "CarePlan/" + carePlan.Id };
 
             return SendBundle(bundle);
         }

@@ -294,7 +294,7 @@ namespace Stubs.Fhir
                 foreach (var e in entries)
                 {
                     string method = ((string)e["request"]?["method"] ?? "").ToUpperInvariant();
-                    string url = (string)e["request"]?["url"] ?? "";
+                    string url = Relative((string)e["request"]?["url"] ?? "");
                     var res = e["resource"] as JObject;
                     string id = null;
                     if (method == "POST" && res != null) id = NewId((string)res["resourceType"]);
@@ -310,7 +310,7 @@ namespace Stubs.Fhir
                 {
                     var e = entries[i];
                     string method = ((string)e["request"]["method"]).ToUpperInvariant();
-                    string url = (string)e["request"]["url"];
+                    string url = Relative((string)e["request"]["url"]);
                     var entry = new JObject();
                     if (ids[i] != null)
                     {
@@ -347,6 +347,14 @@ namespace Stubs.Fhir
                 ["type"] = (string)bundle["type"] + "-response",
                 ["entry"] = results
             });
+        }
+
+        /// <summary>An absolute request url (the client sends its base followed by "Type/id") read as "Type/id", as paths are read above.</summary>
+        private static string Relative(string url)
+        {
+            if (!Uri.TryCreate(url, UriKind.Absolute, out var uri) || !uri.Scheme.StartsWith("http")) return url;
+            var segs = uri.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            return string.Join("/", segs.SkipWhile(seg => !char.IsUpper(seg[0]))) + uri.Query;
         }
 
         #endregion

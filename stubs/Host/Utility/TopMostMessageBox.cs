@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace Eu.Dedalus.MilleCommons.Utility
 {
     /// <summary>
-    /// Shows a message box above every window. When HOST_MESSAGEBOX_RESULT names a DialogResult (OK, Yes, No, ...), no box is
+    /// Shows a message box above every window. When HOST_MESSAGEBOX_RESULT names a DialogResult (OK, Yes, No, ...; or a list, "Yes,No"), no box is
     /// shown: the text goes to standard error and that result is returned (OK for a box with only an OK button), so unattended
     /// runs do not wait for a click.
     /// </summary>
@@ -32,6 +32,12 @@ namespace Eu.Dedalus.MilleCommons.Utility
         {
             DialogResult answer;
             string preset = Environment.GetEnvironmentVariable(AnswerVariable);
+            // A comma-separated list answers the boxes in turn, the last answer for every box after it.
+            if (preset != null && preset.Contains(","))
+            {
+                Environment.SetEnvironmentVariable(AnswerVariable, preset.Substring(preset.IndexOf(',') + 1));
+                preset = preset.Substring(0, preset.IndexOf(','));
+            }
             if (!string.IsNullOrEmpty(preset) && Enum.TryParse(preset, true, out answer))
             {
                 if (buttons == MessageBoxButtons.OK)

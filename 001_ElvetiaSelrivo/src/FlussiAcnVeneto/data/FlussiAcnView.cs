@@ -32,6 +32,5 @@ namespace FlussiAcnVeneto.data
         public string IdMW { get; set; }
         public string IdCasoVen { get; set; }
         public bool Flag_Scartato { get; set; }
-        public string CodiceRegionale { get; set; }
     }
 }
