@@ -149,13 +149,13 @@ namespace Elvetia.Tests
                 Assert.True(anna.IsInError);
                 Assert.StartsWith("Entry 0: unsupported request POST", anna.ErrorDescription);
 
-                // Nothing listens on the address: the send fails before any answer.
+                // Nothing listens on the address: the send fails before any answer, and that failure is what is said and kept.
                 p.Service.BaseUrl = "http://127.0.0.1:" + FhirServerFixture.FreePort() + "/";
                 ex = Assert.ThrowsAny<Exception>(() => p.Service.SendBundleAndStoreId(refused, p.Bruno, p.User, Key, p.Data));
-                Assert.Equal("Appointment not found", ex.Message);
+                Assert.StartsWith("An error occurred while sending the request", ex.Message);
                 JsonMonthReference bruno = p.Data.GetReferences(Key, p.Bruno).Data[Key];
                 Assert.True(bruno.IsInError);
-                Assert.Equal("Appointment not found", bruno.ErrorDescription);
+                Assert.Equal(ex.Message, bruno.ErrorDescription);
                 Assert.StartsWith("Entry 0: unsupported request POST", p.Data.GetReferences(Key, p.Anna).Data[Key].ErrorDescription);
             }
             finally

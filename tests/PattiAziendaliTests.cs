@@ -181,6 +181,22 @@ namespace Elvetia.Tests
         }
 
         [Fact]
+        public void ProcessBundleResponse_KeepsThePractitionerTheServerCreated()
+        {
+            WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_1.flussi", TableTags.K.SikurezzaSanitariaRCKey);
+            var data = new MillewinPattiAziendaliDataAccess(HostFixture.Login().User.IdMw);
+            data.LoadData(new IdMwPatient(), Month, Month.AddMonths(1).AddDays(-1));
+            var response = new Bundle { Type = Bundle.BundleType.TransactionResponse };
+            foreach (string location in new[] { "MessageHeader/mh-5/_history/1", "Practitioner/77/_history/1" })
+                response.Entry.Add(new Bundle.EntryComponent { Response = new Bundle.ResponseComponent { Location = location } });
+
+            data.ProcessBundleResponse(null, response, null, Key, "", null);
+
+            Assert.Equal("Practitioner/77", data.GetReferences(Key, null).PractitionerResource);
+            Assert.Equal("MessageHeader/mh-5", data.GetReferences(Key, null).Data[Key].MessageHeader);
+        }
+
+        [Fact]
         public void ProcessOperationOutcomeResponse_ADuplicateIsAccepted()
         {
             var data = new MillewinPattiAziendaliDataAccess(HostFixture.Login().User.IdMw);

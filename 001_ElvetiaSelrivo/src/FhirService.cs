@@ -99,9 +99,8 @@ namespace Elvetia.Selrivo
                         }
                         else
                         {
-                            // An issue without Details replaces all text gathered so far rather
-                            // than appending to it.
-                            UnderArchingInfo = issue.Diagnostics;
+                            // An issue without Details adds its Diagnostics to the text gathered so far.
+                            UnderArchingInfo = UnderArchingInfo + issue.Diagnostics;
                         }
                     }
                     // An outcome with no Duplicate issue counts as a failure; an Issue list that
@@ -153,9 +152,9 @@ namespace Elvetia.Selrivo
             }
             catch (Exception ex)
             {
-                // A send failure is recorded but not rethrown; _r stays null and the final branch
-                // then records and throws "Appointment not found" as well.
+                // A send failure is recorded on the patient's month and rethrown with its own message.
                 dataRepository.SetError(ex.Message, patientId, dataInizioPeriodo);
+                throw;
             }
             if (_r is Bundle)
             {
@@ -172,15 +171,14 @@ namespace Elvetia.Selrivo
                     {
                         foreach (OperationOutcome.IssueComponent iss in ((OperationOutcome)entry.Response.Outcome).Issue)
                         {
-                            // Assumes every issue has Details; a null Details here throws
-                            // NullReferenceException, unlike the checks in the outcome branches.
-                            foreach (Coding codeCf in iss.Details.Coding)
+                            // An issue without Details gives its Diagnostics, as in the outcome branches.
+                            foreach (string display in iss.Details?.Coding.Select(c => c.Display) ?? new[] { iss.Diagnostics })
                             {
                                 // Duplicate display texts are joined once, so the message stays
                                 // short when many entries fail alike.
-                                if (!issList.Contains(codeCf.Display))
+                                if (!issList.Contains(display))
                                 {
-                                    issList.Add(codeCf.Display);
+                                    issList.Add(display);
                                 }
                             }
 

@@ -495,7 +495,7 @@ namespace Elvetia.Selrivo
                 }
                 else
                 {
-                    displayDescription = item.Diagnostics;
+                    displayDescription += item.Diagnostics + "\r\n";
                 }
             }
 

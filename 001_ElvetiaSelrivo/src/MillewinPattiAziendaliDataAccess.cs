@@ -133,7 +133,7 @@ namespace Elvetia.Selrivo
                     settings.ConformanceLevel = System.Xml.ConformanceLevel.Auto;
                     settings.IgnoreWhitespace = true;
                     settings.IgnoreComments = true;
-                    using (var reader = System.Xml.XmlReader.Create(new System.IO.StringReader(flussidResult)))
+                    using (var reader = System.Xml.XmlReader.Create(new System.IO.StringReader(flussidResult), settings))
                     {
                         respBundle = parser.Parse<Hl7.Fhir.Model.Bundle>(reader);
                     }
@@ -170,7 +170,7 @@ namespace Elvetia.Selrivo
             var refs = GetReferences(dataInizio, patientId);
             if (response.Entry.Find(o => o.Response.Location.Contains(FlussiAcnVeneto.tools.TableTags.K.MilleFhirPractitionerTag)) != null)
             {
-                refs.PractitionerResource = FlussiAcnVeneto.tools.TableTags.K.PractitionerResourcePrefix + response.Entry.Find(o => o.Response.Location.Contains(FlussiAcnVeneto.tools.TableTags.K.MilleFhirPractitionerTag)).Response.Location.Split('/')[1];
+                refs.PractitionerResource = FlussiAcnVeneto.tools.TableTags.K.MilleFhirPractitionerTag + response.Entry.Find(o => o.Response.Location.Contains(FlussiAcnVeneto.tools.TableTags.K.MilleFhirPractitionerTag)).Response.Location.Split('/')[1];
             }
 
             foreach (var item in patiAziendali)
@@ -253,7 +253,7 @@ namespace Elvetia.Selrivo
                     }
                     else
                     {
-                        displayDescription = item.Diagnostics;
+                        displayDescription += item.Diagnostics + "\r\n";
                     }
                 }
 

@@ -342,7 +342,7 @@ namespace Elvetia.FhirManager
             }
             catch (Exception ex)
             {
-                delegateLog(ex.Message, LogLevel.ERROR, "FhirManager");
+                delegateLog?.Invoke(ex.Message, LogLevel.ERROR, "FhirManager");
                 throw ex;
             }            
 
@@ -401,7 +401,7 @@ namespace Elvetia.FhirManager
             }
             catch (Exception ex)
             {
-                delegateLog(ex.Message, LogLevel.ERROR, "FhirManager");
+                delegateLog?.Invoke(ex.Message, LogLevel.ERROR, "FhirManager");
                 throw ex;
             }
             return response;
