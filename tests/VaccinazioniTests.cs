@@ -103,13 +103,14 @@ namespace Elvetia.Tests
         }
 
         [Theory]
-        [InlineData("03/11/2026", 2)]   // the bundle's build fails: the catch
-        [InlineData("03/01/2026", 1)]   // no data in the month: the empty patient list counts as done
-        public void TheSessionIsClosedOnEveryPath(string date, int expected)
+        [InlineData(Patient, "03/11/2026", 2)]      // the bundle's build fails: the catch
+        [InlineData(Patient, "03/01/2026", 1)]      // no data in the month: the empty patient list counts as done
+        [InlineData("39393939", "03/11/2026", 2)]   // a patient the host does not know: fails before the build
+        public void TheSessionIsClosedOnEveryPath(string patient, string date, int expected)
         {
             int sessions = Millewin.OpenSessions;
             object result = null;
-            HostFixture.Dialogs("OK", () => result = Send(Patient, "31", date, "medico", "medico"));
+            HostFixture.Dialogs("OK", () => result = Send(patient, "31", date, "medico", "medico"));
 
             Assert.Equal(expected, result);
             Assert.Equal(sessions, Millewin.OpenSessions);

@@ -61,9 +61,14 @@ namespace Elvetia.Selrivo
                         {
                             codRegione = paziente.IdentificativoEsterno["CodiceRegione"];
                         }
+                        else
+                        {
+                            // Without a regional code there is nothing to search by: the local uuid
+                            // stays, as when the search finds nobody.
+                            return true;
+                        }
 
-                        // The search uses the regional code. If the patient has no "CodiceRegione"
-                        // identifier, the query becomes "identifier=" with an empty value.
+                        // The search uses the regional code.
                         string[] queryPatient =
                         {
                             "identifier=" + codRegione
@@ -74,7 +79,7 @@ namespace Elvetia.Selrivo
                             GenerateErrorFromOperationOutcome(oo);
                         }
 
-                        Logger.Debug("patientSearched Total: " + patientSearched.Total);
+                        Logger.Debug("patientSearched Total: " + patientSearched?.Total);
 
                         if (patientSearched != null)
                         {
@@ -237,9 +242,8 @@ namespace Elvetia.Selrivo
             {
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(mwXml);
-                // The HL7VXGE node is read without ?., so if it is absent this line throws. If it
-                // is present but empty, the method returns 2 at line 260.
-                endMarker = doc.SelectSingleNode("//userDefText/value[@urlTitle='HL7VXGE']/@endMarker").InnerText;
+                // If the HL7VXGE node is absent or empty, the method returns 2 below.
+                endMarker = doc.SelectSingleNode("//userDefText/value[@urlTitle='HL7VXGE']/@endMarker")?.InnerText;
                 string endMarker3 = doc.SelectSingleNode("//userDefText/value[@urlTitle='TERZAVAL']/@endMarker")?.InnerText;
                 string endMarker4 = doc.SelectSingleNode("//userDefText/value[@urlTitle='HL7VPGPZC2']/@endMarker")?.InnerText;
                 string endMarker5 = doc.SelectSingleNode("//userDefText/value[@urlTitle='HL7VSU1']/@endMarker")?.InnerText;
@@ -329,49 +333,49 @@ namespace Elvetia.Selrivo
             IMillewin database = new DAO.Millewin.Millewin();
             database.Connetti("", string.Empty, username, password, null);
 
-            DateTime dtSubmission;
-            // If the date does not match Settings.DATE_FORMAT, TryParseExact leaves dtSubmission
-            // at DateTime.MinValue and the code carries on without reporting it.
-            DateTime.TryParseExact(dataVaccinazione, Settings.DATE_FORMAT, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dtSubmission);
-
-            // The first day of the vaccination's month as a short date, the key of the references
-            // as the window keeps them; Convert.ToDateTime below parses it back.
-            string dtCorrente = new DateTime(dtSubmission.Year, dtSubmission.Month, 1).ToShortDateString();
-
-            string codiceRegione = (string)ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("FhirManager", "Regions", database.User.CodiceRegione);
-            if (string.IsNullOrEmpty(codiceRegione))
-            {
-                codiceRegione = "200000";
-            }
-
-            Bundle bundle = null;
-
-            MillewinFlussiDataAccess locMilware = new MillewinFlussiDataAccess(database.User.IdMw);
-            IdMwUser loctempid = database.User.IdMw;
-            IPaziente paziente = locMilware.GetPatient(IdMwPatient.GetIdMw(patientId));
-
-            // The SAML assertion is requested for the patient together with the account holder's
-            // fiscal code. It must be obtained before the Flussi instance is created, because that
-            // instance receives it as base64 text.
-            Utility.SoapClient.SoapSecurityToken soapSecurityToken = VenetoCommon.VenetoCommon.GetSamlAssertionByCF_VENETO(codiceRegione, paziente.CFTitolare, paziente.CodiceFiscale, database, LogToDebugManager, LogFileToDebugManager, null);
-            string tokenSaml = Convert.ToBase64String(new UTF8Encoding().GetBytes(soapSecurityToken.Assertion));
-
-            // Users who are not doctors act under the patient's account holder, so data access and
-            // the identity passed on both switch to IDTitolare.
-            if (database.User.Tipo != TipoUtente.Medico)
-            {
-                locMilware = new MillewinFlussiDataAccess(paziente.IDTitolare);
-                loctempid = paziente.IDTitolare;
-            }
-
-            Flussi g = new Flussi(loctempid, codiceRegione, new Settings(), locMilware, tokenSaml, Logger);
-
             string msgResult = "Immunizzazioni inviate correttamente";
-
-            g.LoadData(IdMwPatient.GetIdMw(patientId), Convert.ToDateTime(dtCorrente), dataFine: null);
 
             try
             {
+                DateTime dtSubmission;
+                // If the date does not match Settings.DATE_FORMAT, TryParseExact leaves dtSubmission
+                // at DateTime.MinValue and the code carries on without reporting it.
+                DateTime.TryParseExact(dataVaccinazione, Settings.DATE_FORMAT, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dtSubmission);
+
+                // The first day of the vaccination's month as a short date, the key of the references
+                // as the window keeps them; Convert.ToDateTime below parses it back.
+                string dtCorrente = new DateTime(dtSubmission.Year, dtSubmission.Month, 1).ToShortDateString();
+
+                string codiceRegione = (string)ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("FhirManager", "Regions", database.User.CodiceRegione);
+                if (string.IsNullOrEmpty(codiceRegione))
+                {
+                    codiceRegione = "200000";
+                }
+
+                Bundle bundle = null;
+
+                MillewinFlussiDataAccess locMilware = new MillewinFlussiDataAccess(database.User.IdMw);
+                IdMwUser loctempid = database.User.IdMw;
+                IPaziente paziente = locMilware.GetPatient(IdMwPatient.GetIdMw(patientId));
+
+                // The SAML assertion is requested for the patient together with the account holder's
+                // fiscal code. It must be obtained before the Flussi instance is created, because that
+                // instance receives it as base64 text.
+                Utility.SoapClient.SoapSecurityToken soapSecurityToken = VenetoCommon.VenetoCommon.GetSamlAssertionByCF_VENETO(codiceRegione, paziente.CFTitolare, paziente.CodiceFiscale, database, LogToDebugManager, LogFileToDebugManager, null);
+                string tokenSaml = Convert.ToBase64String(new UTF8Encoding().GetBytes(soapSecurityToken.Assertion));
+
+                // Users who are not doctors act under the patient's account holder, so data access and
+                // the identity passed on both switch to IDTitolare.
+                if (database.User.Tipo != TipoUtente.Medico)
+                {
+                    locMilware = new MillewinFlussiDataAccess(paziente.IDTitolare);
+                    loctempid = paziente.IDTitolare;
+                }
+
+                Flussi g = new Flussi(loctempid, codiceRegione, new Settings(), locMilware, tokenSaml, Logger);
+
+                g.LoadData(IdMwPatient.GetIdMw(patientId), Convert.ToDateTime(dtCorrente), dataFine: null);
+
                 bundle = g.GetBundleList(true, true, CancellationToken.None)[0];
 
                 // The bundle is sent only when an activity in the CarePlan carries the boolean

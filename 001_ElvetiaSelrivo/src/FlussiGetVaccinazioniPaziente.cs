@@ -146,10 +146,9 @@ namespace Elvetia.Selrivo
 			catch (Exception)
 			{
 			}
-			if (!string.IsNullOrEmpty(vaccino.SitoInoculo))
+			if (!string.IsNullOrEmpty(vaccino.SitoInoculo) && Transcode.SitoDiInoculo.ContainsKey(vaccino.SitoInoculo))
 			{
-				// A site code missing from the transcode table throws KeyNotFoundException; the
-				// catch drops the site without adding a batch error.
+				// A site code missing from the transcode table counts as a missing site below.
 				try
 				{
 					immunization.Site = new CodeableConcept
@@ -173,10 +172,9 @@ namespace Elvetia.Selrivo
 			{
 				text += StringLookup.StringDecoder.Decode(-486754915 ^ -486751463);
 			}
-			if (!string.IsNullOrEmpty(vaccino.ViaDiSomministrazione))
+			if (!string.IsNullOrEmpty(vaccino.ViaDiSomministrazione) && Transcode.ViaDiSomministrazione.ContainsKey(vaccino.ViaDiSomministrazione))
 			{
-				// Unlike the site, a route code missing from the table is not caught, so it
-				// propagates out of the whole build.
+				// Like the site, a route code missing from the table counts as a missing route below.
 				immunization.Route = new CodeableConcept
 				{
 					Coding = new List<Coding>
@@ -303,9 +301,8 @@ namespace Elvetia.Selrivo
 			}
 			else
 			{
-				// ScalarExecute's result is used without a null check, so a vaccination marked not
-				// given must have a stored reason.
-				string text5 = (string)dataRepository.storage.ScalarExecute(StringLookup.StringDecoder.Decode(~148344583 ^ -148370470) + EscapeSqlValue(vaccineFilter.VaccineId) + StringLookup.StringDecoder.Decode(-1336212506 ^ -1336184768));
+				// With no stored reason, the reason is empty and is sent like an unrecognised one.
+				string text5 = (string)dataRepository.storage.ScalarExecute(StringLookup.StringDecoder.Decode(~148344583 ^ -148370470) + EscapeSqlValue(vaccineFilter.VaccineId) + StringLookup.StringDecoder.Decode(-1336212506 ^ -1336184768)) ?? string.Empty;
 				// The not-given reason is the part of the stored value before the first ':'.
 				// Values starting with the checked prefix are sent as the code itself with a
 				// substring removed, while the rest are mapped through the table below.
@@ -408,9 +405,8 @@ namespace Elvetia.Selrivo
 				string key = this.BatchDate.ToShortDateString();
 				b.Data[key].IsInError = true;
 				b.Data[key].ErrorDescription = text;
-				// paziente is null here if the patient lookup failed, and this line would then
-				// throw NullReferenceException.
-				dataRepository.SetReferences(paziente.IdMw, b);
+				// The patient id is taken from the parameters, since the lookup above may have failed.
+				dataRepository.SetReferences((IIdentifier)a[StringLookup.StringDecoder.Decode(-1432857695 ^ -1432863285)], b);
 			}
 			return immunization;
 		}
