@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Beans;
 using Elvetia.Selrivo;
@@ -79,6 +80,39 @@ namespace Elvetia.Tests
             {
                 HostFixture.ResetDatabase();
             }
+        }
+
+        [Fact]
+        public void GetBundleList_CancelledToken_BuildsNoMoreBundles()
+        {
+            try
+            {
+                var p = Of(Window());
+                p.Flussi.LoadData(null, Month, null);
+                Assert.Empty(p.Flussi.GetBundleList(true, false, new CancellationToken(true)));
+            }
+            finally
+            {
+                HostFixture.ResetDatabase();
+            }
+        }
+
+        [Fact]
+        public void CheckPractitionerChanged_ReadsTheServersPractitioner()
+        {
+            var p = Of(Window());
+            // The server's practitioner has no qualification: it differs from the local one.
+            var refs = new JsonReference { PractitionerResource = "Practitioner/pr-medico", PractitionerMGI = "-1" };
+            Assert.True((bool)HostFixture.Call(p.Flussi, "CheckPractitionerChanged", refs));
+        }
+
+        [Theory]
+        [InlineData("PRESTAZIONE", "2591000241103")]
+        [InlineData("VISITA", "2491000241101")]
+        public void GetVisitCodes_AServiceTakesItsOwnCode(string tipo, string code)
+        {
+            MethodInfo codes = typeof(Flussi).GetMethod("GetVisitCodes", BindingFlags.Static | BindingFlags.NonPublic);
+            Assert.Equal(code, ((Tuple<string, string>)codes.Invoke(null, new object[] { new Visita { IdPrestazioneOvisita = tipo } })).Item1);
         }
 
         /// <summary>What the window joins for its care flows, and the seeded practitioner and patients.</summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Beans;
@@ -178,6 +179,20 @@ namespace Elvetia.Tests
             Assert.All(HostFixture.Field<DataGridView>(form, "observationsGrid").Rows.Cast<DataGridViewRow>(), r => Assert.True((bool)r.Cells["InErrore"].Value));
             Assert.Contains("unsupported request PUT Observation", ClickCell(form, "info_err"));
             form.Dispose();
+        }
+
+        [Theory]
+        [InlineData(ObservationStatus.Final, "PA01", true)]
+        [InlineData(ObservationStatus.Registered, "PA01", false)]
+        [InlineData(ObservationStatus.Final, null, false)]
+        public void IsFinalWithSameCode_MatchesAFinalObservationOfTheSameCode(ObservationStatus status, string code, bool matches)
+        {
+            Type holder = typeof(Flussi).GetNestedType("ClinicalItemHolder", BindingFlags.NonPublic);
+            object item = Activator.CreateInstance(holder, true);
+            holder.GetField("ClinicalItem").SetValue(item, new BundleEntryObservation { Code = new CodeableConcept { Coding = new List<Coding> { new Coding { Code = "PA01" } } } });
+            // Without a code, the observation's concept holds only its text.
+            var observation = new Observation { Status = status, Code = new CodeableConcept { Text = "Patto", Coding = code == null ? new List<Coding>() : new List<Coding> { new Coding { Code = code } } } };
+            Assert.Equal(matches, (bool)HostFixture.Call(item, "IsFinalWithSameCode", new Bundle.EntryComponent { Resource = observation }));
         }
 
         [Fact]

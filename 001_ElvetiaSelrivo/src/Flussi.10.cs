@@ -16,11 +16,11 @@ namespace Elvetia.Selrivo
                 // The entry's resource must be an Observation, because the cast throws
                 // InvalidCastException for any other type.
                 var observation = (Observation)f.Resource;
-                // Only observations with status Registered and a non-null code can match; every
+                // Only observations with status Final and a non-null code can match; every
                 // other entry returns false.
-                if (observation.Code != null && observation.Status == ObservationStatus.Registered)
+                if (observation.Code != null && observation.Status == ObservationStatus.Final)
                 {
-                    return observation.Code.Coding.FirstOrDefault().Code == ClinicalItem.Code.Coding[0].Code;
+                    return observation.Code.Coding.FirstOrDefault()?.Code == ClinicalItem.Code.Coding[0].Code;
                 }
                 return false;
             }

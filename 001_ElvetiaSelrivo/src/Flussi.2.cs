@@ -255,9 +255,9 @@ namespace Elvetia.Selrivo
             return bundle;
         }
         /// <summary>
-        /// The ACN path builds one bundle per patient in patientList and drops patients whose
-        /// bundle is null. The other path builds bundles from references loaded without a patient
-        /// id.
+        /// The ACN path builds one bundle per patient in patientList, until cts is cancelled, and
+        /// drops patients whose bundle is null. The other path builds bundles from references
+        /// loaded without a patient id.
         /// </summary>
         public List<Bundle> GetBundleList(bool isFlussoACN, bool onlineSync, CancellationToken cts)
         {
@@ -290,6 +290,8 @@ namespace Elvetia.Selrivo
                 new Object();
                 foreach (var patientId in patientList)
                 {
+                    if (cts.IsCancellationRequested)
+                        break;
                     JsonReference references = dataRepository.GetReferences(BatchDate.ToShortDateString(), patientId);
                     Bundle bundle = GetBundleFlussi(patientId, references, onlineSync);
                     if (bundle != null)

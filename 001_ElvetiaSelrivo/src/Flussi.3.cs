@@ -63,7 +63,7 @@ namespace Elvetia.Selrivo
             // MessageHeader built above used the reference tied to the logged-in doctor.
             ResolvePractitionerReference(references, null, currentPatient);
 
-            parameters.Add(".practitionerMGI", references.PractitionerMGI);
+            parameters[".practitionerMGI"] = references.PractitionerMGI;
             // A "urn:uuid:" reference means the practitioner is not yet on the server. It is then
             // posted in the same transaction under that FullUrl, so other entries can point at it.
             if(references.PractitionerResource.StartsWith("urn:uuid:"))
@@ -139,7 +139,7 @@ namespace Elvetia.Selrivo
             string code = string.Empty;
             string system = string.Empty;
 
-            if (visit.IdPrestazioneOvisita.ToLower() == "PRESTAZIONE")
+            if (visit.IdPrestazioneOvisita.ToLower() == "prestazione")
             {
                 code = "2591000241103";
                 system = "http://snomed.info/sct";

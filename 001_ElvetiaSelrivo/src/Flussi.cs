@@ -125,7 +125,7 @@ namespace Elvetia.Selrivo
             bool res = false;
             try
             {
-                if (practitionerJsonReference.PractitionerResource.StartsWith("Practitioners"))
+                if (practitionerJsonReference.PractitionerResource.StartsWith("Practitioner"))
                 {
                     Practitioner practitioner = (Practitioner)fhirService.Read<Practitioner>(practitionerJsonReference.PractitionerResource);
 
@@ -142,7 +142,7 @@ namespace Elvetia.Selrivo
                              res = true;
                         }
 
-                        var milleSpecializzazione = practitioner.Qualification.FirstOrDefault()?.Code.Coding.FirstOrDefault().Code;
+                        var milleSpecializzazione = practitioner.Qualification.FirstOrDefault()?.Code?.Coding.FirstOrDefault()?.Code;
 
                         // Only Dirigente maps to "DIR" and Parametrico to "PA"; any other contract
                         // type yields an empty string, which then differs from any non-null server
@@ -166,15 +166,18 @@ namespace Elvetia.Selrivo
                 }
             }
 
-            catch (Exception)
+            catch (Exception ex)
             {
+                // A check that could not be made counts as a change, so the resource is sent again.
+                Logger.Error(ex);
+                res = true;
             }
             return res;
         }
 
         /// <summary>
         /// Returns true only when the server patient's first tax-code identifier differs from the
-        /// locally stored tax code; parametri must hold an IIdentifier under "id".
+        /// locally stored tax code, or when the check fails; parametri must hold an IIdentifier under "id".
         /// </summary>
         private bool CheckPatientChanged(Dictionary<string, object> parametri, JsonReference patientJsonReference)
         {
@@ -196,8 +199,11 @@ namespace Elvetia.Selrivo
                 }
             }
 
-            catch (Exception)
+            catch (Exception ex)
             {
+                // A check that could not be made counts as a change, so the resource is sent again.
+                Logger.Error(ex);
+                res = true;
             }
             return res;
         }
