@@ -308,6 +308,32 @@ namespace Elvetia.Tests
             }
         }
 
+        [Fact]
+        public void AddVisitAndVaccineActivities_OneThatFails_DropsItAloneAndKeepsThePatientsOthers()
+        {
+            var p = Of(Window());
+            p.Flussi.LoadData(null, Month, null);
+            // Bruno's ADP visit, now first, has no bracketed note, and its transcode row an ICPC-2 code with no display.
+            var rows = new[] { "ADP01", "ADI01" }.Select(code => new Ppip { code = code, icpc2 = "X99", display = code }).ToList();
+            Transcode.ADIADP.AddRange(rows);
+            ((List<PPIP>)p.Data.GetData(myDataTypes.AdiAdp)).Reverse();
+            // A vaccination of Bruno's with no date of execution, before his seeded one.
+            ((List<Vaccino>)p.Data.GetData(myDataTypes.Vaccini)).Insert(0, new Vaccino { Id = "900009", IdPaziente = p.Bruno.IdStr });
+            CarePlan visits = new CarePlan(), vaccinations = new CarePlan();
+            try
+            {
+                HostFixture.Call(p.Flussi, "AddVisitActivities2", p.Bruno, visits, p.Data.GetReferences(Key, p.Bruno));
+                HostFixture.Call(p.Flussi, "AddVaccineActivities", p.Bruno, vaccinations, p.Data.GetReferences(Key, p.Bruno));
+            }
+            finally
+            {
+                rows.ForEach(r => Transcode.ADIADP.Remove(r));
+            }
+
+            Assert.Equal("496", visits.Activity.Single().Detail.ReasonCode[0].Coding[0].Code);
+            Assert.Equal("900003", vaccinations.Activity.Single().Detail.Annotations(typeof(string)).Single());
+        }
+
         [Theory]
         [InlineData(true, "urn:uuid:local", "^urn:uuid:pz-anna$")]
         [InlineData(true, "Patient/on-server", "^Patient/on-server$")]

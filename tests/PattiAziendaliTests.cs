@@ -156,6 +156,49 @@ namespace Elvetia.Tests
             Assert.Equal("patti-PA02-202611", data.GetReferences(Key, null).Data[Key].PattiAziendali["PA02"]);
         }
 
+        private Flussi Agreements(out MillewinPattiAziendaliDataAccess data)
+        {
+            var user = HostFixture.Login().User;
+            data = new MillewinPattiAziendaliDataAccess(user.IdMw);
+            var flussi = new Flussi(user.IdMw, host.BaseUrl, new Settings(), data, Convert.ToBase64String(Encoding.UTF8.GetBytes("<assertion/>")), log4net.LogManager.GetLogger(typeof(PattiAziendaliTests)));
+            flussi.LoadData(null, Month, null);
+            return flussi;
+        }
+
+        [Theory]
+        [InlineData("Observation/stored-PA01", "stored-PA01")]
+        [InlineData("patti-PA02-202611", "patti-PA02-202611")]
+        public void BuildObservation_KeepsTheIdOfAnAgreementResolvedToAStoredOrServerObservation(string resolved, string id)
+        {
+            var flussi = Agreements(out _);
+            var agreement = new BundleEntryObservation { Id = resolved, Code = new CodeableConcept { Coding = new List<Coding> { new Coding { Code = "PA01" } } } };
+
+            var built = (Observation)HostFixture.Call(flussi, "BuildObservation", new Dictionary<string, object> { { "Author", "Practitioner/pr-medico" }, { "FhirObservation", agreement } });
+
+            Assert.Equal(id, built.Id);
+        }
+
+        [Theory]
+        [InlineData(false, "Diabetici:66:%")]
+        [InlineData(true, "Diabetici:45:60:")]
+        public void AddCompanyAgreementActivities_WritesTheValueOfAQuantityOrOfAnAgreementOverAPeriod(bool ratioOverPeriod, string description)
+        {
+            var flussi = Agreements(out var data);
+            var agreement = new BundleEntryObservation
+            {
+                Subject = new ResourceReference { Reference = "1001" },
+                Code = new CodeableConcept { Coding = new List<Coding> { new Coding { Code = "PA01", Display = "Diabetici" } } },
+                Value = ratioOverPeriod ? new Ratio { Numerator = new Quantity(45, ""), Denominator = new Quantity(60, "") } : (Element)new Quantity(66, "%"),
+                Effective = ratioOverPeriod ? new Period { Start = "2026-11-01", End = "2026-11-30" } : null
+            };
+            ((List<BundleEntryObservation>)data.GetData(myDataTypes.PattiAziendali)).Add(agreement);
+            var care = new CarePlan();
+
+            HostFixture.Call(flussi, "AddCompanyAgreementActivities", IdMwPatient.FromIdStr("1001"), care, data.GetReferences(Key, null));
+
+            Assert.Equal(description, care.Activity.Single().Detail.Description);
+        }
+
         [Fact]
         public void InviaPattiAziendali_AnOutcomeWithoutDuplicateMarksTheMonthInError()
         {

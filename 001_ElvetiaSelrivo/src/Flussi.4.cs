@@ -33,7 +33,7 @@ namespace Elvetia.Selrivo
             if (data.ContainsKey("FhirObservation"))
             {
                 var fhirO = (BundleEntryObservation) data["FhirObservation"];
-                if (fhirO.Id != null && !fhirO.Id.StartsWith("Observation"))
+                if (fhirO.Id != null)
                 {
                     fhirObservation.Id = fhirO.Id.Replace("Observation/", "");
                 }
@@ -276,15 +276,15 @@ namespace Elvetia.Selrivo
 
         private void AddCarePlanActivities(IIdentifier patientId, CarePlan fhirCarePlan, JsonReference footprint)
         {
-            try
+            // Only visits whose patient matches patientId are turned into activities, one
+            // activity for each visit, in the order the repository returns them.
+            var visite = ((List<Visita>) dataRepository.GetData(myDataTypes.Accessi))
+                .FindAll(visita => MatchesVisitPatient(visita, patientId));
+            // If any step throws for a visit, the catch logs it and drops that visit alone; the
+            // remaining visits still get their activities.
+            foreach (var visita in visite)
             {
-                // Only visits whose patient matches patientId are turned into activities, one
-                // activity for each visit, in the order the repository returns them.
-                var visite = ((List<Visita>) dataRepository.GetData(myDataTypes.Accessi))
-                    .FindAll(visita => MatchesVisitPatient(visita, patientId));
-                // If any step throws inside this loop, the catch only logs it. Activities already
-                // added to the care plan stay there, and the remaining visits are skipped.
-                foreach (var visita in visite)
+                try
                 {
                     var activity = new CarePlan.ActivityComponent();
                     SetActivityProgress(fhirCarePlan, activity, visita.IdMedico.IdStr, footprint.PractitionerResource);
@@ -392,10 +392,10 @@ namespace Elvetia.Selrivo
 
                     fhirCarePlan.Activity.Add(activity);
                 }
-            }
-            catch (Exception)
-            {
-                Logger.Error(StringLookup.StringDecoder.Decode(~1485578294 ^ -1485612261) + patientId.IdStr);
+                catch (Exception e)
+                {
+                    Logger.Error(StringLookup.StringDecoder.Decode(~1485578294 ^ -1485612261) + patientId.IdStr, e);
+                }
             }
         }
 

@@ -13,11 +13,11 @@ namespace Elvetia.Selrivo
 	{
 		private void AddVisitActivities2(Beans.Interface.IIdentifier IdMw, Hl7.Fhir.Model.CarePlan care, JsonReference objComune)
 		{
-			try
+			List<PPIP> ADIADP = (List<PPIP>)dataRepository.GetData(myDataTypes.AdiAdp);
+			List<PPIP> lstVis = ADIADP.FindAll(item => item.IdPersona == IdMw.IdStr);
+			foreach (PPIP visita in lstVis)
 			{
-				List<PPIP> ADIADP = (List<PPIP>)dataRepository.GetData(myDataTypes.AdiAdp);
-				List<PPIP> lstVis = ADIADP.FindAll(item => item.IdPersona == IdMw.IdStr);
-				foreach (PPIP visita in lstVis)
+				try
 				{
 					// Visits whose IdPrestazione has no transcode entry are skipped and produce no
 					// activity.
@@ -45,8 +45,8 @@ namespace Elvetia.Selrivo
 						else
 						{
 							// Without a bracketed note, the code comes from the transcode entry.
-							// If icpc2Dict has no key for it, the lookup throws, and the outer
-							// catch then drops every remaining visit for this patient.
+							// If icpc2Dict has no key for it, the lookup throws, and the catch
+							// then drops this visit alone.
 							code = new Coding()
 							{
 								System = "ICD-9-CM",
@@ -104,21 +104,20 @@ namespace Elvetia.Selrivo
 						care.Activity.Add(act);
 					}
 				}
-			}
-			catch (Exception ex)
-			{
-				// Any exception ends the loop for the whole patient. Activities already added to
-				// care stay in place.
-				Logger.Error("AzPreg " + IdMw.IdStr);
+				catch (Exception ex)
+				{
+					// An exception drops this visit alone; the other visits still get their activities.
+					Logger.Error("AzPreg " + IdMw.IdStr, ex);
+				}
 			}
 		}
 
 		private void AddVaccineActivities(Beans.Interface.IIdentifier IdMw, Hl7.Fhir.Model.CarePlan care, JsonReference objComune)
 		{
-			try
+			List<Vaccino> lstVis = ((List<Vaccino>)dataRepository.GetData(myDataTypes.Vaccini)).FindAll(item => item.IdPaziente == IdMw.IdStr);
+			foreach (Vaccino vaccino in lstVis)
 			{
-				List<Vaccino> lstVis = ((List<Vaccino>)dataRepository.GetData(myDataTypes.Vaccini)).FindAll(item => item.IdPaziente == IdMw.IdStr);
-				foreach (Vaccino vaccino in lstVis)
+				try
 				{
 					CarePlan.ActivityComponent act = new CarePlan.ActivityComponent();
 					SetActivityProgress(care, act, vaccino.IdMedicoResponsabile?.IdStr, objComune.PractitionerResource);
@@ -208,10 +207,10 @@ namespace Elvetia.Selrivo
 					act.Detail.AddAnnotation(vaccino.Id);
 					care.Activity.Add(act);
 				}
-			}
-			catch (Exception ex)
-			{
-				Logger.Error("Vacc " + IdMw.IdStr);
+				catch (Exception ex)
+				{
+					Logger.Error("Vacc " + IdMw.IdStr, ex);
+				}
 			}
 		}
 
@@ -251,10 +250,10 @@ namespace Elvetia.Selrivo
 					// Ratio is written as "num:den", for example "1:2", with no unit. Any other
 					// value type is cast to Ratio. If that throws, only this measurement is
 					// skipped.
-					if (patto.Value is Hl7.Fhir.Model.SimpleQuantity)
+					if (patto.Value is Hl7.Fhir.Model.Quantity)
 					{
-						value = ((Hl7.Fhir.Model.Quantity)((Hl7.Fhir.Model.SimpleQuantity)patto.Value)).Value.ToString();
-						unit = ((Hl7.Fhir.Model.Quantity)((Hl7.Fhir.Model.SimpleQuantity)patto.Value)).Unit;
+						value = ((Hl7.Fhir.Model.Quantity)patto.Value).Value.ToString();
+						unit = ((Hl7.Fhir.Model.Quantity)patto.Value).Unit;
 
 					}
 					else if (patto.Value is Hl7.Fhir.Model.FhirString)
@@ -283,9 +282,9 @@ namespace Elvetia.Selrivo
 					SetActivityProgress(care, act, "", objComune.PractitionerResource);
 					if (patto.Effective != null)
 					{
-						// Effective is assumed to be a FhirDateTime. A value with no parsable date
-						// leaves Scheduled unset.
-						System.DateTimeOffset? effective = ((Hl7.Fhir.Model.FhirDateTime)patto.Effective).ToDateTimeOffset(null);
+						// Only a FhirDateTime effective is scheduled. A Period, or a value with no
+						// parsable date, leaves Scheduled unset.
+						System.DateTimeOffset? effective = (patto.Effective as Hl7.Fhir.Model.FhirDateTime)?.ToDateTimeOffset(null);
 						if (effective != null)
 						{
 							act.Detail.Scheduled = new Timing()
@@ -302,6 +301,7 @@ namespace Elvetia.Selrivo
 				}
 				catch (Exception ex)
 				{
+					Logger.Error("Patti " + IdMw.IdStr, ex);
 				}
 			}
 		}
