@@ -204,16 +204,20 @@ namespace Elvetia.Tests
                 }
             };
 
+        private CarePlan Sync(CarePlan local, CarePlan serverPlan) => (CarePlan)SyncBundle(local, serverPlan).Entry.Single().Resource;
+
         /// <summary>Runs Flussi.6's SyncCarePlan on a bundle holding local, with serverPlan (if any) on the server as the month's plan.</summary>
-        private CarePlan Sync(CarePlan local, CarePlan serverPlan)
+        private Bundle SyncBundle(CarePlan local, CarePlan serverPlan, Action<JsonReference> prepare = null)
         {
             var p = Of(Window());
+            p.Flussi.LoadData(null, Month, null);
             JsonReference refs = p.Data.GetReferences(Key, p.Anna);
             if (serverPlan != null)
             {
                 Send(Put(serverPlan, "CarePlan/sync-plan"));
                 refs.Data[Key].ResourceId = "CarePlan/sync-plan";
             }
+            prepare?.Invoke(refs);
             var bundle = new Bundle { Type = Bundle.BundleType.Transaction };
             bundle.Entry.Add(new Bundle.EntryComponent { Resource = local });
             try
@@ -225,7 +229,7 @@ namespace Elvetia.Tests
                 if (serverPlan != null) Send(Delete("CarePlan/sync-plan"));
                 HostFixture.ResetDatabase();
             }
-            return (CarePlan)bundle.Entry.Single().Resource;
+            return bundle;
         }
 
         private static bool IsNew(CarePlan.ActivityComponent activity) => activity.Annotations(typeof(bool)).Cast<bool>().FirstOrDefault();
@@ -268,6 +272,87 @@ namespace Elvetia.Tests
 
             Assert.All(sent.Activity, a => Assert.True(IsNew(a)));
             Assert.Equal(CarePlan.CarePlanActivityStatus.Completed, sent.Activity[0].Detail.Status);
+        }
+
+        /// <summary>An activity whose code is named by its text, as ProcessImmunizationActivities and ProcessObservationActivities match them.</summary>
+        private static CarePlan.ActivityComponent Named(string code, string description, string outcome = null)
+        {
+            var activity = Activity(code, CarePlan.CarePlanActivityStatus.Completed, description);
+            activity.Detail.Code.Text = code;
+            if (outcome != null) activity.OutcomeReference.Add(new ResourceReference { Reference = outcome });
+            return activity;
+        }
+
+        [Fact]
+        public void SyncCarePlan_ActivitiesGoneFromTheNewPlan_AreWithdrawnAtTheirOwnUrls()
+        {
+            // The server's plan holds two completed vaccinations (one without a description) and a registered agreement that the new plan no longer has.
+            var server = new CarePlan { Status = CarePlan.CarePlanStatus.Active, Activity = { Named("V1", "Antinfluenzale", "Immunization/imm-anna-1"), Named("V2", null, "Immunization/imm-bruno-1"), Named("P1", "Patto", "Observation/patti-PA01-202611"), Named("A", "visita") } };
+            var local = new CarePlan { Status = CarePlan.CarePlanStatus.Active, Activity = { Named("A", "visita"), Named("C", "altra") } };
+
+            JsonReference refs = null;
+            Bundle bundle = SyncBundle(local, server, r => (refs = r).Data[Key].PattiAziendali = new Dictionary<string, string> { { "PA01", "Observation/patti-PA01-202611" } });
+
+            string url = "^" + System.Text.RegularExpressions.Regex.Escape(_fx.BaseUrl.TrimEnd('/')) + "/+";
+            foreach (string id in new[] { "imm-anna-1", "imm-bruno-1" })
+            {
+                Bundle.EntryComponent put = bundle.Entry.Single(e => e.Resource is Immunization && e.Resource.Id == id);
+                Assert.Equal(Immunization.ImmunizationStatusCodes.EnteredInError, ((Immunization)put.Resource).Status);
+                Assert.Matches(url + "Immunization/" + id + "$", put.Request.Url);
+            }
+            Bundle.EntryComponent cancel = bundle.Entry.Single(e => e.Resource is Observation);
+            Assert.Equal(ObservationStatus.Cancelled, ((Observation)cancel.Resource).Status);
+            Assert.Matches(url + "Observation/patti-PA01-202611$", cancel.Request.Url);
+            Assert.Empty(refs.Data[Key].PattiAziendali);
+        }
+
+        [Theory]
+        [InlineData("org-regione", "PATTI-locale")]
+        [InlineData("050526DS01", "Organization/050526DS01")]
+        public void SyncOrganization_TakesTheRegionsOrganisationWhoseIdHolds26DS_ElseKeepsTheLocalOne(string onServer, string expected)
+        {
+            var p = Of(Window());
+            // The search asks for the organisations named after the practitioner's region (050) and ASL (501).
+            Send(Put(new Organization { Name = "Regione - A` <050501" }, "Organization/" + onServer));
+            try
+            {
+                var refs = new JsonReference { OrganizationResource = "PATTI-locale" };
+                HostFixture.Call(p.Flussi, "SyncOrganization", refs);
+                Assert.Equal(expected, refs.OrganizationResource);
+            }
+            finally
+            {
+                Send(Delete("Organization/" + onServer));
+            }
+        }
+
+        [Theory]
+        [InlineData(true, "^patti-PA02-202611$")]
+        [InlineData(false, "^PATTI[0-9a-f-]{36}$")]
+        public void ResolveResourceIds_SincronizzaObservation_SearchesTheServerOnlyWhenSet(bool sync, string expected)
+        {
+            HostFixture.ResetDatabase();
+            // The month's agreements are read from the host's folder of fed flows.
+            System.IO.Directory.CreateDirectory(FlussiAcnVeneto.tools.TableTags.K.FlussiAlimentateFolder);
+            try
+            {
+                frmFlussi form = Window();
+                var flussi = HostFixture.Field<Flussi>(form, "observationFlussi");
+                HostFixture.Field<Settings>(flussi, "settings").SincronizzaObservation = sync;
+                flussi.LoadData(null, Month, null);
+                JsonReference refs = HostFixture.Field<MillewinPattiAziendaliDataAccess>(form, "agreementDataAccess").GetReferences(Key, null);
+                var list = new List<Clinical.BundleEntryObservation> { new Clinical.BundleEntryObservation { Code = new CodeableConcept { Coding = { new Coding { Code = "PA02" } } } } };
+
+                HostFixture.Call(flussi, "ResolveResourceIds", list, refs);
+
+                Assert.Matches(expected, list[0].Id);
+                form.Dispose();
+            }
+            finally
+            {
+                System.IO.Directory.Delete(FlussiAcnVeneto.tools.TableTags.K.FlussiAlimentateFolder, true);
+                HostFixture.ResetDatabase();
+            }
         }
 
         [Theory]

@@ -32,11 +32,11 @@ namespace Elvetia.Selrivo
                 try
                 {
                     string s = o.ToList().Find(t => t.Detail.Code.Text.Equals(p.Detail.Code.Text))?.Detail.Description;
-                    bool v = p.Detail.Description.Equals(s);
-                    // Set only when f holds detailed activities and the description differs. When
-                    // the code has simply vanished, @as is false, so the else branch never runs
-                    // for a missing code.
-                    bool @as = o.Count() > 0 && !v;
+                    bool v = string.Equals(p.Detail.Description, s);
+                    // Set only when f holds an activity with the same code and the description
+                    // differs. When the code has simply vanished, @as is false, so the else branch
+                    // never runs for a missing code.
+                    bool @as = o.Any(t => t.Detail.Code.Text.Equals(p.Detail.Code.Text)) && !v;
                     if (o.ToList().Count(t => t.Detail.Code.Text.Equals(p.Detail.Code.Text)) == 0 || @as)
                     {
                         Immunization by = (Immunization)fhirService.Read<Immunization>(p.OutcomeReference.FirstOrDefault().Reference);
@@ -44,8 +44,8 @@ namespace Elvetia.Selrivo
                         {
                             // A vanished code marks the existing resource EnteredInError. A
                             // changed description instead rebuilds the immunization from the
-                            // annotation of the matching activity in f and keeps that activity's
-                            // id.
+                            // annotation of the matching activity in f and keeps the id of the
+                            // immunization it replaces.
                             if (!@as)
                             {
                                 by.Status = Immunization.ImmunizationStatusCodes.EnteredInError;
@@ -57,23 +57,24 @@ namespace Elvetia.Selrivo
                                 ec.Add("annotation", ed);
                                 ec.Add("visiteId", m);
                                 by = BuildImmunization(ec, b);
-                                by.Id = o.ToList().Find(t => t.Detail.Code.Text.Equals(p.Detail.Code.Text)).OutcomeReference.FirstOrDefault().Reference.Replace("Immunization/", "");
+                                by.Id = p.OutcomeReference.FirstOrDefault().Reference.Replace("Immunization/", "");
                             }
-                            // FullUrl and Url come from the activity in c, while a rebuilt
-                            // resource carries the id from f, so both can differ.
-                            a.Entry.Add(new Bundle.EntryComponent { FullUrl = p.OutcomeReference.FirstOrDefault().Reference, Resource = by, Request = new Bundle.RequestComponent { Method = Bundle.HTTPVerb.PUT, Url = fhirService.BaseUrl + "/" + "Immunization" + "/" + p.OutcomeReference.FirstOrDefault().Reference } });
+                            // FullUrl and Url come from the activity in c, whose reference
+                            // already names the resource type.
+                            a.Entry.Add(new Bundle.EntryComponent { FullUrl = p.OutcomeReference.FirstOrDefault().Reference, Resource = by, Request = new Bundle.RequestComponent { Method = Bundle.HTTPVerb.PUT, Url = fhirService.BaseUrl + "/" + p.OutcomeReference.FirstOrDefault().Reference } });
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Logger.Error(ex);
                 }
             }
         }
         /// <summary>
-        /// For each code in c that is missing from f, a Registered observation is cancelled. It is
-        /// also removed from PattiAziendali for the current BatchDate, keyed by the short date
-        /// string.
+        /// For each code in c that is missing from f, a Registered observation is cancelled. Its
+        /// code is also removed from PattiAziendali of the current BatchDate (the entry keyed by
+        /// the short date string).
         /// </summary>
         private void ProcessObservationActivities(Bundle a, JsonReference b, CarePlan c, CarePlan f)
         {
@@ -88,14 +89,15 @@ namespace Elvetia.Selrivo
                         Observation p = (Observation)fhirService.Read<Observation>(o.OutcomeReference.FirstOrDefault().Reference);
                         if (p.Status == ObservationStatus.Registered)
                         {
-                            b.Data[BatchDate.ToShortDateString()].PattiAziendali.Remove(o.OutcomeReference.FirstOrDefault().Reference);
+                            b.Data[BatchDate.ToShortDateString()].PattiAziendali.Remove(p.Code.Coding[0].Code);
                             p.Status = ObservationStatus.Cancelled;
-                            a.Entry.Add(new Bundle.EntryComponent { FullUrl = o.OutcomeReference.FirstOrDefault().Reference, Resource = p, Request = new Bundle.RequestComponent { Method = Bundle.HTTPVerb.PUT, Url = fhirService.BaseUrl + "/" + "Observation" + "/" + o.OutcomeReference.FirstOrDefault().Reference } });
+                            a.Entry.Add(new Bundle.EntryComponent { FullUrl = o.OutcomeReference.FirstOrDefault().Reference, Resource = p, Request = new Bundle.RequestComponent { Method = Bundle.HTTPVerb.PUT, Url = fhirService.BaseUrl + "/" + o.OutcomeReference.FirstOrDefault().Reference } });
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Logger.Error(ex);
                 }
             }
         }

@@ -327,10 +327,9 @@ namespace Elvetia.Selrivo
             };
 
 
-            // When SincronizzaObservation is set, no search is made, so b stays null. A failed
-            // search also leaves b null. In both cases every code with no stored id gets a new
-            // local id.
-            if (!settings.SincronizzaObservation)
+            // When SincronizzaObservation is not set, no search is made, so b stays null and every
+            // code with no stored id gets a new local id. A failed search stops the batch.
+            if (settings.SincronizzaObservation)
             {
                 try
                 {
@@ -342,7 +341,7 @@ namespace Elvetia.Selrivo
                 }
                 catch (System.Exception)
                 {
-                    ;
+                    throw;
                 }
             }
 
@@ -478,10 +477,10 @@ namespace Elvetia.Selrivo
 
                     if (b1 != null)
                     {
-                        if (b1?.Total > 0)
+                        if (b1?.Total > 0 && b1.Entry.Exists(e => e.Resource.Id.Contains("26DS")))
                         {
                             // Of the organisations returned, only the one whose id contains "26DS"
-                            // is used.
+                            // is used; without one the local reference stays.
                             Organization r = (Organization)b1.Entry.Find(e => e.Resource.Id.Contains("26DS")).Resource;
 
                             string v = Encoding.ASCII.GetString(new byte[] { 79, 114, 103, 97, 110, 105, 122, 97, 116, 105, 111, 110, 47 }) + r.Id;

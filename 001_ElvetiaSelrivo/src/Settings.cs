@@ -17,7 +17,7 @@ namespace Elvetia.Selrivo
 
         public bool SincronizzaCarePlan { get; set; } = true;
 
-        public bool SincronizzaObservation { get; set; }
+        public bool SincronizzaObservation { get; set; } = true;
 
         public bool ForzaReinvioDiTutto { get; set; }
 
