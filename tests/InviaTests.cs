@@ -356,6 +356,23 @@ namespace Elvetia.Tests
         }
 
         [Theory]
+        [InlineData("patti-PA01-202611", false)]
+        [InlineData("PATTI-nuovo", false)]
+        [InlineData("patti-PA02-202611", true)]
+        public void ReconcileObservation_FlagsAnAgreementThatDiffersFromTheServersCopy(string id, bool flagged)
+        {
+            var flussi = HostFixture.Field<Flussi>(Window(), "observationFlussi");
+            var sent = new Observation { Id = id, Status = ObservationStatus.Registered, Code = new CodeableConcept { Coding = { new Coding { Code = "PA01" } } } };
+            var server = (Observation)flussi.fhirService.Read<Observation>("Observation/patti-PA01-202611");
+            sent.Category = server.Category;
+            sent.Value = server.Value;
+
+            HostFixture.Call(flussi, "ReconcileObservation", sent);
+
+            Assert.Equal(flagged, sent.Annotations(typeof(bool)).Cast<bool>().FirstOrDefault());
+        }
+
+        [Theory]
         [InlineData(10, "1001", "MMG", "Attivo", true)]
         [InlineData(10, "1001", "SSN", "TERMINATO", true)]
         [InlineData(10, "1001", "SSN", "Attivo", false)]

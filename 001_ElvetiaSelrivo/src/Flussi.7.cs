@@ -106,7 +106,7 @@ namespace Elvetia.Selrivo
         /// Flags an observation for resending with AddAnnotation(true) in these cases: it has no
         /// id, it is Cancelled, or it differs from the server copy in first code, category or
         /// value. If the server copy is Amended, its status and comment are copied over first. When
-        /// the server read returns null, nothing is flagged.
+        /// the server holds no such observation, nothing is flagged.
         /// </summary>
         private void ReconcileObservation(Observation a)
         {
@@ -117,7 +117,7 @@ namespace Elvetia.Selrivo
                     a.AddAnnotation(true);
                     return;
                 }
-                Observation b = (Observation)fhirService.Read<Observation>("Observation/" + a.Id);
+                Observation b = fhirService.Read<Observation>("Observation/" + a.Id) as Observation;
                 if (b != null)
                 {
                     bool m = (a.Code.Coding[0].Code == b.Code.Coding[0].Code && a.Category.Matches(b.Category) && a.Value.Matches(b.Value)) || b.Status == ObservationStatus.Amended;
