@@ -112,6 +112,19 @@ namespace Elvetia.Tests
             }
         }
 
+        [Fact]
+        public void ACodeOfAnotherAuthorityIsTypedAndKeptBySalva()
+        {
+            // An entry of an authority: the dialog does not list it for ASL 501.
+            string code = IntegratedGroupMedicineCatalog.MedicineDiGruppoIntegrata[1].codice;
+            using (var dialog = new frmMGI(code, "501"))
+            {
+                Assert.Equal(code, HostFixture.Field<TextBox>(dialog, "txtCodiceEsenzione").Text);
+                HostFixture.Call(dialog, "btnSalva_Click", null, EventArgs.Empty);
+                Assert.Equal(code, dialog.CodiceMGI);
+            }
+        }
+
         /// <summary>Opens the window as the host does.</summary>
         internal static frmFlussi OpenGUI()
         {

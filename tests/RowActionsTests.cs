@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Windows.Forms;
@@ -112,6 +113,29 @@ namespace Elvetia.Tests
                 Assert.Equal(XDocument.Parse(stored).ToString(), ShownXml(window, window.Row("Paziente Anna")));
                 Assert.Contains("<id value=\"cp-bruno-2026-11\"", ShownXml(window, window.Row("Paziente Bruno")));
             }
+        }
+
+        [Fact]
+        public void AHeaderClickSortsByItsColumnAscendingThenDescending()
+        {
+            using (var window = new FlussiWindow())
+            {
+                window.Ricerca(2026, 11);
+                List<string> codes = window.Column(window.Patients, "CodiceFiscale"), names = window.Column(window.Patients, "Nome");
+
+                Assert.Equal(codes.OrderBy(c => c), SortBy(window, "CodiceFiscale"));
+                Assert.Equal(names.OrderBy(n => n), SortBy(window, "Nome"));
+                Assert.Equal(names.OrderByDescending(n => n), SortBy(window, "Nome"));
+            }
+        }
+
+        /// <summary>Clicks the column's header and returns the column as sorted.</summary>
+        private static List<string> SortBy(FlussiWindow window, string column)
+        {
+            HostFixture.Call(window.Form, "SortGridByHeader", window.Patients,
+                new DataGridViewCellMouseEventArgs(window.Patients.Columns[column].Index, -1, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
+            Application.DoEvents();
+            return window.Column(window.Patients, column);
         }
 
         [Fact]

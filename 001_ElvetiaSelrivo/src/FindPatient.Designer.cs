@@ -131,7 +131,7 @@ namespace Elvetia.Selrivo {
             // 
             // columnCog
             // 
-            this.columnCog.Text = "Nominativo";
+            this.columnCog.Text = "Nome";
             this.columnCog.Width = 210;
             // 
             // columnCF

@@ -11,11 +11,11 @@ namespace Elvetia.Selrivo
         internal static class KeySelectors
         {
             /// <summary>
-            /// Rows sort by name, whichever column header is clicked.
+            /// Rows sort by the text of the clicked column's property (its DataPropertyName).
             /// </summary>
-            public static readonly Func<PatientRow, string> SortKeyAscending = row => row.Nome;
+            public static readonly Func<PatientRow, string, string> SortKeyAscending = (row, column) => Convert.ToString(typeof(PatientRow).GetProperty(column)?.GetValue(row));
 
-            public static readonly Func<PatientRow, string> SortKeyDescending = row => row.Nome;
+            public static readonly Func<PatientRow, string, string> SortKeyDescending = (row, column) => Convert.ToString(typeof(PatientRow).GetProperty(column)?.GetValue(row));
         }
     }
 }

@@ -115,6 +115,7 @@ namespace Elvetia.Selrivo
                     product.WindowState = FormWindowState.Maximized;
                     product.Controls.Add(textBox1);
                     product.ShowDialog();
+                    product.Dispose();
                 }
 
                 // Shows the rejection description only for rows whose Flag_Scartato is true.

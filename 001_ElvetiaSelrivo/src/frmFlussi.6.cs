@@ -13,16 +13,18 @@ namespace Elvetia.Selrivo
                 // The cast throws InvalidCastException unless the grid is bound to a
                 // List<PatientRow>; a null source makes OrderBy throw ArgumentNullException.
                 List<PatientRow> ws = (List<PatientRow>)bindingSource.DataSource; 
-                // sortState flips on every header click, so clicks alternate ascending and
-                // descending, whichever column was clicked.
-                if (sortState == "ASC"){
-                    ws = ws.OrderBy(PredicateCache.KeySelectors.SortKeyAscending).ToList();
+                // Rows sort by the clicked column; a new column starts ascending, and further
+                // clicks on the same column alternate ascending and descending.
+                string column = patientsGrid.Columns[e.ColumnIndex].DataPropertyName;
+                if (sortState == "ASC" || column != sortColumn){
+                    ws = ws.OrderBy(row => PredicateCache.KeySelectors.SortKeyAscending(row, column)).ToList();
                     sortState = "DESC";
                 }
                 else{
-                    ws = ws.OrderByDescending(PredicateCache.KeySelectors.SortKeyDescending).ToList();
+                    ws = ws.OrderByDescending(row => PredicateCache.KeySelectors.SortKeyDescending(row, column)).ToList();
                     sortState = "ASC";
                 }
+                sortColumn = column;
                 // Assigning a new list rebinds the grid to the sorted copy.
                 bindingSource.DataSource = ws;
             }

@@ -60,6 +60,7 @@ namespace Elvetia.Selrivo {
 		private readonly RichTextBox consoleRichTextBox = new RichTextBox();
 		private FormWindowState previousWindowState;
 		private string sortState = "ASC";
+		private string sortColumn;
 		private bool forceResendAll;
 		private bool isBusy;
 		private bool hasPendingRows;
@@ -462,6 +463,7 @@ namespace Elvetia.Selrivo {
 				frm.WindowState = FormWindowState.Maximized;
 				frm.Controls.Add(txt);
 				frm.ShowDialog();
+				frm.Dispose();
 			}
 		}
 		

@@ -21,14 +21,14 @@ namespace Elvetia.Selrivo
             CodiceMGI = codiceMGI;
             if (!String.IsNullOrEmpty(CodiceMGI))
             {
-                MedicinaDiGruppo mgi = IntegratedGroupMedicineCatalog.MedicineDiGruppoIntegrata.Find(m => m.codice == CodiceMGI);
+                MedicinaDiGruppo mgi = IntegratedGroupMedicineCatalog.MedicineDiGruppoIntegrata.Find(m => m.codice == CodiceMGI && (m.HealthAuthority == "AULSS" + codiceAsl || m.HealthAuthority == ""));
                 if (mgi != null && !string.IsNullOrEmpty(mgi.codice))
                 {
                     cboMedicineGruppo.SelectedValue = CodiceMGI;
                 }
                 else
                 { 
-                    // A code missing from the catalog is shown as a typed exemption code, so Salva
+                    // A code missing from the listed entries is shown as a typed exemption code, so Salva
                     // returns it unchanged.
                     chkNuovoCodiceEsenzione.Checked = true;
                     txtCodiceEsenzione.Text = codiceMGI;
