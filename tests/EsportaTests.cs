@@ -69,12 +69,12 @@ namespace Elvetia.Tests
         }
 
         /// <summary>
-        /// The one error the export logs when it got past both empty checks: the save dialog's filter is a hidden
-        /// resource, a placeholder without '|', which FileDialog.Filter refuses.
+        /// The one error the export logs and shows when it got past both empty checks: the save dialog's filter is a
+        /// hidden resource, a placeholder without '|', which FileDialog.Filter refuses.
         /// </summary>
         private static void AssertStopsAtTheSaveDialogsFilter(string said, List<LoggingEvent> logged)
         {
-            Assert.Equal("", said);
+            Assert.Contains("Errore nell'esportazione", said);
             var stop = Assert.IsType<ArgumentException>(Assert.Single(logged).MessageObject);
             Assert.Contains("set_Filter", stop.StackTrace);
         }

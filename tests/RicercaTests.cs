@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Hl7.Fhir.Model;
 using Xunit;
@@ -68,6 +69,52 @@ namespace Elvetia.Tests
                 HostFixture.Field<TextBox>(window.Form, "filterTextBox").Text = "cp-nessuno";
                 Assert.Contains("Errore nella ricerca dei flussi", window.Ricerca(2026, 11));
                 Assert.False(HostFixture.Field<GroupBox>(window.Form, "progressGroup").Visible);
+            }
+        }
+
+        [Fact]
+        public void APeriodLoadFillsTheGridsOnTheWindowsThread()
+        {
+            using (var window = new FlussiWindow())
+            {
+                SynchronizationContext before = SynchronizationContext.Current;
+                bool check = Control.CheckForIllegalCrossThreadCalls;
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                Control.CheckForIllegalCrossThreadCalls = true;
+                try
+                {
+                    HostFixture.Field<DateTimePicker>(window.Form, "monthPicker").Value = new DateTime(2026, 11, 15);
+                    var load = (System.Threading.Tasks.Task)HostFixture.Call(window.Form, "RunPeriodLoadAsync", new DateTime(2026, 11, 1).ToShortDateString(), CancellationToken.None);
+                    while (!load.IsCompleted)
+                    {
+                        Application.DoEvents();
+                    }
+                }
+                finally
+                {
+                    Control.CheckForIllegalCrossThreadCalls = check;
+                    SynchronizationContext.SetSynchronizationContext(before);
+                }
+                Assert.Equal("", HostFixture.Field<RichTextBox>(window.Form, "consoleRichTextBox").Text);
+                Assert.Equal(3, window.Patients.Rows.Count);
+            }
+        }
+
+        [Fact]
+        public void RicercaLinksAPatientNotYetLinkedAndSqlReaderReadsTheLink()
+        {
+            using (var window = new FlussiWindow())
+            {
+                FlussiWindow.Sql("DELETE FROM milleware_pazienti WHERE cod_paziente = 1003");
+                window.Ricerca(2026, 11);
+                Assert.True(HostFixture.Field<bool>(window.Form, "dataLoaded"));
+
+                using (var reader = window.Form.SqlReader("SELECT id_mw, cod_sistema FROM milleware_pazienti WHERE cod_paziente = 1003"))
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal("1003", reader[0]);
+                    Assert.Equal("RV050001003", reader[1]);
+                }
             }
         }
 

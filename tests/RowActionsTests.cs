@@ -69,6 +69,46 @@ namespace Elvetia.Tests
             }
         }
 
+        [Fact]
+        public void EliminaStopsWhenALinkedImmunizationCannotBeRead()
+        {
+            JObject plan = host.Server.Get("CarePlan", "cp-anna-2026-11");
+            JObject changed = (JObject)plan.DeepClone();
+            changed["activity"][0]["outcomeReference"][0]["reference"] = "Immunization/imm-nessuno";
+            Put(changed);
+            try
+            {
+                using (var window = new FlussiWindow())
+                {
+                    window.SetReferences("1001", month => month.ResourceId = "CarePlan/cp-anna-2026-11");
+                    window.Ricerca(2026, 11);
+
+                    Assert.Contains("Impossibile cancellare l'invio del paziente", window.Click("Elimina", window.Row("Paziente Anna"), "Yes,No"));
+                    Assert.Equal("active", (string)host.Server.Get("CarePlan", "cp-anna-2026-11")["status"]);
+                    Assert.Equal("CarePlan/cp-anna-2026-11", window.References("1001").ResourceId);
+                }
+            }
+            finally
+            {
+                Put(plan);
+            }
+        }
+
+        [Fact]
+        public void EliminaAgainAfterAFailedOneAsksAgain()
+        {
+            using (var window = new FlussiWindow())
+            {
+                window.SetReferences("1001", month => month.ResourceId = "CarePlan/cp-sconosciuto");
+                window.Ricerca(2026, 11);
+                int anna = window.Row("Paziente Anna");
+
+                Assert.Contains("Impossibile cancellare l'invio del paziente", window.Click("Elimina", anna, "Yes,No"));
+                Assert.Contains("Impossibile cancellare l'invio del paziente", window.Click("Elimina", anna, "Yes,Yes"));
+                Assert.StartsWith("urn:uuid:", window.References("1001").ResourceId);
+            }
+        }
+
         /// <summary>Puts a resource back on the shared server as it was.</summary>
         private void Put(JObject resource)
         {

@@ -20,6 +20,10 @@ namespace Elvetia.Selrivo
     {
         private void download_button_Click(object sender, EventArgs e)
         {
+            if (patientsGrid.SelectedCells.Count == 0)
+            {
+                return;
+            }
             var dataGridRowIndex = patientsGrid.SelectedCells[0].RowIndex;
             if (TopMostMessageBox.Show(
                     string.Format("Vuoi cancellare l'invio del paziente {0}?", patientsGrid.Rows[dataGridRowIndex].Cells[1].Value), "Attenzione",
@@ -38,9 +42,6 @@ namespace Elvetia.Selrivo
 
                 var bundle = bundles.Find(filtro);
 
-                //Rimuovo le entry con risorsa Observation
-                bundle.Entry = bundle.Entry.FindAll(x => !(x.Resource is Observation));
-
                 var dataSelezionata = monthPicker.Value;
                 // The references key is the first day of the selected month as a current-culture
                 // short date, e.g. 17 March 2024 gives "01/03/2024" on an Italian system, so
@@ -51,6 +52,10 @@ namespace Elvetia.Selrivo
                 //Prelevo la risorsa CarePlan
                 try
                 {
+                    //Rimuovo le entry con risorsa Observation (a bundle no longer listed is null
+                    // here and takes the failure path below)
+                    bundle.Entry = bundle.Entry.FindAll(x => !(x.Resource is Observation));
+
                     // Activities are read from the CarePlan as held in the local bundle, before
                     // the entry is swapped for the server copy below.
                     var carePlan = (CarePlan)bundle.Entry.Find(x => x.Resource is CarePlan).Resource;
@@ -114,8 +119,8 @@ namespace Elvetia.Selrivo
 
         /// <summary>
         /// Marks each linked Immunization as entered-in-error and each linked Observation as
-        /// cancelled, adding them to the bundle as PUT entries. A failure on one activity is caught
-        /// so the remaining activities are still handled.
+        /// cancelled, adding them to the bundle as PUT entries. A linked resource that cannot be read
+        /// or marked throws, so the withdraw is not sent; only a failed local vaccine update is passed over.
         /// </summary>
         private void AddActivityResources(CarePlan carePlan, Bundle bundle, IdMwPatient idMwPatient)
         {
@@ -143,10 +148,8 @@ namespace Elvetia.Selrivo
                         IVaccinoAdapter<Vaccino> vaccinoAdapter = new VaccinoAdapter(connectionParams);
 
 
-                        // The vaccine id is the first string annotation of the first
-                        // ServiceRequest activity in the CarePlan.
-                        var idVaccino = (String)carePlan.Activity.Find(x => x.Detail.Kind == CarePlan.CarePlanActivityKind.ServiceRequest)
-                            .Detail.Annotations((typeof(String))).FirstOrDefault();
+                        // The vaccine id is the first string annotation of this activity.
+                        var idVaccino = (String)act.Detail.Annotations((typeof(String))).FirstOrDefault();
                         var vaccinoDb = vaccinoAdapter.GetVaccinoByID(idVaccino, idMwPatient.IdStr);
                         // Keeps the text before the first '|' of the first vaccination reason,
                         // e.g. "A01|note" gives "A01"; it is empty when there is no reason.
@@ -162,6 +165,11 @@ namespace Elvetia.Selrivo
                 }
                 catch (Exception err)
                 {
+                    // Passed over only once the Immunization's entry is in the bundle.
+                    if (!bundle.Entry.Exists(x => x.Resource is Immunization && x.FullUrl == act.OutcomeReference.FirstOrDefault().Reference))
+                    {
+                        throw;
+                    }
                 }
             }
 
@@ -185,6 +193,7 @@ namespace Elvetia.Selrivo
                 }
                 catch (Exception err)
                 {
+                    throw;
                 }
             }
         }
@@ -222,14 +231,16 @@ namespace Elvetia.Selrivo
                     Directory.CreateDirectory("EXPORT_DIR_2");
                 }
 
-                // The exporter is a late-bound COM object created from its ProgID; any failure to
-                // create or invoke it is swallowed.
+                // The exporter is a late-bound COM object created from its ProgID; a failure to
+                // create or invoke it is logged and shown.
                 var exporter = Activator.CreateInstance(Type.GetTypeFromProgID(progId));
                 exporter.GetType().InvokeMember(exportMethod, BindingFlags.InvokeMethod, null, exporter,
                     new object[] { primoParametro, secondoParametro, username, password, percorso });
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                logger.Error(ex);
+                TopMostMessageBox.Show("Errore nell'esportazione: " + ex.Message, "Millennium Integrazioni", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -283,16 +294,16 @@ namespace Elvetia.Selrivo
                                             storage.SqlExecute(
 
                                                 "INSERT INTO MILLEWARE_PAZIENTI (COD_PAZIENTE, ID_MW, UID6, USERNAME_OPERATORE, DATAORAOP, COD_SISTEMA, LAST_UPDATE) VALUES (" +
-                                                            label + "," +
+                                                            label + "," + label + "," +
                                                         MilleBridgeUtility.getUid6() + "," +
 
-                                                            currentUser.IdMw.IdStr + ",now," +
-                                                            EscapeSqlLiteral(wups) + ",now)");
+                                                            currentUser.IdMw.IdStr + ",now()," +
+                                                            EscapeSqlLiteral(wups) + ",now())");
                                         }
                                         else
                                         {
                                             storage.SqlExecute(
-                                                "UPDATE MILLEWARE_PAZIENTI SET COD_SISTEMA = " + EscapeSqlLiteral(wups) + ", LAST_UPDATE = now WHERE COD_PAZIENTE = " +
+                                                "UPDATE MILLEWARE_PAZIENTI SET COD_SISTEMA = " + EscapeSqlLiteral(wups) + ", LAST_UPDATE = now() WHERE COD_PAZIENTE = " +
                                                 label + "");
                                         }
                                     }      
@@ -326,21 +337,23 @@ namespace Elvetia.Selrivo
         public DbDataReader SqlReader(string sql)
         {
             DbDataReader result = null;
-
+            DbConnection c = null;
 
             try
             {
-                using (var c = CreateConnection())
+                c = CreateConnection();
                 using (var cmd = c.CreateCommand())
                 {
 
                     cmd.CommandText = sql;
-                    result = cmd.ExecuteReader();
+                    // The connection stays open for the reader and closes when the caller closes it.
+                    result = cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
 
                 }
             }
             catch (Exception ex)
             {
+                c?.Dispose();
                 throw ex;
             }
 
@@ -371,6 +384,7 @@ namespace Elvetia.Selrivo
                 pg.Dock = DockStyle.Fill;
                 frm.Controls.Add(pg);
                 frm.ShowDialog();
+                frm.Dispose();
             }
         }
 

@@ -49,11 +49,11 @@ namespace Elvetia.Selrivo
 
                     if (res is OperationOutcome)
                     {
-                        // The matched issue is not used; any OperationOutcome from the read ends
-                        // in an Exception with no message.
+                        // Any OperationOutcome from the read ends in an Exception with the matched
+                        // issue's diagnostics, or the fixed message about an invalid ID.
                         OperationOutcome.IssueComponent issueComponent = ((OperationOutcome)res).Issue.Find(x => x.Expression.Contains("_id"));
 
-                        throw new Exception();
+                        throw new Exception(issueComponent?.Diagnostics ?? "Valore inserito nel campo ID non valido");
                     }
                 }
                 else
@@ -140,11 +140,11 @@ namespace Elvetia.Selrivo
 
                     if (res is OperationOutcome)
                     {
-                        // Find returns null when no issue mentions "_id", and the next line then
-                        // throws NullReferenceException instead of the messages below.
+                        // Find returns null when no issue mentions "_id", which leaves both texts
+                        // empty.
                         OperationOutcome.IssueComponent issueComponent = ((OperationOutcome)res).Issue.Find(x => x.Expression.Contains("_id"));
-                        string diagnostic = issueComponent.Diagnostics;
-                        string details = issueComponent.Details?.Coding?.FirstOrDefault()?.Display;
+                        string diagnostic = issueComponent?.Diagnostics;
+                        string details = issueComponent?.Details?.Coding?.FirstOrDefault()?.Display;
 
                         // Diagnostics wins over the coded display; only when both are empty is the
                         // fixed message about an invalid ID shown.
@@ -215,9 +215,9 @@ namespace Elvetia.Selrivo
             bool result = false;
             try
             {
-                // ConfigureAwait(false) means the grid and text box calls below may run off the UI
-                // thread.
-                result = await this.getAllMessages(dataInizioPeriodo, cts).ConfigureAwait(continueOnCapturedContext: false);
+                // The continuation comes back to the UI thread, where the grid and text box calls
+                // below must run.
+                result = await this.getAllMessages(dataInizioPeriodo, cts).ConfigureAwait(continueOnCapturedContext: true);
 
                 if (result)
                 {
@@ -320,6 +320,7 @@ namespace Elvetia.Selrivo
                 frmMgi.ShowDialog();
 
                 res.PractitionerMGI = frmMgi.CodiceMGI;
+                frmMgi.Dispose();
 
                 agreementDataAccess.SetReferences(null, res);
 

@@ -22,8 +22,7 @@ namespace Elvetia.Selrivo
     {
         /// <summary>
         /// Builds an HTML table of care activities from every loaded bundle, converts it to PDF at
-        /// a user-chosen path and opens it. Any exception is logged and swallowed, so the user sees
-        /// no error dialog.
+        /// a user-chosen path and opens it. Any exception is logged and shown in an error dialog.
         /// </summary>
         private void btnExportList_Click(object sender, EventArgs e)
         {
@@ -36,6 +35,8 @@ namespace Elvetia.Selrivo
                 // (ricovero, accessi, domiciliari, adi, adp, ppip, vaccini) are read later even
                 // when nothing is exported.
                 frmReport.ShowDialog();
+                // Only the form's flags are read below; they outlive it.
+                frmReport.Dispose();
                 if (bundles.Count == 0)
                 {
                     TopMostMessageBox.Show(Resources.Generale.cc94DC972F1FE427388148F1221DB03C5, Resources.AcnSelrivo.c447D97C6E9F947B6807D867AFA5C15B3, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -180,6 +181,7 @@ namespace Elvetia.Selrivo
             catch (Exception ex)
             {
                 logger.Error(ex);
+                TopMostMessageBox.Show("Errore nell'esportazione: " + ex.Message, "Millennium Integrazioni", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
             finally
@@ -213,6 +215,7 @@ namespace Elvetia.Selrivo
             {
                 FindPatient patient = new FindPatient();
                 patient.ShowDialog();
+                patient.Dispose();
                 if(patient.SelectedID != null)
                 {
                     patientId = patient.SelectedID;
