@@ -174,7 +174,7 @@ namespace Elvetia.Selrivo
             string fhirUrl = (string)ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("HTML", "GetLotto_Stock", "Url");
             if (string.IsNullOrEmpty(fhirUrl))
             {
-                fhirUrl = "http://lotti.example:8080/LottiXMyFHIR/";
+                fhirUrl = "https://lotti.example:8080/LottiXMyFHIR/";
             }
             string path = (string)ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("HTML", "GetLotto_Stock", "Path");
             if (string.IsNullOrEmpty(path))
