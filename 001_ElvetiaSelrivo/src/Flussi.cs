@@ -88,8 +88,7 @@ namespace Elvetia.Selrivo
 
         /// <summary>
         /// Always throws. Coding displays are concatenated as "(a)(b)"; an issue without Details
-        /// replaces everything collected so far with its Diagnostics, so with several issues the
-        /// message depends on their order.
+        /// adds its Diagnostics to what is collected so far.
         /// </summary>
         public static void GenerateErrorFromOperationOutcome(OperationOutcome operationOutcome)
         {
@@ -106,7 +105,7 @@ namespace Elvetia.Selrivo
                 }
                 else
                 {
-                    error = issue.Diagnostics;
+                    error += issue.Diagnostics;
                 }
             }
             throw new Exception(error);
