@@ -1,5 +1,5 @@
 // Stand-in for the FHIR STU3 SDK (Hl7.Fhir.STU3.Core), written for this project from the calls
-// that 001_ElvetiaSelrivo and 002_ElvetiaFhirManager make. It is not the real SDK.
+// that Elvetia.Selrivo and Elvetia.FhirManager make. It is not the real SDK.
 // This file: FHIR JSON and XML serializers and parsers, one reflection-driven engine for each format.
 using System;
 using System.Collections;
