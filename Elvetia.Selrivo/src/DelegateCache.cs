@@ -11,14 +11,14 @@ namespace Elvetia.Selrivo
     {
         public static readonly DelegateCache Instance = new DelegateCache();
 
-        public static Predicate<CarePlan.ActivityComponent> ActivityCategoryCheckA;
+        public static Predicate<CarePlan.ActivityComponent> VaccinationActivityFilter;
 
-        public static Predicate<CarePlan.ActivityComponent> ActivityCategoryCheckB;
+        public static Predicate<CarePlan.ActivityComponent> CompanyAgreementActivityFilter;
 
         /// <summary>
         /// Vaccination activities: their detail has the category that AddVaccineActivities gives.
         /// </summary>
-        internal bool IsDrugCategoryA(CarePlan.ActivityComponent activity)
+        internal bool IsVaccinationActivity(CarePlan.ActivityComponent activity)
         {
             return activity.Detail?.Category?.Text == "TBD Others narrative only (no codes)";
         }
@@ -26,12 +26,12 @@ namespace Elvetia.Selrivo
         /// <summary>
         /// Company agreement activities: their detail has the category that AddCompanyAgreementActivities gives.
         /// </summary>
-        internal bool IsDrugCategoryB(CarePlan.ActivityComponent activity)
+        internal bool IsCompanyAgreementActivity(CarePlan.ActivityComponent activity)
         {
             return activity.Detail?.Category?.Text == "Others narrative only (no codes)";
         }
 
-        internal bool IsCarePlanEntryC(Bundle.EntryComponent entry)
+        internal bool IsCarePlanEntry(Bundle.EntryComponent entry)
         {
             return entry.Resource is CarePlan;
         }

@@ -166,7 +166,7 @@ namespace Elvetia.Selrivo
                 bundle.Entry.Add(new Bundle.EntryComponent { FullUrl = references.Data[BatchDate.ToShortDateString()].ResourceId, Resource = carePlan, Request = new Bundle.RequestComponent { Method = carePlanMethod, Url = fhirService.BaseUrl + StringDecoder.pCjQryxVRs(unchecked(-363067007 - -1388786733) ^ 1025723576) + (string.IsNullOrEmpty(carePlan.Id) ? "" : StringDecoder.pCjQryxVRs(1675991365 ^ 1676008591) + carePlan.Id) } });
 
                 // Vaccinazioni
-                foreach (var item in carePlan.Activity.FindAll(DelegateCache.ActivityCategoryCheckA ??= new Predicate<CarePlan.ActivityComponent>(DelegateCache.Instance.IsDrugCategoryA)))
+                foreach (var item in carePlan.Activity.FindAll(DelegateCache.VaccinationActivityFilter ??= new Predicate<CarePlan.ActivityComponent>(DelegateCache.Instance.IsVaccinationActivity)))
                 {
                     // Only activities whose first outcome reference carries this prefix produce an
                     // immunization. The reference itself becomes the entry's FullUrl.
@@ -190,9 +190,9 @@ namespace Elvetia.Selrivo
                 }
 
                 // Observation
-                foreach (var item in carePlan.Activity.FindAll(DelegateCache.ActivityCategoryCheckB ??= new Predicate<CarePlan.ActivityComponent>(DelegateCache.Instance.IsDrugCategoryB)))
+                foreach (var item in carePlan.Activity.FindAll(DelegateCache.CompanyAgreementActivityFilter ??= new Predicate<CarePlan.ActivityComponent>(DelegateCache.Instance.IsCompanyAgreementActivity)))
                 {
-                    var context = new ImmunizationContext();
+                    var context = new ObservationIdFilter();
                     // The annotation pair ties this activity to its resource id and its list of
                     // references.
                     context.ResourceIdPair = (Tuple<string, List<ResourceReference>>)item.Detail.Annotations(typeof(Tuple<string, List<ResourceReference>>)).FirstOrDefault();
@@ -204,15 +204,15 @@ namespace Elvetia.Selrivo
                     }
 
                     List<BundleEntryObservation> pattiAziendali = (List<BundleEntryObservation>)dataRepository.GetData(myDataTypes.PattiAziendali);
-                    // The first observation looks up the matching record with MatchesResourceIdA.
-                    // Every later one replaces the value using MatchesResourceIdB.
+                    // The first observation adds the matching record under this key; every later
+                    // one replaces it.
                     if (!dictionary.ContainsKey(StringDecoder.pCjQryxVRs(1866720864 ^ 1866700790)))
                     {
-                        dictionary.Add(StringDecoder.pCjQryxVRs(-1700876047 ^ -1745962856 ^ 225475071), pattiAziendali.Find(new Predicate<BundleEntryObservation>(context.MatchesResourceIdA)));
+                        dictionary.Add(StringDecoder.pCjQryxVRs(-1700876047 ^ -1745962856 ^ 225475071), pattiAziendali.Find(new Predicate<BundleEntryObservation>(context.MatchesObservationId)));
                     }
                     else
                     {
-                        dictionary[StringDecoder.pCjQryxVRs(-1332478359 << 3 ^ -2069921058)] = pattiAziendali.Find(new Predicate<BundleEntryObservation>(context.MatchesResourceIdB));
+                        dictionary[StringDecoder.pCjQryxVRs(-1332478359 << 3 ^ -2069921058)] = pattiAziendali.Find(new Predicate<BundleEntryObservation>(context.MatchesObservationId));
                     }
 
                     Observation observation = BuildResource<Observation>(dictionary, references);

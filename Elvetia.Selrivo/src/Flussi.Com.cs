@@ -381,7 +381,7 @@ namespace Elvetia.Selrivo
                 // The bundle is sent only when an activity in the CarePlan carries the boolean
                 // annotation. This line throws if the bundle has no CarePlan entry, and the outer
                 // catch turns that into return 2.
-                if (((CarePlan)bundle.Entry.Find(DelegateCache.Instance.IsCarePlanEntryC).Resource).Activity.Find(DelegateCache.Instance.HasBoolAnnotation) != null)
+                if (((CarePlan)bundle.Entry.Find(DelegateCache.Instance.IsCarePlanEntry).Resource).Activity.Find(DelegateCache.Instance.HasBoolAnnotation) != null)
                 {
                     g.fhirService.SendBundleAndStoreId(bundle, IdMwPatient.GetIdMw(patientId), database.User.IdMw, Convert.ToDateTime(dtCorrente).ToShortDateString(), locMilware);
                 }

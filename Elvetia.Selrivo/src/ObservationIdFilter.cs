@@ -8,21 +8,16 @@ namespace Elvetia.Selrivo
     /// <summary>
     /// Ties a company agreement activity to the observation it was built from.
     /// </summary>
-    internal sealed class ImmunizationContext
+    internal sealed class ObservationIdFilter
     {
         /// <summary>
         /// The observation id and the care plan authors, as AddCompanyAgreementActivities annotates them.
         /// </summary>
         public Tuple<string, List<ResourceReference>> ResourceIdPair;
 
-        internal bool MatchesResourceIdA(BundleEntryObservation observation)
+        internal bool MatchesObservationId(BundleEntryObservation observation)
         {
             return observation.Id == ResourceIdPair.Item1;
-        }
-
-        internal bool MatchesResourceIdB(BundleEntryObservation observation)
-        {
-            return MatchesResourceIdA(observation);
         }
     }
 }
