@@ -458,7 +458,7 @@ namespace Elvetia.Tests
             CarePlan visits = new CarePlan(), vaccinations = new CarePlan();
             try
             {
-                HostFixture.Call(p.Flussi, "AddVisitActivities2", p.Bruno, visits, p.Data.GetReferences(Key, p.Bruno));
+                HostFixture.Call(p.Flussi, "AddAdiAdpActivities", p.Bruno, visits, p.Data.GetReferences(Key, p.Bruno));
                 HostFixture.Call(p.Flussi, "AddVaccineActivities", p.Bruno, vaccinations, p.Data.GetReferences(Key, p.Bruno));
             }
             finally

@@ -11,7 +11,7 @@ namespace Elvetia.Selrivo
 {
 	public partial class Flussi : ComContracts.IImmunizationGateway
 	{
-		private void AddVisitActivities2(Beans.Interface.IIdentifier IdMw, Hl7.Fhir.Model.CarePlan care, JsonReference objComune)
+		private void AddAdiAdpActivities(Beans.Interface.IIdentifier IdMw, Hl7.Fhir.Model.CarePlan care, JsonReference objComune)
 		{
 			List<PPIP> ADIADP = (List<PPIP>)dataRepository.GetData(myDataTypes.AdiAdp);
 			List<PPIP> lstVis = ADIADP.FindAll(item => item.IdPersona == IdMw.IdStr);

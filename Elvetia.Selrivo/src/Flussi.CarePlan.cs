@@ -268,8 +268,8 @@ namespace Elvetia.Selrivo
             AddHospitalActivities(idMw, cp, references);
             AddCarePlanActivities(idMw, cp, references);
             AddHomeVisitActivities(idMw, cp, references);
-            AddVisitActivities(idMw, cp, references);
-            AddVisitActivities2(idMw, cp, references);
+            AddPpipAndHealthCheckActivities(idMw, cp, references);
+            AddAdiAdpActivities(idMw, cp, references);
             AddVaccineActivities(idMw, cp, references);
             AddCompanyAgreementActivities(idMw, cp, references);
 

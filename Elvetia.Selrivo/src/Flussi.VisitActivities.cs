@@ -19,7 +19,7 @@ namespace Elvetia.Selrivo
         /// then one for each health check that has a transcoding. Every activity is stamped with
         /// its progress by the performer through SetActivityProgress before its detail is filled.
         /// </summary>
-        private void AddVisitActivities(IIdentifier idmw, CarePlan flusso, JsonReference references)
+        private void AddPpipAndHealthCheckActivities(IIdentifier idmw, CarePlan flusso, JsonReference references)
         {
             try
             {
