@@ -266,7 +266,7 @@ namespace Elvetia.Selrivo
             // Each step appends its own activities to the plan, so the activities appear in the
             // order of these calls.
             AddHospitalActivities(idMw, cp, references);
-            AddCarePlanActivities(idMw, cp, references);
+            AddVisitActivities(idMw, cp, references);
             AddHomeVisitActivities(idMw, cp, references);
             AddPpipAndHealthCheckActivities(idMw, cp, references);
             AddAdiAdpActivities(idMw, cp, references);

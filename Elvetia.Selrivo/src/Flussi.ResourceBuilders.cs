@@ -274,7 +274,7 @@ namespace Elvetia.Selrivo
             return visita.IdPaziente.Equals(patientId);
         }
 
-        private void AddCarePlanActivities(IIdentifier patientId, CarePlan fhirCarePlan, JsonReference footprint)
+        private void AddVisitActivities(IIdentifier patientId, CarePlan fhirCarePlan, JsonReference footprint)
         {
             // Only visits whose patient matches patientId are turned into activities, one
             // activity for each visit, in the order the repository returns them.
