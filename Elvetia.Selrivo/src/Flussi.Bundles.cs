@@ -60,7 +60,7 @@ namespace Elvetia.Selrivo
                     {
                         references.Data[BatchDate.ToShortDateString()].IsInError = false;
                         references.Data[BatchDate.ToShortDateString()].ErrorDescription = "";
-                        ResolvePractitionerReference(references, patientId, currentPatient);
+                        ResolvePractitionerReference(references, patientId, currentPractitioner);
                         if (!ResolvePatientReference(patientId, references))
                         {
                             // Returning null makes GetBundleList skip this patient entirely, so no
@@ -269,7 +269,7 @@ namespace Elvetia.Selrivo
 
             isSessionOpen = true;
             isCancelRequested = false;
-            // A forced resend first clears two user options for the current patient by storing
+            // A forced resend first clears two user options for the current practitioner by storing
             // empty values for them.
             if (settings.ForzaReinvioDiTutto)
             {
@@ -278,7 +278,7 @@ namespace Elvetia.Selrivo
                 list.Add(item);
                 KeyValuePair<string, string> item2 = new KeyValuePair<string, string>(StringDecoder.pCjQryxVRs(-1671091117 >> 4 ^ -104431911), string.Empty);
                 list.Add(item2);
-                dataRepository.storage.SetUserOpzioni(currentPatient.IdStr, list);
+                dataRepository.storage.SetUserOpzioni(currentPractitioner.IdStr, list);
             }
 
             if (isFlussoACN)

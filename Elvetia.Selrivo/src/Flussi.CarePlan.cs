@@ -59,9 +59,9 @@ namespace Elvetia.Selrivo
                 }
             });
 
-            // The practitioner reference is resolved again for the current patient. The
+            // The practitioner reference is resolved again for the current practitioner. The
             // MessageHeader built above used the reference tied to the logged-in doctor.
-            ResolvePractitionerReference(references, null, currentPatient);
+            ResolvePractitionerReference(references, null, currentPractitioner);
 
             parameters[".practitionerMGI"] = references.PractitionerMGI;
             // A "urn:uuid:" reference means the practitioner is not yet on the server. It is then

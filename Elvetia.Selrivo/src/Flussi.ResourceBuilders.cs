@@ -408,13 +408,13 @@ namespace Elvetia.Selrivo
             if (PractitionerID == StringLookup.StringDecoder.Decode(~1003179638 ^ -1003211601) ||
                 string.IsNullOrEmpty(PractitionerID))
             {
-                PractitionerID = currentPatient.IdStr;
+                PractitionerID = currentPractitioner.IdStr;
             }
 
             string referencePractitioner = _referencePractitioner;
             // A remote Practitioner is searched only for a different user. Otherwise the footprint
             // reference passed in is kept as the author.
-            if (PractitionerID != currentPatient.IdStr)
+            if (PractitionerID != currentPractitioner.IdStr)
             {
                 try
                 {
@@ -439,27 +439,27 @@ namespace Elvetia.Selrivo
                         }
                         else if (rese?.Total == 0) // se paziente non è iscritto ad un MMG
                         {
-                            PractitionerID = currentPatient.IdStr;
+                            PractitionerID = currentPractitioner.IdStr;
                         }
                         else
                         {
-                            PractitionerID = currentPatient.IdStr;
+                            PractitionerID = currentPractitioner.IdStr;
                         }
                     }
                     else
                     {
-                        PractitionerID = currentPatient.IdStr;
+                        PractitionerID = currentPractitioner.IdStr;
                     }
                 }
                 catch (Exception e)
                 {
-                    PractitionerID = currentPatient.IdStr;
+                    PractitionerID = currentPractitioner.IdStr;
                     Logger.Error(e);
                 }
             }
 
             // The first Progress note records the author reference; its text depends only on
-            // whether PractitionerID still differs from currentPatient.IdStr after the lookup
+            // whether PractitionerID still differs from currentPractitioner.IdStr after the lookup
             // above.
             activity.Progress = new List<Annotation>() {new Annotation()
             {
@@ -468,10 +468,10 @@ namespace Elvetia.Selrivo
                     Reference = referencePractitioner
                 },
             }};
-            // currentPatient.IdStr marks "no other practitioner". Every lookup failure, including
+            // currentPractitioner.IdStr marks "no other practitioner". Every lookup failure, including
             // an unexpected exception, falls back to it, so the note then reads that the base
             // doctor both requested and adopted the visit.
-            if (PractitionerID != currentPatient.IdStr)
+            if (PractitionerID != currentPractitioner.IdStr)
             {
                 activity.Progress[0].Text = "Richiedente: Medico di Base, Adottante: Uro Andrologo periferico";
             }

@@ -29,7 +29,7 @@ namespace Elvetia.Selrivo
 
         public List<IIdentifier> patientList;
         internal readonly IDataRepository dataRepository;
-        private readonly IIdentifier currentPatient;
+        private readonly IIdentifier currentPractitioner;
         private readonly Settings settings;
         private DateTime creationTime;
         private DateTime BatchDate;
@@ -55,7 +55,7 @@ namespace Elvetia.Selrivo
             X509Certificate2 certificate = SoapConfigurationManager.GetX509Certificate(AuthenticationName.X509_Cos_Name);
             fhirService.Certificate = certificate;
 
-            currentPatient = practitionerId;
+            currentPractitioner = practitionerId;
             this.settings = settings;
             this.dataRepository = dataRepository;
             lookupTable = new Dictionary<string, string>();
