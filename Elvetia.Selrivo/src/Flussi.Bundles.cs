@@ -268,7 +268,7 @@ namespace Elvetia.Selrivo
             parallelOptions.MaxDegreeOfParallelism = 2;
 
             isSessionOpen = true;
-            isCancelRequested = false;
+            isPractitionerChecked = false;
             // A forced resend first clears two user options for the current practitioner by storing
             // empty values for them.
             if (settings.ForzaReinvioDiTutto)

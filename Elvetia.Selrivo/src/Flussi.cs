@@ -38,7 +38,7 @@ namespace Elvetia.Selrivo
         public ILog Logger => _logger;
 
         internal bool isSessionOpen = false;
-        internal bool isCancelRequested = false;
+        internal bool isPractitionerChecked = false;
 
         public Flussi(IIdentifier practitionerId, string baseUrl, Settings settings, IDataRepository dataRepository, string base64SamlToken, ILog logger)
         {
@@ -113,13 +113,13 @@ namespace Elvetia.Selrivo
        
         private bool CheckPractitionerChanged(JsonReference practitionerJsonReference)
         {
-            if (isCancelRequested)
+            if (isPractitionerChecked)
             {
                 return false;
             }
             // The flag is set on the first call and never reset here, so every later call returns
             // false without reading the server.
-            isCancelRequested = true;
+            isPractitionerChecked = true;
 
             bool res = false;
             try
