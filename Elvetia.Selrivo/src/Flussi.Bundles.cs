@@ -116,9 +116,9 @@ namespace Elvetia.Selrivo
                 bundle.Entry.Add(new Bundle.EntryComponent { FullUrl = StringDecoder.pCjQryxVRs(-1548342018 ^ -1548351954) + Guid.NewGuid(), Resource = messageHeader, Request = new Bundle.RequestComponent { Method = Bundle.HTTPVerb.POST, Url = fhirService.BaseUrl + StringDecoder.pCjQryxVRs(unchecked(-749419304 - -82676586) ^ -666755042) } });
                 // The patient entry is added when its reference still carries the prefix of a new
                 // resource, or when CheckPatientChanged reports a change.
-                bool ifNoneExisistPatient = CheckPatientChanged(dictionary, references);
+                bool patientChanged = CheckPatientChanged(dictionary, references);
                 Logger.Debug(StringDecoder.pCjQryxVRs(197879205 ^ 197858777) + references.PatientResource);
-                if (references.PatientResource.StartsWith(StringDecoder.pCjQryxVRs(~148344583 ^ -148350424)) || ifNoneExisistPatient)
+                if (references.PatientResource.StartsWith(StringDecoder.pCjQryxVRs(~148344583 ^ -148350424)) || patientChanged)
                 {
                     Patient patient = BuildResource<Patient>(dictionary, references);
                     Bundle.HTTPVerb method = Bundle.HTTPVerb.POST;
@@ -131,8 +131,8 @@ namespace Elvetia.Selrivo
                     bundle.Entry.Add(new Bundle.EntryComponent { FullUrl = references.PatientResource, Resource = patient, Request = new Bundle.RequestComponent { Method = method, Url = fhirService.BaseUrl + (string.IsNullOrEmpty(patient.Id) ? StringDecoder.pCjQryxVRs(622084238 ^ 622080040) : StringDecoder.pCjQryxVRs(-1700876047 ^ -1745962856 ^ 225474809) + patient.Id) } });
                 }
 
-                bool ifNoneExisistDoctor = CheckPractitionerChanged(references);
-                if (references.PractitionerResource.StartsWith(StringDecoder.pCjQryxVRs(-1332478359 << 3 ^ -2069898856)) || ifNoneExisistDoctor)
+                bool practitionerChanged = CheckPractitionerChanged(references);
+                if (references.PractitionerResource.StartsWith(StringDecoder.pCjQryxVRs(-1332478359 << 3 ^ -2069898856)) || practitionerChanged)
                 {
                     Practitioner doctor = BuildResource<Practitioner>(dictionary, references);
                     Bundle.HTTPVerb method = Bundle.HTTPVerb.POST;
