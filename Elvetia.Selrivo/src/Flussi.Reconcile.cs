@@ -18,50 +18,50 @@ namespace Elvetia.Selrivo
 	public partial class Flussi : IImmunizationGateway
     {
         /// <summary>
-        /// Compares the care plan in c with the one in f. For each activity in c that carries a
-        /// Detail, the linked Immunization is queued as a PUT in bundle a when its code text is
-        /// absent from f, or when f has activities and the description differs. Only immunizations
-        /// whose status is Completed are touched.
+        /// Compares the care plan in serverPlan with the one in newPlan. For each activity in
+        /// serverPlan that carries a Detail, the linked Immunization is queued as a PUT in bundle
+        /// when its code text is absent from newPlan, or when newPlan has activities and the
+        /// description differs. Only immunizations whose status is Completed are touched.
         /// </summary>
-        private void ProcessImmunizationActivities(Bundle a, JsonReference b, CarePlan c, CarePlan f, IIdentifier m)
+        private void ProcessImmunizationActivities(Bundle bundle, JsonReference references, CarePlan serverPlan, CarePlan newPlan, IIdentifier patient)
         {
-            IEnumerable<CarePlan.ActivityComponent> eg = c.Activity.Where(t => t.Detail != null);
-            IEnumerable<CarePlan.ActivityComponent> o = f.Activity.Where(t => t.Detail != null);
-            foreach (CarePlan.ActivityComponent p in eg)
+            IEnumerable<CarePlan.ActivityComponent> serverActivities = serverPlan.Activity.Where(t => t.Detail != null);
+            IEnumerable<CarePlan.ActivityComponent> newActivities = newPlan.Activity.Where(t => t.Detail != null);
+            foreach (CarePlan.ActivityComponent activity in serverActivities)
             {
                 try
                 {
-                    string s = o.ToList().Find(t => t.Detail.Code.Text.Equals(p.Detail.Code.Text))?.Detail.Description;
-                    bool v = string.Equals(p.Detail.Description, s);
-                    // Set only when f holds an activity with the same code and the description
-                    // differs. When the code has simply vanished, @as is false, so the else branch
-                    // never runs for a missing code.
-                    bool @as = o.Any(t => t.Detail.Code.Text.Equals(p.Detail.Code.Text)) && !v;
-                    if (o.ToList().Count(t => t.Detail.Code.Text.Equals(p.Detail.Code.Text)) == 0 || @as)
+                    string newDescription = newActivities.ToList().Find(t => t.Detail.Code.Text.Equals(activity.Detail.Code.Text))?.Detail.Description;
+                    bool sameDescription = string.Equals(activity.Detail.Description, newDescription);
+                    // Set only when newPlan holds an activity with the same code and the
+                    // description differs. When the code has simply vanished, descriptionChanged
+                    // is false, so the else branch never runs for a missing code.
+                    bool descriptionChanged = newActivities.Any(t => t.Detail.Code.Text.Equals(activity.Detail.Code.Text)) && !sameDescription;
+                    if (newActivities.ToList().Count(t => t.Detail.Code.Text.Equals(activity.Detail.Code.Text)) == 0 || descriptionChanged)
                     {
-                        Immunization by = (Immunization)fhirService.Read<Immunization>(p.OutcomeReference.FirstOrDefault().Reference);
-                        if (by.Status == Immunization.ImmunizationStatusCodes.Completed)
+                        Immunization immunization = (Immunization)fhirService.Read<Immunization>(activity.OutcomeReference.FirstOrDefault().Reference);
+                        if (immunization.Status == Immunization.ImmunizationStatusCodes.Completed)
                         {
                             // A vanished code marks the existing resource EnteredInError. A
                             // changed description instead rebuilds the immunization from the
-                            // annotation of the matching activity in f and keeps the id of the
+                            // annotation of the matching activity in newPlan and keeps the id of the
                             // immunization it replaces.
-                            if (!@as)
+                            if (!descriptionChanged)
                             {
-                                by.Status = Immunization.ImmunizationStatusCodes.EnteredInError;
+                                immunization.Status = Immunization.ImmunizationStatusCodes.EnteredInError;
                             }
                             else
                             {
-                                Dictionary<string, object> ec = new Dictionary<string, object>();
-                                string ed = (string)o.ToList().Find(t => t.Detail.Code.Text.Equals(p.Detail.Code.Text)).Detail.Annotations(typeof(string)).FirstOrDefault();
-                                ec.Add("annotation", ed);
-                                ec.Add("visiteId", m);
-                                by = BuildImmunization(ec, b);
-                                by.Id = p.OutcomeReference.FirstOrDefault().Reference.Replace("Immunization/", "");
+                                Dictionary<string, object> parameters = new Dictionary<string, object>();
+                                string annotation = (string)newActivities.ToList().Find(t => t.Detail.Code.Text.Equals(activity.Detail.Code.Text)).Detail.Annotations(typeof(string)).FirstOrDefault();
+                                parameters.Add("annotation", annotation);
+                                parameters.Add("visiteId", patient);
+                                immunization = BuildImmunization(parameters, references);
+                                immunization.Id = activity.OutcomeReference.FirstOrDefault().Reference.Replace("Immunization/", "");
                             }
-                            // FullUrl and Url come from the activity in c, whose reference
+                            // FullUrl and Url come from the activity in serverPlan, whose reference
                             // already names the resource type.
-                            a.Entry.Add(new Bundle.EntryComponent { FullUrl = p.OutcomeReference.FirstOrDefault().Reference, Resource = by, Request = new Bundle.RequestComponent { Method = Bundle.HTTPVerb.PUT, Url = fhirService.BaseUrl + "/" + p.OutcomeReference.FirstOrDefault().Reference } });
+                            bundle.Entry.Add(new Bundle.EntryComponent { FullUrl = activity.OutcomeReference.FirstOrDefault().Reference, Resource = immunization, Request = new Bundle.RequestComponent { Method = Bundle.HTTPVerb.PUT, Url = fhirService.BaseUrl + "/" + activity.OutcomeReference.FirstOrDefault().Reference } });
                         }
                     }
                 }
@@ -72,26 +72,26 @@ namespace Elvetia.Selrivo
             }
         }
         /// <summary>
-        /// For each code in c that is missing from f, a Registered observation is cancelled. Its
+        /// For each code of serverPlan missing from newPlan, a Registered observation is cancelled. Its
         /// code is also removed from PattiAziendali of the current BatchDate (the entry keyed by
         /// the short date string).
         /// </summary>
-        private void ProcessObservationActivities(Bundle a, JsonReference b, CarePlan c, CarePlan f)
+        private void ProcessObservationActivities(Bundle bundle, JsonReference references, CarePlan serverPlan, CarePlan newPlan)
         {
-            IEnumerable<CarePlan.ActivityComponent> cp = c.Activity.Where(t => t.Detail != null);
-            IEnumerable<CarePlan.ActivityComponent> m = f.Activity.Where(t => t.Detail != null);
-            foreach (CarePlan.ActivityComponent o in cp)
+            IEnumerable<CarePlan.ActivityComponent> serverActivities = serverPlan.Activity.Where(t => t.Detail != null);
+            IEnumerable<CarePlan.ActivityComponent> newActivities = newPlan.Activity.Where(t => t.Detail != null);
+            foreach (CarePlan.ActivityComponent activity in serverActivities)
             {
                 try
                 {
-                    if (m.ToList().Count(t => t.Detail.Code.Text.Equals(o.Detail.Code.Text)) == 0)
+                    if (newActivities.ToList().Count(t => t.Detail.Code.Text.Equals(activity.Detail.Code.Text)) == 0)
                     {
-                        Observation p = (Observation)fhirService.Read<Observation>(o.OutcomeReference.FirstOrDefault().Reference);
-                        if (p.Status == ObservationStatus.Registered)
+                        Observation observation = (Observation)fhirService.Read<Observation>(activity.OutcomeReference.FirstOrDefault().Reference);
+                        if (observation.Status == ObservationStatus.Registered)
                         {
-                            b.Data[BatchDate.ToShortDateString()].PattiAziendali.Remove(p.Code.Coding[0].Code);
-                            p.Status = ObservationStatus.Cancelled;
-                            a.Entry.Add(new Bundle.EntryComponent { FullUrl = o.OutcomeReference.FirstOrDefault().Reference, Resource = p, Request = new Bundle.RequestComponent { Method = Bundle.HTTPVerb.PUT, Url = fhirService.BaseUrl + "/" + o.OutcomeReference.FirstOrDefault().Reference } });
+                            references.Data[BatchDate.ToShortDateString()].PattiAziendali.Remove(observation.Code.Coding[0].Code);
+                            observation.Status = ObservationStatus.Cancelled;
+                            bundle.Entry.Add(new Bundle.EntryComponent { FullUrl = activity.OutcomeReference.FirstOrDefault().Reference, Resource = observation, Request = new Bundle.RequestComponent { Method = Bundle.HTTPVerb.PUT, Url = fhirService.BaseUrl + "/" + activity.OutcomeReference.FirstOrDefault().Reference } });
                         }
                     }
                 }
