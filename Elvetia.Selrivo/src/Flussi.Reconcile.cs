@@ -108,34 +108,34 @@ namespace Elvetia.Selrivo
         /// value. If the server copy is Amended, its status and comment are copied over first. When
         /// the server holds no such observation, nothing is flagged.
         /// </summary>
-        private void ReconcileObservation(Observation a)
+        private void ReconcileObservation(Observation observation)
         {
-            if (a.Id != null)
+            if (observation.Id != null)
             {
-                if (a.Status == ObservationStatus.Cancelled)
+                if (observation.Status == ObservationStatus.Cancelled)
                 {
-                    a.AddAnnotation(true);
+                    observation.AddAnnotation(true);
                     return;
                 }
-                Observation b = fhirService.Read<Observation>("Observation/" + a.Id) as Observation;
-                if (b != null)
+                Observation serverCopy = fhirService.Read<Observation>("Observation/" + observation.Id) as Observation;
+                if (serverCopy != null)
                 {
-                    bool m = (a.Code.Coding[0].Code == b.Code.Coding[0].Code && a.Category.Matches(b.Category) && a.Value.Matches(b.Value)) || b.Status == ObservationStatus.Amended;
-                    if (!m)
+                    bool sameOrAmended = (observation.Code.Coding[0].Code == serverCopy.Code.Coding[0].Code && observation.Category.Matches(serverCopy.Category) && observation.Value.Matches(serverCopy.Value)) || serverCopy.Status == ObservationStatus.Amended;
+                    if (!sameOrAmended)
                     {
-                        a.AddAnnotation(true);
+                        observation.AddAnnotation(true);
                     }
-                    else if (b.Status == ObservationStatus.Amended)
+                    else if (serverCopy.Status == ObservationStatus.Amended)
                     {
-                        a.Status = ObservationStatus.Amended;
-                        a.Comment = b.Comment;
-                        a.AddAnnotation(true);
+                        observation.Status = ObservationStatus.Amended;
+                        observation.Comment = serverCopy.Comment;
+                        observation.AddAnnotation(true);
                     }
                 }
             }
             else
             {
-                a.AddAnnotation(true);
+                observation.AddAnnotation(true);
             }
         }
     }
