@@ -341,8 +341,8 @@ namespace Elvetia.Selrivo
         private void SyncCarePlan(Bundle patientBundles, DateTime dt, JsonReference references, IIdentifier patient)
         {
             bool noDif = true;
-            CarePlan localCP = null;
-            CarePlan sPL = (CarePlan)patientBundles.Entry.Find(ent => ent.Resource is CarePlan).Resource;
+            CarePlan serverPlan = null;
+            CarePlan newPlan = (CarePlan)patientBundles.Entry.Find(ent => ent.Resource is CarePlan).Resource;
             // Only a stored id that starts with "CarePlan" leads to a merge. Any other id, or a
             // missing one, is handled as having no server plan.
             if (references.Data[dt.ToShortDateString()].ResourceId.StartsWith("CarePlan"))
@@ -352,35 +352,35 @@ namespace Elvetia.Selrivo
                 {
                     throw new Exception("ResourceID di tipo errato, attende un CarePlan");
                 }
-                localCP = (CarePlan)cpTmp;
-                if (localCP != null)
+                serverPlan = (CarePlan)cpTmp;
+                if (serverPlan != null)
                 {
                     // A plan that is already completed on the server makes the new plan completed
                     // as well, and its activities are not compared.
-                    if (localCP.Status == CarePlan.CarePlanStatus.Completed)
+                    if (serverPlan.Status == CarePlan.CarePlanStatus.Completed)
                     {
-                        sPL.Status = CarePlan.CarePlanStatus.Completed;
+                        newPlan.Status = CarePlan.CarePlanStatus.Completed;
                     }
                     else
                     {
                         // When the activity counts differ, every new activity is flagged and
                         // appended to the server copy, and noDif stays true.
-                        if (sPL.Activity.Count() != localCP.Activity.Count())
+                        if (newPlan.Activity.Count() != serverPlan.Activity.Count())
                         {
-                            foreach (var item in sPL.Activity)
+                            foreach (var item in newPlan.Activity)
                             {
                                 item.AddAnnotation(true);
-                                localCP.Activity.Add(item);
+                                serverPlan.Activity.Add(item);
                             }
                         }
                         else
                         {
                             // When the counts are equal, activities are matched on the code and
                             // system of their first coding.
-                            foreach (var item in sPL.Activity)
+                            foreach (var item in newPlan.Activity)
                             {
                                 //Learning: Linq query on List
-                                var activity = localCP.Activity.Where(sp => sp.Detail.Code.Coding[0].Code.Equals(item.Detail.Code.Coding[0].Code) && sp.Detail.Code.Coding[0].System.Equals(item.Detail.Code.Coding[0].System)).ToList();
+                                var activity = serverPlan.Activity.Where(sp => sp.Detail.Code.Coding[0].Code.Equals(item.Detail.Code.Coding[0].Code) && sp.Detail.Code.Coding[0].System.Equals(item.Detail.Code.Coding[0].System)).ToList();
 
                                 //Detault true, se non trova activity, significa che la risposta è differente.
                                 if (activity.Count() == 0)
@@ -389,7 +389,7 @@ namespace Elvetia.Selrivo
                                     // answer. It is flagged, appended to the server copy, and the
                                     // bundle is marked as different.
                                     item.AddAnnotation(true);
-                                    localCP.Activity.Add(item);
+                                    serverPlan.Activity.Add(item);
                                     noDif = false;
                                 }
                                 else
@@ -412,24 +412,24 @@ namespace Elvetia.Selrivo
                 }
                 // Immunizations and observations are merged only when a server CarePlan exists.
                 // The references are saved after both have been merged.
-                ProcessImmunizationActivities(patientBundles, references, localCP, sPL, patient);
-                ProcessObservationActivities(patientBundles, references, localCP, sPL);
+                ProcessImmunizationActivities(patientBundles, references, serverPlan, newPlan, patient);
+                ProcessObservationActivities(patientBundles, references, serverPlan, newPlan);
                 dataRepository.SetReferences(patient, references);
             }
             else
             {
                 // With no server plan, every activity is new and the bundle counts as different.
                 noDif = false;
-                foreach (var item in sPL.Activity)
+                foreach (var item in newPlan.Activity)
                 {
                     item.AddAnnotation(true);
                 }
             }
             if (!noDif)
             {
-                // This writes sPL back into the bundle entry it was read from, and only when a
+                // This writes newPlan back into the bundle entry it was read from, and only when a
                 // difference was found.
-                patientBundles.Entry.Find(ent => ent.Resource is CarePlan).Resource = sPL;
+                patientBundles.Entry.Find(ent => ent.Resource is CarePlan).Resource = newPlan;
             }
         }
 
