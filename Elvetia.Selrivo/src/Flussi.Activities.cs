@@ -183,7 +183,7 @@ namespace Elvetia.Selrivo
 					};
 					// Only female patients get the extra origin coding. The patient is looked up
 					// again for each vaccine.
-					if (((Beans.Interface.IPazienteBase)dataRepository.GetPatient(IdMw)).Sesso == Eu.Dedalus.MilleCommons.Beans.Sesso.Femmina)
+					if (dataRepository.GetPatient(IdMw).Sesso == Eu.Dedalus.MilleCommons.Beans.Sesso.Femmina)
 					{
 						string femmStat = GetVaccineExt(vaccino);
 						// Only the first character of the extension counts. An empty or blank

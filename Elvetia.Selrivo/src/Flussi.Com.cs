@@ -171,22 +171,22 @@ namespace Elvetia.Selrivo
 
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
-            string fhirUrl = (string)ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("HTML", "GetLotto_Stock", "Url");
+            string fhirUrl = ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("HTML", "GetLotto_Stock", "Url");
             if (string.IsNullOrEmpty(fhirUrl))
             {
                 fhirUrl = "https://lotti.example:8080/LottiXMyFHIR/";
             }
-            string path = (string)ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("HTML", "GetLotto_Stock", "Path");
+            string path = ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("HTML", "GetLotto_Stock", "Path");
             if (string.IsNullOrEmpty(path))
             {
                 path = "/getlotto_stock/json";
             }
-            string fhirUser = (string)ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("HTML", "GetLotto_Stock", "User");
+            string fhirUser = ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("HTML", "GetLotto_Stock", "User");
             if (string.IsNullOrEmpty(fhirUser))
             {
                 fhirUser = "utente@lotti.example";
             }
-            string fhirPassword = (string)ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("HTML", "GetLotto_Stock", "Password");
+            string fhirPassword = ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("HTML", "GetLotto_Stock", "Password");
             if (string.IsNullOrEmpty(fhirPassword))
             {
                 fhirPassword = "<PASSWORD>";
@@ -346,7 +346,7 @@ namespace Elvetia.Selrivo
                 // as the window keeps them; Convert.ToDateTime below parses it back.
                 string dtCorrente = new DateTime(dtSubmission.Year, dtSubmission.Month, 1).ToShortDateString();
 
-                string codiceRegione = (string)ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("FhirManager", "Regions", database.User.CodiceRegione);
+                string codiceRegione = ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("FhirManager", "Regions", database.User.CodiceRegione);
                 if (string.IsNullOrEmpty(codiceRegione))
                 {
                     codiceRegione = "200000";

@@ -53,7 +53,7 @@ namespace Elvetia.Selrivo
                             Coding = new List<Coding>() { new Coding
                             {
                                 Code = Encoding.ASCII.GetString(new byte[] { 77, 71, 73 }),
-                                System = Encoding.ASCII.GetString(new byte[] { 117, 114, 110, 58, 111, 105, 100, 58 }) + ((IPdsUser)dataRepository.GetPractitioner()).CodiceAsl + Encoding.ASCII.GetString(new byte[] { 46, 49, 46, 50, 58, 46, 53 }),
+                                System = Encoding.ASCII.GetString(new byte[] { 117, 114, 110, 58, 111, 105, 100, 58 }) + dataRepository.GetPractitioner().CodiceAsl + Encoding.ASCII.GetString(new byte[] { 46, 49, 46, 50, 58, 46, 53 }),
                                 Display = Encoding.ASCII.GetString(new byte[] { 77, 71, 73 })
                             }
                             }
@@ -321,7 +321,7 @@ namespace Elvetia.Selrivo
             // creationTime, formatted as yyyy-MM-dd.
             var parametri = new string[]
             {
-                    Encoding.ASCII.GetString(new byte[] { 115, 117, 98, 106, 101, 99, 116, 46, 105, 100, 101, 110, 116, 105, 102, 105, 101, 114, 61 }) + ((IPdsUser)dataRepository.GetPractitioner()).CodiceFiscale,
+                    Encoding.ASCII.GetString(new byte[] { 115, 117, 98, 106, 101, 99, 116, 46, 105, 100, 101, 110, 116, 105, 102, 105, 101, 114, 61 }) + dataRepository.GetPractitioner().CodiceFiscale,
                     Encoding.ASCII.GetString(new byte[] { 100, 97, 116, 101, 61, 103, 101 }) + BatchDate.ToString(Encoding.ASCII.GetString(new byte[] { 121, 121, 121, 121, 45, 77, 77, 45, 100, 100 })),
                     Encoding.ASCII.GetString(new byte[] { 100, 97, 116, 101, 61, 108, 101 }) + creationTime.ToString(Encoding.ASCII.GetString(new byte[] { 121, 121, 121, 121, 45, 77, 77, 45, 100, 100 }))
             };
@@ -412,8 +412,8 @@ namespace Elvetia.Selrivo
 
             var parametri = new string[]
             {
-                Encoding.ASCII.GetString(new byte[] { 115, 117, 98, 106, 101, 99, 116, 46, 105, 100, 101, 110, 116, 105, 102, 105, 101, 114, 61 }) + ((IPdsUser)dataRepository.GetPractitioner()).CodiceFiscale,
-                Encoding.ASCII.GetString(new byte[] { 115, 117, 98, 106, 101, 99, 116, 46, 105, 100, 101, 110, 116, 105, 102, 105, 101, 114, 61 }) + ((IPazienteBase)dataRepository.GetPatient(mw)).CodiceFiscale,
+                Encoding.ASCII.GetString(new byte[] { 115, 117, 98, 106, 101, 99, 116, 46, 105, 100, 101, 110, 116, 105, 102, 105, 101, 114, 61 }) + dataRepository.GetPractitioner().CodiceFiscale,
+                Encoding.ASCII.GetString(new byte[] { 115, 117, 98, 106, 101, 99, 116, 46, 105, 100, 101, 110, 116, 105, 102, 105, 101, 114, 61 }) + dataRepository.GetPatient(mw).CodiceFiscale,
                 Encoding.ASCII.GetString(new byte[] { 100, 97, 116, 101, 61, 103, 101 }) + BatchDate.ToString(Encoding.ASCII.GetString(new byte[] { 121, 121, 121, 121, 45, 77, 77, 45, 100, 100 })),
                 Encoding.ASCII.GetString(new byte[] { 100, 97, 116, 101, 61, 108, 101 }) + creationTime.ToString(Encoding.ASCII.GetString(new byte[] { 121, 121, 121, 121, 45, 77, 77, 45, 100, 100 }))
             };
@@ -458,7 +458,7 @@ namespace Elvetia.Selrivo
             // are kept as they are.
             if (b.OrganizationResource.StartsWith(Encoding.ASCII.GetString(new byte[] { 80, 65, 84, 84, 73 })))
             {
-                string cf = ((IPdsUser)dataRepository.GetPractitioner()).CodiceFiscale;
+                string cf = dataRepository.GetPractitioner().CodiceFiscale;
                 if (!lookupTable.ContainsKey(cf))
                 {
 
@@ -466,7 +466,7 @@ namespace Elvetia.Selrivo
 
                     var parametri = new string[]
                     {
-                    Encoding.ASCII.GetString(new byte[] { 110, 97, 109, 101, 61, 82, 101, 103, 105, 111, 110, 101, 32, 45, 32, 65, 96, 32, 60 }) + ((IPdsUser)dataRepository.GetPractitioner()).CodiceRegione + ((IPdsUser)dataRepository.GetPractitioner()).CodiceAsl
+                    Encoding.ASCII.GetString(new byte[] { 110, 97, 109, 101, 61, 82, 101, 103, 105, 111, 110, 101, 32, 45, 32, 65, 96, 32, 60 }) + dataRepository.GetPractitioner().CodiceRegione + dataRepository.GetPractitioner().CodiceAsl
                     };
 
                     Bundle b1 = fhirService.Search<Organization>(parametri, ref mia);
