@@ -92,7 +92,7 @@ namespace Elvetia.Selrivo
                                 jsonRef.PatientResource = patientResource;
                                 Logger.Debug("patientResource: " + patientResource);
                                 // This second check keeps Add from throwing if the key was added
-                                // since the test at line 67.
+                                // since the test above.
                                 if (!patientResourceCache.ContainsKey(codiceFiscale))
                                 {
                                     patientResourceCache.Add(codiceFiscale, patientResource);
@@ -233,7 +233,7 @@ namespace Elvetia.Selrivo
 
             #region marcia parte male
             // The literal input "Fail" skips all XML parsing and gets a non-empty marker, so
-            // execution goes straight to the send at line 267.
+            // execution goes straight to the send below.
             if (mwXml == "Fail")
             {
                 endMarker = "Scrittura Vaccinazioni OK";
