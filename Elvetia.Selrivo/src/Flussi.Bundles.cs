@@ -287,7 +287,6 @@ namespace Elvetia.Selrivo
                 if (patientList.Count == 0)
                     throw new EmptyPatientListException();
 
-                new Object();
                 foreach (var patientId in patientList)
                 {
                     if (cts.IsCancellationRequested)

@@ -147,8 +147,7 @@ namespace Elvetia.Selrivo
             assIsNome.Text = assisitito.Cognome + " " + assisitito.Nome;
             assIsNome.Given = new[] {assisitito.Nome};
             assIsNome.Family = assisitito.Cognome;
-            var assIsnome = assIsNome;
-            fhirPatient.Name.Add(assIsnome);
+            fhirPatient.Name.Add(assIsNome);
 
             return fhirPatient;
         }
@@ -188,8 +187,7 @@ namespace Elvetia.Selrivo
             medIcOnome.Text = dataRepository.GetPractitioner().Cognome + " " + dataRepository.GetPractitioner().Nome;
             medIcOnome.Given = new[] {dataRepository.GetPractitioner().Nome};
             medIcOnome.Family = dataRepository.GetPractitioner().Cognome;
-            var medIconome = medIcOnome;
-            fhirPractitioner.Name.Add(medIconome);
+            fhirPractitioner.Name.Add(medIcOnome);
             List<Coding> Quals = new List<Coding>();
             // Only the two contract types get a professional category. For any other contract the
             // qualification keeps an empty coding list.
