@@ -11,10 +11,10 @@ namespace Elvetia.Selrivo
 {
 	public partial class Flussi : ComContracts.IImmunizationGateway
 	{
-		private void AddAdiAdpActivities(Beans.Interface.IIdentifier IdMw, Hl7.Fhir.Model.CarePlan care, JsonReference objComune)
+		private void AddAdiAdpActivities(Beans.Interface.IIdentifier patientId, Hl7.Fhir.Model.CarePlan carePlan, JsonReference references)
 		{
 			List<PPIP> ADIADP = (List<PPIP>)dataRepository.GetData(myDataTypes.AdiAdp);
-			List<PPIP> lstVis = ADIADP.FindAll(item => item.IdPersona == IdMw.IdStr);
+			List<PPIP> lstVis = ADIADP.FindAll(item => item.IdPersona == patientId.IdStr);
 			foreach (PPIP visita in lstVis)
 			{
 				try
@@ -25,7 +25,7 @@ namespace Elvetia.Selrivo
 					if (transc != null)
 					{
 						CarePlan.ActivityComponent act = new CarePlan.ActivityComponent();
-						SetActivityProgress(care, act, visita.Esecutore, objComune.PractitionerResource);
+						SetActivityProgress(carePlan, act, visita.Esecutore, references.PractitionerResource);
 						Coding code = null;
 						if (!string.IsNullOrEmpty(visita.Nota) && visita.Nota.Contains("[") && visita.Nota.Contains("]"))
 						{
@@ -57,7 +57,7 @@ namespace Elvetia.Selrivo
 						}
 						act.Detail = new CarePlan.DetailComponent()
 						{
-							Performer = care.Author,
+							Performer = carePlan.Author,
 							Scheduled = new Timing()
 							{
 								EventElement = new List<Hl7.Fhir.Model.FhirDateTime>()
@@ -101,26 +101,26 @@ namespace Elvetia.Selrivo
 								}
 							}
 						};
-						care.Activity.Add(act);
+						carePlan.Activity.Add(act);
 					}
 				}
 				catch (Exception ex)
 				{
 					// An exception drops this visit alone; the other visits still get their activities.
-					Logger.Error("AzPreg " + IdMw.IdStr, ex);
+					Logger.Error("AzPreg " + patientId.IdStr, ex);
 				}
 			}
 		}
 
-		private void AddVaccineActivities(Beans.Interface.IIdentifier IdMw, Hl7.Fhir.Model.CarePlan care, JsonReference objComune)
+		private void AddVaccineActivities(Beans.Interface.IIdentifier patientId, Hl7.Fhir.Model.CarePlan carePlan, JsonReference references)
 		{
-			List<Vaccino> lstVis = ((List<Vaccino>)dataRepository.GetData(myDataTypes.Vaccini)).FindAll(item => item.IdPaziente == IdMw.IdStr);
+			List<Vaccino> lstVis = ((List<Vaccino>)dataRepository.GetData(myDataTypes.Vaccini)).FindAll(item => item.IdPaziente == patientId.IdStr);
 			foreach (Vaccino vaccino in lstVis)
 			{
 				try
 				{
 					CarePlan.ActivityComponent act = new CarePlan.ActivityComponent();
-					SetActivityProgress(care, act, vaccino.IdMedicoResponsabile?.IdStr, objComune.PractitionerResource);
+					SetActivityProgress(carePlan, act, vaccino.IdMedicoResponsabile?.IdStr, references.PractitionerResource);
 					Tuple<string, string> categoria = new Tuple<string, string>("TBD TBD for TBD by Dedalus 4", "Esenzione per:");
 					categoria = dataRepository.GetCategoriaRischio(vaccino, categoria);
 					// A stored "Task/..." reference is reused so the outcome keeps pointing at the
@@ -156,7 +156,7 @@ namespace Elvetia.Selrivo
 					description = vaccino.Luogo == LuogoEsecuzioneVaccino.Centro_Vaccinale ? "CV:" + description : description;
 					act.Detail = new CarePlan.DetailComponent()
 					{
-						Performer = care.Author,
+						Performer = carePlan.Author,
 						Category = new Hl7.Fhir.Model.CodeableConcept() { Text = "TBD Others narrative only (no codes)" },
 						Status = CarePlan.CarePlanActivityStatus.Completed,
 						Description = description,
@@ -183,7 +183,7 @@ namespace Elvetia.Selrivo
 					};
 					// Only female patients get the extra origin coding. The patient is looked up
 					// again for each vaccine.
-					if (dataRepository.GetPatient(IdMw).Sesso == Eu.Dedalus.MilleCommons.Beans.Sesso.Femmina)
+					if (dataRepository.GetPatient(patientId).Sesso == Eu.Dedalus.MilleCommons.Beans.Sesso.Femmina)
 					{
 						string femmStat = GetVaccineExt(vaccino);
 						// Only the first character of the extension counts. An empty or blank
@@ -205,16 +205,16 @@ namespace Elvetia.Selrivo
 						});
 					}
 					act.Detail.AddAnnotation(vaccino.Id);
-					care.Activity.Add(act);
+					carePlan.Activity.Add(act);
 				}
 				catch (Exception ex)
 				{
-					Logger.Error("Vacc " + IdMw.IdStr, ex);
+					Logger.Error("Vacc " + patientId.IdStr, ex);
 				}
 			}
 		}
 
-		private void AddCompanyAgreementActivities(Beans.Interface.IIdentifier IdMw, Hl7.Fhir.Model.CarePlan care, JsonReference objComune)
+		private void AddCompanyAgreementActivities(Beans.Interface.IIdentifier patientId, Hl7.Fhir.Model.CarePlan carePlan, JsonReference references)
 		{
 			List<Clinical.BundleEntryObservation> patti = (List<Clinical.BundleEntryObservation>)dataRepository.GetData(myDataTypes.PattiAziendali);
 			// A null or empty source list means there is nothing to add for anyone.
@@ -222,7 +222,7 @@ namespace Elvetia.Selrivo
 			{
 				return;
 			}
-			patti = patti.FindAll(item => item.Subject.Reference == IdMw.IdStr);
+			patti = patti.FindAll(item => item.Subject.Reference == patientId.IdStr);
 			if (patti.FirstOrDefault() == null)
 			{
 				return;
@@ -234,9 +234,9 @@ namespace Elvetia.Selrivo
 				// gets the same id again.
 				string id = "Observation/" + Guid.NewGuid().ToString();
 				CarePlan.ActivityComponent act = new CarePlan.ActivityComponent();
-				if (objComune.Data[BatchDate.ToShortDateString()].PattiAziendali != null && objComune.Data[BatchDate.ToShortDateString()].PattiAziendali.ContainsKey(patto.Code.Coding[0].Code))
+				if (references.Data[BatchDate.ToShortDateString()].PattiAziendali != null && references.Data[BatchDate.ToShortDateString()].PattiAziendali.ContainsKey(patto.Code.Coding[0].Code))
 				{
-					id = objComune.Data[BatchDate.ToShortDateString()].PattiAziendali[patto.Code.Coding[0].Code];
+					id = references.Data[BatchDate.ToShortDateString()].PattiAziendali[patto.Code.Coding[0].Code];
 				}
 				// The observation takes the same id as the outcome reference and the annotation,
 				// which keeps them linked.
@@ -273,13 +273,13 @@ namespace Elvetia.Selrivo
 					// "Peso:70:kg".
 					act.Detail = new CarePlan.DetailComponent()
 					{
-						Performer = care.Author,
+						Performer = carePlan.Author,
 						Category = new Hl7.Fhir.Model.CodeableConcept() { Text = "Others narrative only (no codes)" },
 						Status = CarePlan.CarePlanActivityStatus.Completed,
 						Description = patto.Code.Coding[0].Display + ':' + value + ":" + unit,
 					};
 
-					SetActivityProgress(care, act, "", objComune.PractitionerResource);
+					SetActivityProgress(carePlan, act, "", references.PractitionerResource);
 					if (patto.Effective != null)
 					{
 						// Only a FhirDateTime effective is scheduled. A Period, or a value with no
@@ -296,12 +296,12 @@ namespace Elvetia.Selrivo
 							};
 						}
 					}
-					act.Detail.AddAnnotation(new Tuple<string, List<ResourceReference>>(patto.Id, care.Author));
-					care.Activity.Add(act);
+					act.Detail.AddAnnotation(new Tuple<string, List<ResourceReference>>(patto.Id, carePlan.Author));
+					carePlan.Activity.Add(act);
 				}
 				catch (Exception ex)
 				{
-					Logger.Error("Patti " + IdMw.IdStr, ex);
+					Logger.Error("Patti " + patientId.IdStr, ex);
 				}
 			}
 		}
