@@ -14,11 +14,11 @@ namespace Elvetia.Selrivo
     public partial class Flussi : IImmunizationGateway
     {
         /// <summary>
-        /// Turns the indicator records for BatchDate into FHIR bundles and appends them to ele in a
+        /// Turns the indicator records for BatchDate into FHIR bundles and appends them to the list in a
         /// fixed order: failed entries, then new ones, then updated ones. An empty group adds no
         /// bundle.
         /// </summary>
-        private void BuildBundles(List<Bundle> ele, JsonReference riferimenti)
+        private void BuildBundles(List<Bundle> bundles, JsonReference riferimenti)
         {
             // The repository returns an untyped value for this data type; the cast assumes it
             // holds a List<BundleEntryObservation>.
@@ -269,21 +269,21 @@ namespace Elvetia.Selrivo
                 // DELETE requests never go out in these bundles. ToList takes a copy first, so
                 // removing entries does not change the sequence being walked.
                 bundle.Entry.Where(e => e.Request.Method == Bundle.HTTPVerb.DELETE).ToList().ForEach(e => bundle.Entry.Remove(e));
-                ele.Add(bundle);
+                bundles.Add(bundle);
             }
 
             if (observationSuccesslist.Count > 0)
             {
                 var bundle = GetBundlePatti(observationSuccesslist, riferimenti);
                 bundle.Entry.Where(e => e.Request.Method == Bundle.HTTPVerb.DELETE).ToList().ForEach(e => bundle.Entry.Remove(e));
-                ele.Add(bundle);
+                bundles.Add(bundle);
             }
 
             if (observationSuccessVerified.Count > 0)
             {
                 var bundle = GetBundlePatti(observationSuccessVerified, riferimenti);
                 bundle.Entry.Where(e => e.Request.Method == Bundle.HTTPVerb.DELETE).ToList().ForEach(e => bundle.Entry.Remove(e));
-                ele.Add(bundle);
+                bundles.Add(bundle);
             }
         }
 
@@ -394,7 +394,7 @@ namespace Elvetia.Selrivo
         /// Points the batch's ResourceId at the newest care plan on the server for this
         /// practitioner and patient in the date range.
         /// </summary>
-        private void SyncCarePlan(IIdentifier mw, JsonReference riferimenti)
+        private void SyncCarePlan(IIdentifier patientId, JsonReference riferimenti)
         {
             if (!settings.SincronizzaCarePlan)
             {
@@ -413,7 +413,7 @@ namespace Elvetia.Selrivo
             var parametri = new string[]
             {
                 Encoding.ASCII.GetString(new byte[] { 115, 117, 98, 106, 101, 99, 116, 46, 105, 100, 101, 110, 116, 105, 102, 105, 101, 114, 61 }) + dataRepository.GetPractitioner().CodiceFiscale,
-                Encoding.ASCII.GetString(new byte[] { 115, 117, 98, 106, 101, 99, 116, 46, 105, 100, 101, 110, 116, 105, 102, 105, 101, 114, 61 }) + dataRepository.GetPatient(mw).CodiceFiscale,
+                Encoding.ASCII.GetString(new byte[] { 115, 117, 98, 106, 101, 99, 116, 46, 105, 100, 101, 110, 116, 105, 102, 105, 101, 114, 61 }) + dataRepository.GetPatient(patientId).CodiceFiscale,
                 Encoding.ASCII.GetString(new byte[] { 100, 97, 116, 101, 61, 103, 101 }) + BatchDate.ToString(Encoding.ASCII.GetString(new byte[] { 121, 121, 121, 121, 45, 77, 77, 45, 100, 100 })),
                 Encoding.ASCII.GetString(new byte[] { 100, 97, 116, 101, 61, 108, 101 }) + creationTime.ToString(Encoding.ASCII.GetString(new byte[] { 121, 121, 121, 121, 45, 77, 77, 45, 100, 100 }))
             };
@@ -436,7 +436,7 @@ namespace Elvetia.Selrivo
                         // The stored value is a relative reference made of the resource type and
                         // the server id, not a bare id.
                         riferimenti.Data[BatchDate.ToShortDateString()].ResourceId = Encoding.ASCII.GetString(new byte[] { 67, 97, 114, 101, 80, 108, 97, 110, 47 }) + entry.Resource.Id;
-                        dataRepository.SetReferences(mw, riferimenti);
+                        dataRepository.SetReferences(patientId, riferimenti);
                     }
                 }
             }
@@ -447,7 +447,7 @@ namespace Elvetia.Selrivo
         /// lookupTable by the practitioner's CodiceFiscale, so the search runs at most once per
         /// practitioner.
         /// </summary>
-        private void SyncOrganization(JsonReference b)
+        private void SyncOrganization(JsonReference riferimenti)
         {
             if (!settings.SincronizzaMedico)
             {
@@ -456,7 +456,7 @@ namespace Elvetia.Selrivo
 
             // Only references that still carry the local prefix are looked up. Server references
             // are kept as they are.
-            if (b.OrganizationResource.StartsWith(Encoding.ASCII.GetString(new byte[] { 80, 65, 84, 84, 73 })))
+            if (riferimenti.OrganizationResource.StartsWith(Encoding.ASCII.GetString(new byte[] { 80, 65, 84, 84, 73 })))
             {
                 string cf = dataRepository.GetPractitioner().CodiceFiscale;
                 if (!lookupTable.ContainsKey(cf))
@@ -484,7 +484,7 @@ namespace Elvetia.Selrivo
                             Organization r = (Organization)b1.Entry.Find(e => e.Resource.Id.Contains("26DS")).Resource;
 
                             string v = Encoding.ASCII.GetString(new byte[] { 79, 114, 103, 97, 110, 105, 122, 97, 116, 105, 111, 110, 47 }) + r.Id;
-                            b.OrganizationResource = v;
+                            riferimenti.OrganizationResource = v;
 
                             // Checked again before adding, because Add throws on a key that is
                             // already present.
@@ -498,7 +498,7 @@ namespace Elvetia.Selrivo
                 else
                 {
                     // A cached reference is reused without a server call.
-                    b.OrganizationResource = lookupTable[cf];
+                    riferimenti.OrganizationResource = lookupTable[cf];
                 }
             }
         }
