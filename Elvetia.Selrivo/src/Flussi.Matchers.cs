@@ -11,11 +11,11 @@ namespace Elvetia.Selrivo
         {
             public Clinical.BundleEntryObservation ClinicalItem;
 
-            internal bool IsFinalWithSameCode(Bundle.EntryComponent f)
+            internal bool IsFinalWithSameCode(Bundle.EntryComponent entry)
             {
                 // The entry's resource must be an Observation, because the cast throws
                 // InvalidCastException for any other type.
-                var observation = (Observation)f.Resource;
+                var observation = (Observation)entry.Resource;
                 // Only observations with status Final and a non-null code can match; every
                 // other entry returns false.
                 if (observation.Code != null && observation.Status == ObservationStatus.Final)
@@ -30,10 +30,10 @@ namespace Elvetia.Selrivo
         {
             public Vaccino Target;
 
-            internal bool IsSameRecall(Vaccino v)
+            internal bool IsSameRecall(Vaccino vaccino)
             {
                 // A match needs both the decoded recall number and the same name as Target.
-                return v.NumeroRichiamo == StringLookup.StringDecoder.GetString(29664) && v.Nome == Target.Nome;
+                return vaccino.NumeroRichiamo == StringLookup.StringDecoder.GetString(29664) && vaccino.Nome == Target.Nome;
             }
         }
     }
