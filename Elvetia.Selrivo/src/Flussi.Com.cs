@@ -255,10 +255,10 @@ namespace Elvetia.Selrivo
                 {
                     VaccinationState state = new VaccinationState();
                     IVaccinoAdapter<Vaccino> vaccino = new VaccinoAdapter(connectionParams);
-                    string id2 = doc.SelectSingleNode("/lotto/@IDMWLOTTO")?.InnerText;
+                    string idLotto = doc.SelectSingleNode("/lotto/@IDMWLOTTO")?.InnerText;
                     // The lot id read from the XML and the patientId both arrive hex-encoded and
                     // are decoded before the lookup.
-                    state.Target = vaccino.GetVaccinoByID(ConvertHexToString(id2), ConvertHexToString(patientId));
+                    state.Target = vaccino.GetVaccinoByID(ConvertHexToString(idLotto), ConvertHexToString(patientId));
 
                     // A follow-up dose is offered only when the patient has no vaccination that
                     // matches state.IsSameRecall. Because of the && the dialog is shown only when
@@ -372,18 +372,18 @@ namespace Elvetia.Selrivo
                     loctempid = paziente.IDTitolare;
                 }
 
-                Flussi g = new Flussi(loctempid, codiceRegione, new Settings(), locMilware, tokenSaml, Logger);
+                Flussi flussi = new Flussi(loctempid, codiceRegione, new Settings(), locMilware, tokenSaml, Logger);
 
-                g.LoadData(IdMwPatient.GetIdMw(patientId), Convert.ToDateTime(dtCorrente), dataFine: null);
+                flussi.LoadData(IdMwPatient.GetIdMw(patientId), Convert.ToDateTime(dtCorrente), dataFine: null);
 
-                bundle = g.GetBundleList(true, true, CancellationToken.None)[0];
+                bundle = flussi.GetBundleList(true, true, CancellationToken.None)[0];
 
                 // The bundle is sent only when an activity in the CarePlan carries the boolean
                 // annotation. This line throws if the bundle has no CarePlan entry, and the outer
                 // catch turns that into return 2.
                 if (((CarePlan)bundle.Entry.Find(DelegateCache.Instance.IsCarePlanEntry).Resource).Activity.Find(DelegateCache.Instance.HasBoolAnnotation) != null)
                 {
-                    g.fhirService.SendBundleAndStoreId(bundle, IdMwPatient.GetIdMw(patientId), database.User.IdMw, Convert.ToDateTime(dtCorrente).ToShortDateString(), locMilware);
+                    flussi.fhirService.SendBundleAndStoreId(bundle, IdMwPatient.GetIdMw(patientId), database.User.IdMw, Convert.ToDateTime(dtCorrente).ToShortDateString(), locMilware);
                 }
                 else
                 {
