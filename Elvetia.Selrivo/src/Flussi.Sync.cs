@@ -192,15 +192,15 @@ namespace Elvetia.Selrivo
 
                 // p passes the record, the practitioner reference and the organisation reference
                 // to the builder under fixed keys.
-                var a = BuildResource<Observation>(p, riferimenti);
-                Bundle.HTTPVerb m = Bundle.HTTPVerb.POST;
+                var observation = BuildResource<Observation>(p, riferimenti);
+                Bundle.HTTPVerb method = Bundle.HTTPVerb.POST;
 
                 // A resource that already has an id is written to that id. One without an id is
                 // created at the collection URL, since the request URL below adds the id only when
                 // it is not empty.
-                if (!string.IsNullOrEmpty(a.Id))
+                if (!string.IsNullOrEmpty(observation.Id))
                 {
-                    m=Bundle.HTTPVerb.PUT;
+                    method=Bundle.HTTPVerb.PUT;
                 }
 
                 Bundle.EntryComponent e;
@@ -208,8 +208,8 @@ namespace Elvetia.Selrivo
                 // observation that replaces the one on the server.
                 if (c.GetHttpMethod() == Bundle.HTTPVerb.PUT)
                 {
-                    a.Status = ObservationStatus.Cancelled;
-                    m = Bundle.HTTPVerb.PUT;
+                    observation.Status = ObservationStatus.Cancelled;
+                    method = Bundle.HTTPVerb.PUT;
                     try
                     {
                         Observation toDelete = (Observation)fhirService.Read<Observation>(c.Id);
@@ -225,11 +225,11 @@ namespace Elvetia.Selrivo
                 e = new Bundle.EntryComponent()
                 {
                     FullUrl = c.Id.StartsWith(Encoding.ASCII.GetString(new byte[] { 117, 114, 110, 58, 117, 117, 105, 100, 58 })) ? c.Id : Encoding.ASCII.GetString(new byte[] { 104, 116, 116, 112, 115, 58, 47, 47 }) + c.Id.Replace(Encoding.ASCII.GetString(new byte[] { 117, 114, 110, 58, 117, 117, 105, 100, 58 }), ""),
-                    Resource = a,
+                    Resource = observation,
                     Request = new Bundle.RequestComponent
                     {
-                        Method = m,
-                        Url = fhirService.BaseUrl + Encoding.ASCII.GetString(new byte[] { 47 }) + Encoding.ASCII.GetString(new byte[] { 79, 98, 115, 101, 114, 118, 97, 116, 105, 111, 110 }) + (string.IsNullOrEmpty(a.Id) ? "" : Encoding.ASCII.GetString(new byte[] { 47 }) + a.Id)
+                        Method = method,
+                        Url = fhirService.BaseUrl + Encoding.ASCII.GetString(new byte[] { 47 }) + Encoding.ASCII.GetString(new byte[] { 79, 98, 115, 101, 114, 118, 97, 116, 105, 111, 110 }) + (string.IsNullOrEmpty(observation.Id) ? "" : Encoding.ASCII.GetString(new byte[] { 47 }) + observation.Id)
                     },
                 };
 
@@ -237,11 +237,11 @@ namespace Elvetia.Selrivo
                 // before the entry is sorted into a group.
                 if (!c.CheckTextUnit())
                 {
-                    ReconcileObservation(a);
+                    ReconcileObservation(observation);
                 }
 
                 // New resources go straight into the first group and skip the error checks below.
-                if (m == Bundle.HTTPVerb.POST)
+                if (method == Bundle.HTTPVerb.POST)
                 {
                     observationSuccesslist.Add(e);
                     continue;
@@ -250,7 +250,7 @@ namespace Elvetia.Selrivo
                 // An update is counted as failed when the whole batch date is marked in error, or
                 // when the resource's first bool annotation is true. With no bool annotation the
                 // default is false.
-                if (riferimenti.Data[BatchDate.ToShortDateString()].IsInError || (bool)(a.Annotations(typeof(bool)).DefaultIfEmpty(false).FirstOrDefault()))
+                if (riferimenti.Data[BatchDate.ToShortDateString()].IsInError || (bool)(observation.Annotations(typeof(bool)).DefaultIfEmpty(false).FirstOrDefault()))
                 {
                     observationError.Add(e);
                     continue;
