@@ -281,13 +281,13 @@ namespace Elvetia.Selrivo
                 // prohibited, because both counts are zero.
                 if (cp.Activity.Count == cp.Activity.FindAll(x => x.Detail.Prohibited == true).Count)
                 {                    
-                var interfTronco = dataRepository.GetPatient((Beans.Interface.IIdentifier)parameters["patientId"]);
+                    var paziente = dataRepository.GetPatient((Beans.Interface.IIdentifier)parameters["patientId"]);
 
-                    if (interfTronco.TipoConvenzione != Beans.Convenzione.SSN ||
-                                interfTronco.StatoRevoca == Beans.StatoAffiliazione.TERMINATO ||
-                                interfTronco.StatoRevoca == Beans.StatoAffiliazione.DEREGISTRATO ||
-                                interfTronco.StatoRevoca == Beans.StatoAffiliazione.SCADUTO ||
-                                interfTronco.StatoRevoca == Beans.StatoAffiliazione.REVOCATO
+                    if (paziente.TipoConvenzione != Beans.Convenzione.SSN ||
+                                paziente.StatoRevoca == Beans.StatoAffiliazione.TERMINATO ||
+                                paziente.StatoRevoca == Beans.StatoAffiliazione.DEREGISTRATO ||
+                                paziente.StatoRevoca == Beans.StatoAffiliazione.SCADUTO ||
+                                paziente.StatoRevoca == Beans.StatoAffiliazione.REVOCATO
                                 )
                     {
                         // A null return tells the caller that this patient has no care plan to
