@@ -294,7 +294,7 @@ namespace Elvetia.Selrivo
         private void ResolveResourceIds(List<BundleEntryObservation> list, JsonReference riferimenti)
         {
             OperationOutcome mia = null;
-            Bundle b = null;
+            Bundle searchResult = null;
             bool mancante = false;
 
             // Quick pass: if every code already has a stored id, the method returns without a
@@ -327,13 +327,13 @@ namespace Elvetia.Selrivo
             };
 
 
-            // When SincronizzaObservation is not set, no search is made, so b stays null and every
+            // Without SincronizzaObservation no search is made, so searchResult stays null and every
             // code with no stored id gets a new local id. A failed search stops the batch.
             if (settings.SincronizzaObservation)
             {
                 try
                 {
-                    b = fhirService.Search<Observation>(parametri, ref mia);
+                    searchResult = fhirService.Search<Observation>(parametri, ref mia);
                     if (mia != null)
                     {
                         GenerateErrorFromOperationOutcome(mia);
@@ -356,7 +356,7 @@ namespace Elvetia.Selrivo
                 {
                     // A server resource matches when its id contains the code. When several match,
                     // the one with the latest LastUpdated wins.
-                    var entry = b?.Entry?.FindAll(e => e.Resource.Id.Contains(item.Code.Coding[0].Code)).OrderByDescending(x => x.Resource.Meta.LastUpdated).FirstOrDefault();
+                    var entry = searchResult?.Entry?.FindAll(e => e.Resource.Id.Contains(item.Code.Coding[0].Code)).OrderByDescending(x => x.Resource.Meta.LastUpdated).FirstOrDefault();
                     if (entry != null)
                     {
                         item.Id = entry.Resource.Id;
