@@ -418,18 +418,18 @@ namespace Elvetia.Selrivo
                 Encoding.ASCII.GetString(new byte[] { 100, 97, 116, 101, 61, 108, 101 }) + creationTime.ToString(Encoding.ASCII.GetString(new byte[] { 121, 121, 121, 121, 45, 77, 77, 45, 100, 100 }))
             };
 
-            Bundle b = fhirService.Search<CarePlan>(parametri, ref mia);
+            Bundle searchResult = fhirService.Search<CarePlan>(parametri, ref mia);
             if (mia != null)
             {
                 GenerateErrorFromOperationOutcome(mia);
             }
 
-            if (b != null)
+            if (searchResult != null)
             {
-                if (b?.Total > 0)
+                if (searchResult?.Total > 0)
                 {
                     // When several care plans match, the one with the latest LastUpdated is used.
-                    var entry = b.Entry.OrderByDescending(e => e.Resource.Meta.LastUpdated).FirstOrDefault();
+                    var entry = searchResult.Entry.OrderByDescending(e => e.Resource.Meta.LastUpdated).FirstOrDefault();
 
                     if (entry != null)
                     {
