@@ -89,7 +89,7 @@ namespace Elvetia.Selrivo
             this.tabControl.TabIndex = 1;
             this.tabControl.SelectedIndexChanged += new System.EventHandler(this.OnTabSelectedIndexChanged);
             this.tabControl.Selecting += new System.Windows.Forms.TabControlCancelEventHandler(this.ConfirmTabChange);
-            this.tabControl.TabIndexChanged += new System.EventHandler(this.OnNoOpFirst);
+            this.tabControl.TabIndexChanged += new System.EventHandler(this.OnTabIndexChanged);
             // 
             // TBP0
             // 
@@ -519,7 +519,7 @@ namespace Elvetia.Selrivo
             this.btnMenu.Name = "btnMenu";
             this.btnMenu.Size = new System.Drawing.Size(29, 20);
             this.btnMenu.Text = "Menu";
-            this.btnMenu.Click += new System.EventHandler(this.OnNoOpThird);
+            this.btnMenu.Click += new System.EventHandler(this.OnMenuButtonClick);
             // 
             // selFlussoCorrente
             // 
@@ -587,7 +587,7 @@ namespace Elvetia.Selrivo
             this.sceltaFlussi});
             this.rowContextMenu.Name = "ctxFlussi";
             this.rowContextMenu.Size = new System.Drawing.Size(209, 26);
-            this.rowContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnUnusedCancelEvent);
+            this.rowContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnRowContextMenuOpening);
             // 
             // sceltaFlussi
             // 
@@ -655,7 +655,7 @@ namespace Elvetia.Selrivo
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.OnFormClosingWhileBusy);
             this.Load += new System.EventHandler(this.LoadPractitionerLabel);
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.ShowSettingsOnShiftF10);
-            this.KeyUp += new System.Windows.Forms.KeyEventHandler(this.OnKeyUpPlaceholder);
+            this.KeyUp += new System.Windows.Forms.KeyEventHandler(this.OnFormKeyUp);
             this.tabControl.ResumeLayout(false);
             this.pnlGrid.ResumeLayout(false);
             this.mainSplitter.Panel1.ResumeLayout(false);

@@ -302,7 +302,7 @@ namespace Elvetia.Selrivo
             }
         }
 
-        private void OnUnusedCancelEvent(object sender, System.ComponentModel.CancelEventArgs e)
+        private void OnRowContextMenuOpening(object sender, System.ComponentModel.CancelEventArgs e)
         {
 
         }
@@ -382,7 +382,7 @@ namespace Elvetia.Selrivo
             }
         }
 
-        private void OnNoOpFirst(object sender, EventArgs e)
+        private void OnTabIndexChanged(object sender, EventArgs e)
         {
          
         }
@@ -462,7 +462,7 @@ namespace Elvetia.Selrivo
             cancellationSource.Cancel();
         }
 
-        private void OnNoOpThird(object sender, EventArgs e)
+        private void OnMenuButtonClick(object sender, EventArgs e)
         {
 
         }

@@ -388,7 +388,7 @@ namespace Elvetia.Selrivo
             }
         }
 
-        private void OnKeyUpPlaceholder(object sender, KeyEventArgs e)
+        private void OnFormKeyUp(object sender, KeyEventArgs e)
         {
         }
 
