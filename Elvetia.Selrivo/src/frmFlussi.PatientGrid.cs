@@ -60,7 +60,7 @@ namespace Elvetia.Selrivo
 
                 if (patientsGrid.Columns[e.ColumnIndex].Name.ToLower() == "elimina")
                 {
-                    download_button_Click(sender, e);
+                    WithdrawSelectedSubmission(sender, e);
                 }
 
                 // Shows the stored message header for the selected stay. The same month key as

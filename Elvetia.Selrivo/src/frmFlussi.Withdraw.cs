@@ -18,7 +18,7 @@ namespace Elvetia.Selrivo
 {
     public partial class frmFlussi : Form
     {
-        private void download_button_Click(object sender, EventArgs e)
+        private void WithdrawSelectedSubmission(object sender, EventArgs e)
         {
             if (patientsGrid.SelectedCells.Count == 0)
             {
