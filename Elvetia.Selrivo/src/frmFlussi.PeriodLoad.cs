@@ -222,9 +222,9 @@ namespace Elvetia.Selrivo
                 if (result)
                 {
                     observationsGrid.Rows.Clear();
-                    fillDGV1();
+                    BindObservationsGrid();
                     patientsGrid.Rows.Clear();
-                    fillDGV2();
+                    FillPatientsGrid();
 
                     try
                     {

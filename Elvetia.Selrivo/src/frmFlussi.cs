@@ -619,11 +619,11 @@ namespace Elvetia.Selrivo {
 			}, cts);
 		}
 		
-		private void fillDGV1() {
+		private void BindObservationsGrid() {
 			observationsGrid.DataSource = activityBindings;
 		}
 		
-		private void fillDGV2() {
+		private void FillPatientsGrid() {
 			RefreshPatients();
 		}
 	}
