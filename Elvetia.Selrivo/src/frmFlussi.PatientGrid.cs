@@ -40,13 +40,13 @@ namespace Elvetia.Selrivo
                         // The row comes from the selection, which a cell click has already moved
                         // to the clicked cell; SelectedCells[0] throws if nothing is selected, and
                         // the catch below absorbs that.
-                        int ss = patientsGrid.SelectedCells[0].RowIndex;
-                        var value2 = patientsGrid.Rows[ss].DataBoundItem.GetType().GetProperty("IdMW");
+                        int rowIndex = patientsGrid.SelectedCells[0].RowIndex;
+                        var idMwProperty = patientsGrid.Rows[rowIndex].DataBoundItem.GetType().GetProperty("IdMW");
                         // References are keyed by the first day of the picked month as a short
                         // date string, so the key follows the current culture. For example, March
                         // 2024 under an Italian culture gives "01/03/2024".
                         var data = new DateTime(monthPicker.Value.Year, monthPicker.Value.Month, 1).ToShortDateString();
-                        var idMW = (string)value2.GetValue(patientsGrid.Rows[ss].DataBoundItem, null);
+                        var idMW = (string)idMwProperty.GetValue(patientsGrid.Rows[rowIndex].DataBoundItem, null);
                         IPaziente paziente = dataAccess.GetPatient(idMW);
                         // The month key must already exist in references.Data; otherwise the
                         // indexer throws and nothing is saved.
@@ -67,22 +67,22 @@ namespace Elvetia.Selrivo
                 // above is used to find it.
                 if (patientsGrid.Columns[e.ColumnIndex].Name.ToLower() == "mostra_messaggio")
                 {
-                    int ss = patientsGrid.SelectedCells[0].RowIndex;
-                    var value2 = patientsGrid.Rows[ss].DataBoundItem.GetType().GetProperty("IdMW");
+                    int rowIndex = patientsGrid.SelectedCells[0].RowIndex;
+                    var idMwProperty = patientsGrid.Rows[rowIndex].DataBoundItem.GetType().GetProperty("IdMW");
                     var data = new DateTime(monthPicker.Value.Year, monthPicker.Value.Month, 1).ToShortDateString();
-                    var idMW = new IdMwPatient((string)value2.GetValue(patientsGrid.Rows[ss].DataBoundItem, null));
+                    var idMW = new IdMwPatient((string)idMwProperty.GetValue(patientsGrid.Rows[rowIndex].DataBoundItem, null));
                     var references = dataAccess.GetReferences(data, idMW);
                     // IdCasoVen is read by reflection, so the bound item must expose a string
                     // property with that exact name.
-                    var ricovero = (string)patientsGrid.Rows[ss].DataBoundItem.GetType().GetProperty("IdCasoVen").GetValue(patientsGrid.Rows[ss].DataBoundItem, null);
+                    var ricovero = (string)patientsGrid.Rows[rowIndex].DataBoundItem.GetType().GetProperty("IdCasoVen").GetValue(patientsGrid.Rows[rowIndex].DataBoundItem, null);
                     TopMostMessageBox.Show(StringLookup.StringDecoder.pCjQryxVRs(17116) + ricovero + StringLookup.StringDecoder.pCjQryxVRs(17144) + references.Data[data].MessageHeader + StringLookup.StringDecoder.pCjQryxVRs(12728), "Errore nella generazione del flusso per la Regione");
                 }
 
                 if (patientsGrid.Columns[e.ColumnIndex].Name.ToLower() == "guarda_xml")
                 {
-                    int ss = patientsGrid.SelectedCells[0].RowIndex;
-                    var value2 = patientsGrid.Rows[ss].DataBoundItem.GetType().GetProperty("IdMW");
-                    var idMW = new IdMwPatient((string)value2.GetValue(patientsGrid.Rows[ss].DataBoundItem, null));
+                    int rowIndex = patientsGrid.SelectedCells[0].RowIndex;
+                    var idMwProperty = patientsGrid.Rows[rowIndex].DataBoundItem.GetType().GetProperty("IdMW");
+                    var idMW = new IdMwPatient((string)idMwProperty.GetValue(patientsGrid.Rows[rowIndex].DataBoundItem, null));
                     var data = new DateTime(monthPicker.Value.Year, monthPicker.Value.Month, 1).ToShortDateString();
                     var references = dataAccess.GetReferences(data, idMW);
                     string filetostamp = "";
@@ -90,7 +90,7 @@ namespace Elvetia.Selrivo
                     // memory. One in error is shown from its stored error value instead.
                     if (!references.Data[data].IsInError)
                     {
-                        var ricovero = (string)patientsGrid.Rows[ss].DataBoundItem.GetType().GetProperty("IdCasoVen").GetValue(patientsGrid.Rows[ss].DataBoundItem, null);
+                        var ricovero = (string)patientsGrid.Rows[rowIndex].DataBoundItem.GetType().GetProperty("IdCasoVen").GetValue(patientsGrid.Rows[rowIndex].DataBoundItem, null);
                         // The bundle is the one that holds the row's CarePlan (IdCasoVen is its id).
                         var evento = bundles.Find(x => x.Entry.Exists(y => y.Resource is CarePlan && y.Resource.Id == ricovero));
                         var serializer = new FhirXmlSerializer(new SerializerSettings());
@@ -106,29 +106,28 @@ namespace Elvetia.Selrivo
 
                     // A throwaway maximized modal window holding a read-only view of the
                     // pretty-printed XML; XDocument.ToString re-indents it.
-                    Form product = new Form();
+                    Form frm = new Form();
                     var textBox1 = new TextBox();
                     textBox1.Dock = DockStyle.Fill;
                     textBox1.ScrollBars = ScrollBars.Both;
                     textBox1.Multiline = true;
                     textBox1.Text = XDocument.Parse(filetostamp).ToString();
-                    product.WindowState = FormWindowState.Maximized;
-                    product.Controls.Add(textBox1);
-                    product.ShowDialog();
-                    product.Dispose();
+                    frm.WindowState = FormWindowState.Maximized;
+                    frm.Controls.Add(textBox1);
+                    frm.ShowDialog();
+                    frm.Dispose();
                 }
 
                 // Shows the rejection description only for rows whose Flag_Scartato is true.
                 if (patientsGrid.Columns[e.ColumnIndex].Name.ToLower() == "mostra_scartato")
                 {
-                    int ss = patientsGrid.SelectedCells[0].RowIndex;
-                    var itemtype2 = patientsGrid.Rows[ss].DataBoundItem.GetType().GetProperty("Flag_Scartato").GetValue(patientsGrid.Rows[ss].DataBoundItem);
-                    if ((bool)itemtype2)
+                    int rowIndex = patientsGrid.SelectedCells[0].RowIndex;
+                    var flagScartato = patientsGrid.Rows[rowIndex].DataBoundItem.GetType().GetProperty("Flag_Scartato").GetValue(patientsGrid.Rows[rowIndex].DataBoundItem);
+                    if ((bool)flagScartato)
                     {
-                        int ss1 = patientsGrid.SelectedCells[0].RowIndex;
-                        var value2 = patientsGrid.Rows[ss1].DataBoundItem.GetType().GetProperty("IdMW");
+                        var idMwProperty = patientsGrid.Rows[rowIndex].DataBoundItem.GetType().GetProperty("IdMW");
                         var data = new DateTime(monthPicker.Value.Year, monthPicker.Value.Month, 1).ToShortDateString();
-                        var idMW = new IdMwPatient((string)value2.GetValue(patientsGrid.Rows[ss1].DataBoundItem, null));
+                        var idMW = new IdMwPatient((string)idMwProperty.GetValue(patientsGrid.Rows[rowIndex].DataBoundItem, null));
                         var references = dataAccess.GetReferences(data, idMW);
 
                         Eu.Dedalus.MilleCommons.Utility.TopMostMessageBox.Show(references.Data[data].ErrorDescription, StringLookup.StringDecoder.pCjQryxVRs(17302));
@@ -185,9 +184,9 @@ namespace Elvetia.Selrivo
             if (patientsGrid.SelectedCells.Count == 0)
                 return;
             activityBindings.Clear();
-            int ss = patientsGrid.SelectedCells[0].RowIndex;
-            var value = (string)patientsGrid.Rows[ss].DataBoundItem.GetType().GetProperty("IdCasoVen").GetValue(patientsGrid.Rows[ss].DataBoundItem);
-            var evento = bundles.Find(x => x.Entry.Exists(y => y.Resource is CarePlan && y.Resource.Id == value));
+            int rowIndex = patientsGrid.SelectedCells[0].RowIndex;
+            var idCasoVen = (string)patientsGrid.Rows[rowIndex].DataBoundItem.GetType().GetProperty("IdCasoVen").GetValue(patientsGrid.Rows[rowIndex].DataBoundItem);
+            var evento = bundles.Find(x => x.Entry.Exists(y => y.Resource is CarePlan && y.Resource.Id == idCasoVen));
             CarePlan careplandata = evento?.Entry.Find(x => x.Resource.ResourceType == ResourceType.CarePlan)?.Resource as CarePlan;
             // No matching bundle, no CarePlan, or a CarePlan with no activities all end here with
             // a log entry.
@@ -222,13 +221,13 @@ namespace Elvetia.Selrivo
                 {
                     // Icon 6 is the default; GetCodeANOSA may change it through the ref argument.
                     int index = 6;
-                    string value1 = GetCodeANOSA(item, ref index);
+                    string tipo = GetCodeANOSA(item, ref index);
                     // Only activities scheduled as Timing are listed; other schedule types are
                     // silently left out.
                     if ((item.Detail.Scheduled).GetType() == typeof(Timing))
                     {
                         DateTime date1 = ((Timing)item.Detail.Scheduled).EventElement[0].ToDateTimeOffset().LocalDateTime;
-                        activityBindings.Add(new { Image = statusIcons.Images[index], Data = date1.ToString("dd/MM/yyyy HH:mm"), Tipo = value1, Precisazioni = item.Detail.Code.Coding[0].Display + (item.Detail.Code.Coding.Count > 1 ? " " + item.Detail.Code.Coding[1].Display + " " : ""), Motivazi = item.Detail.ReasonCode.Count > 0 ? item.Detail.ReasonCode[0].Coding[0].Display : "", Descrizione = item.Detail.Description, Scartato = (bool)item.Annotations(typeof(bool)).DefaultIfEmpty(false).FirstOrDefault(), Referenze = item.Detail.Status == CarePlan.CarePlanActivityStatus.OnHold ? "REFERENZA" : "" });
+                        activityBindings.Add(new { Image = statusIcons.Images[index], Data = date1.ToString("dd/MM/yyyy HH:mm"), Tipo = tipo, Precisazioni = item.Detail.Code.Coding[0].Display + (item.Detail.Code.Coding.Count > 1 ? " " + item.Detail.Code.Coding[1].Display + " " : ""), Motivazi = item.Detail.ReasonCode.Count > 0 ? item.Detail.ReasonCode[0].Coding[0].Display : "", Descrizione = item.Detail.Description, Scartato = (bool)item.Annotations(typeof(bool)).DefaultIfEmpty(false).FirstOrDefault(), Referenze = item.Detail.Status == CarePlan.CarePlanActivityStatus.OnHold ? "REFERENZA" : "" });
                     }
                 }
                 catch (Exception ex) { logger.Error("Errore in assessmentbambini" + ex); }
