@@ -206,16 +206,16 @@ namespace Elvetia.Selrivo
             var codiceAsl = opzioni != null && opzioni.Count > 0 ? opzioni[0].valore : "";
             if (string.IsNullOrEmpty(codiceAsl))
             {
-                codiceAsl = ((IPdsUser)currentUser).CodiceAsl;
+                codiceAsl = currentUser.CodiceAsl;
             }
 
             var progId = "EXPORTER_PROG_ID";
             var exportMethod = "EXPORTER_METHOD";
             var primoParametro = "EXPORTER_ARG_1";
             var secondoParametro = "EXPORTER_ARG_2";
-            var username = ((IPdsUser)currentUser).Username.ToUpper();
+            var username = currentUser.Username.ToUpper();
             // The exporter receives the username upper-cased and the password lower-cased.
-            var password = ((IPdsUser)currentUser).Password.ToLower();
+            var password = currentUser.Password.ToLower();
             // The export path embeds the ASL code and the selected year and month without zero
             // padding, e.g. March gives "3".
             var percorso = "EXPORT_PATH_PREFIX" + codiceAsl + "EXPORT_PATH_YEAR" + monthPicker.Value.Year.ToString() +
@@ -249,8 +249,8 @@ namespace Elvetia.Selrivo
             var timer = Stopwatch.StartNew();
             try
             {
-                var region = (string)DAO.Millewin.ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("veneto", "asl", ((IPdsUser)currentUser).CodiceRegione);
-                var fhirBundle = fhirGateway.fhirService.GetMyPatients(((IPdsUser)currentUser).CodiceFiscale, region);
+                var region = DAO.Millewin.ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("veneto", "asl", currentUser.CodiceRegione);
+                var fhirBundle = fhirGateway.fhirService.GetMyPatients(currentUser.CodiceFiscale, region);
                 timer.Stop();
                 var fhirTime = timer.Elapsed;
                 // The stopwatch is restarted so the database time excludes the FHIR request.
@@ -266,45 +266,45 @@ namespace Elvetia.Selrivo
                     {
                         // The tax code is used to find the local patient, and the regional code is
                         // stored as COD_SISTEMA.
-                        var boh = ((Patient)entryComponent.Resource).Identifier.Find(x => x.System == "https://sanita.regione.veneto.it/idsan-open/codiceFiscale").Value;
-                        var wups = ((Patient)entryComponent.Resource).Identifier.Find(x => x.System == "https://sanita.regione.veneto.it/idsan-open/codiceRegionale").Value;
+                        var codiceFiscale = ((Patient)entryComponent.Resource).Identifier.Find(x => x.System == "https://sanita.regione.veneto.it/idsan-open/codiceFiscale").Value;
+                        var codiceRegionale = ((Patient)entryComponent.Resource).Identifier.Find(x => x.System == "https://sanita.regione.veneto.it/idsan-open/codiceRegionale").Value;
                         using (var c = CreateConnection())
                         using (var cmd = c.CreateCommand())
                         {
                             // The tax code goes through EscapeSqlLiteral before being joined into
                             // the SQL.
-                            cmd.CommandText = @"SELECT PAZIENTI.ID FROM PAZIENTI WHERE PAZIENTI.CFISCALE=" + EscapeSqlLiteral(boh) + "";
+                            cmd.CommandText = @"SELECT PAZIENTI.ID FROM PAZIENTI WHERE PAZIENTI.CFISCALE=" + EscapeSqlLiteral(codiceFiscale) + "";
 
                             using (var dr = cmd.ExecuteReader())
 
                                 while (dr.Read())
                             {
 
-                                    var label = dr[0].ToString();
-                                    if (label != null)
+                                    var idPaziente = dr[0].ToString();
+                                    if (idPaziente != null)
                                     {
                                         // Inserts a link row when the patient has none yet,
                                         // otherwise refreshes its regional code and LAST_UPDATE.
-                                        var q = storage.ScalarExecute("SELECT MILLEWARE_PAZIENTI.COD_PAZIENTE FROM MILLEWARE_PAZIENTI WHERE MILLEWARE_PAZIENTI.COD_PAZIENTE=" + label + "");
+                                        var codPaziente = storage.ScalarExecute("SELECT MILLEWARE_PAZIENTI.COD_PAZIENTE FROM MILLEWARE_PAZIENTI WHERE MILLEWARE_PAZIENTI.COD_PAZIENTE=" + idPaziente + "");
 
-                                        if (q == null)
+                                        if (codPaziente == null)
 
                                         {
 
                                             storage.SqlExecute(
 
                                                 "INSERT INTO MILLEWARE_PAZIENTI (COD_PAZIENTE, ID_MW, UID6, USERNAME_OPERATORE, DATAORAOP, COD_SISTEMA, LAST_UPDATE) VALUES (" +
-                                                            label + "," + label + "," +
+                                                            idPaziente + "," + idPaziente + "," +
                                                         MilleBridgeUtility.getUid6() + "," +
 
                                                             currentUser.IdMw.IdStr + ",now()," +
-                                                            EscapeSqlLiteral(wups) + ",now())");
+                                                            EscapeSqlLiteral(codiceRegionale) + ",now())");
                                         }
                                         else
                                         {
                                             storage.SqlExecute(
-                                                "UPDATE MILLEWARE_PAZIENTI SET COD_SISTEMA = " + EscapeSqlLiteral(wups) + ", LAST_UPDATE = now() WHERE COD_PAZIENTE = " +
-                                                label + "");
+                                                "UPDATE MILLEWARE_PAZIENTI SET COD_SISTEMA = " + EscapeSqlLiteral(codiceRegionale) + ", LAST_UPDATE = now() WHERE COD_PAZIENTE = " +
+                                                idPaziente + "");
                                         }
                                     }      
                                 } 
