@@ -217,7 +217,7 @@ namespace Elvetia.Selrivo
             {
                 // The continuation comes back to the UI thread, where the grid and text box calls
                 // below must run.
-                result = await this.getAllMessages(dataInizioPeriodo, cts).ConfigureAwait(continueOnCapturedContext: true);
+                result = await this.LoadCarePlansAsync(dataInizioPeriodo, cts).ConfigureAwait(continueOnCapturedContext: true);
 
                 if (result)
                 {

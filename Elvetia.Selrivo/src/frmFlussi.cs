@@ -75,7 +75,7 @@ namespace Elvetia.Selrivo {
 			dataAccess = new MillewinFlussiDataAccess(currentUser.IdMw);
 			agreementDataAccess = new MillewinPattiAziendaliDataAccess(currentUser.IdMw);
 			// The regional server's address is kept in the host's settings under the practitioner's region.
-			string baseUrl = (string)DAO.Millewin.ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("FhirManager", "Regions", currentUser.CodiceRegione);
+			string baseUrl = DAO.Millewin.ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("FhirManager", "Regions", currentUser.CodiceRegione);
 			var assertion = VenetoCommon.VenetoCommon.GetSamlAssertionByCF_VENETO(baseUrl, currentUser.CodiceFiscale, currentUser.CodiceFiscale, millewin, null, null, null).Assertion;
 			string tokenSaml = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(assertion));
 			fhirGateway = new Flussi(currentUser.IdMw, baseUrl, appSettings, dataAccess, tokenSaml, logger);
@@ -308,21 +308,21 @@ namespace Elvetia.Selrivo {
 										break;
 								}
 								
-								var estratto = false;
+								var meseInErrore = false;
 								// The error flag is read per month, not per observation, so when
 								// it is set every row shows the error icon and the success text.
-								estratto = agreementDataAccess.GetReferences(key, null).Data[key].IsInError;
-								if (estratto) {
+								meseInErrore = agreementDataAccess.GetReferences(key, null).Data[key].IsInError;
+								if (meseInErrore) {
 									indexImage = 2;
 								}
 								// A bool annotation on the observation marks a row error; with no
 								// annotation it counts as false.
-								var parInError = estratto || (bool)observation.Annotations(typeof(bool)).DefaultIfEmpty(false).FirstOrDefault();
+								var parInError = meseInErrore || (bool)observation.Annotations(typeof(bool)).DefaultIfEmpty(false).FirstOrDefault();
 								var valore = string.Empty;
 								if (observation.Value is Ratio) {
 									valore = ((Ratio)observation.Value).Numerator.Value + " / " + ((Ratio)observation.Value).Denominator.Value;
 								} else if (observation.Value is SimpleQuantity) {
-									valore = ((Quantity)((SimpleQuantity)observation.Value)).Value.ToString();
+									valore = ((SimpleQuantity)observation.Value).Value.ToString();
 								}
 								var data = string.Empty;
 								try {
@@ -345,7 +345,7 @@ namespace Elvetia.Selrivo {
 									parInError,
 									statusIcons.Images[4],
 									statusIcons.Images[13],
-									estratto ? "Invio consensi riusciti" : ""
+									meseInErrore ? "Invio consensi riusciti" : ""
 								));
 								
 								if (!inviaEnabled) {
@@ -611,7 +611,7 @@ namespace Elvetia.Selrivo {
 		/// <summary>
 		/// Reads the care plans of the period; true when there is something to show.
 		/// </summary>
-		private System.Threading.Tasks.Task<bool> getAllMessages(string dataInizioPeriodo, CancellationToken cts) {
+		private System.Threading.Tasks.Task<bool> LoadCarePlansAsync(string dataInizioPeriodo, CancellationToken cts) {
 			return System.Threading.Tasks.Task.Run(() => {
 				DateTime dataIni = DateTime.Parse(dataInizioPeriodo);
 				LoadCarePlans(dataIni, dataIni.AddMonths(1).AddDays(-1));
