@@ -9,8 +9,8 @@ namespace Elvetia.Selrivo
         /// </summary>
         public static void OpenGUI(IMillewin millewin)
         {
-            frmFlussi _farmForm = new frmFlussi(millewin);
-            _farmForm.Show();
+            frmFlussi form = new frmFlussi(millewin);
+            form.Show();
         }
     }
 }
