@@ -12,21 +12,21 @@ namespace Elvetia.Selrivo
             try{
                 // The cast throws InvalidCastException unless the grid is bound to a
                 // List<PatientRow>; a null source makes OrderBy throw ArgumentNullException.
-                List<PatientRow> ws = (List<PatientRow>)bindingSource.DataSource; 
+                List<PatientRow> rows = (List<PatientRow>)bindingSource.DataSource; 
                 // Rows sort by the clicked column; a new column starts ascending, and further
                 // clicks on the same column alternate ascending and descending.
                 string column = patientsGrid.Columns[e.ColumnIndex].DataPropertyName;
                 if (sortState == "ASC" || column != sortColumn){
-                    ws = ws.OrderBy(row => PredicateCache.KeySelectors.SortKeyAscending(row, column)).ToList();
+                    rows = rows.OrderBy(row => PredicateCache.KeySelectors.SortKeyAscending(row, column)).ToList();
                     sortState = "DESC";
                 }
                 else{
-                    ws = ws.OrderByDescending(row => PredicateCache.KeySelectors.SortKeyDescending(row, column)).ToList();
+                    rows = rows.OrderByDescending(row => PredicateCache.KeySelectors.SortKeyDescending(row, column)).ToList();
                     sortState = "ASC";
                 }
                 sortColumn = column;
                 // Assigning a new list rebinds the grid to the sorted copy.
-                bindingSource.DataSource = ws;
+                bindingSource.DataSource = rows;
             }
             catch (Exception){
                 throw;
