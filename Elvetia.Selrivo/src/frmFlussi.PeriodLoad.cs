@@ -131,7 +131,7 @@ namespace Elvetia.Selrivo
                             {
                                 new Bundle.EntryComponent()
                                 {
-                                    Resource = (Observation)res
+                                    Resource = res
                                 }
                             }
                         };
