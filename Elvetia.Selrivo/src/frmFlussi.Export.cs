@@ -53,7 +53,7 @@ namespace Elvetia.Selrivo
                     int risultatoVaccini = 0;
                     string numeroLotto = "Lotto n°";
                     List<string> risultati = new List<string>();
-                    string json = string.Empty;
+                    string tabella = string.Empty;
                     string header = " Utente:" + currentUser.Cognome + " " + currentUser.Nome + "  Data: " + monthPicker.Value.ToString("dd/MM/yyyy", CultureInfo.CreateSpecificCulture("it-IT")) + " Data Estrazione: " + DateTime.Now.ToShortDateString() + " ";
                     foreach (var item in bundles)
                     {
@@ -64,12 +64,12 @@ namespace Elvetia.Selrivo
                         var reimpegniPrestazioni = carePlan.Activity.FindAll(x => x.Kind == CarePlan.CarePlanActivityKind.ProcedureRequest);
                         var prelievi = carePlan.Activity.FindAll(x => x.Kind == CarePlan.CarePlanActivityKind.DiagnosticRequest);
                         var vaccini = carePlan.Activity.FindAll(x => x.Kind == CarePlan.CarePlanActivityKind.ImmunizationRecommendation);
-                        var paziente = (string)carePlan.Subject.Annotations(typeof(string)).FirstOrDefault();
-                        var pz = patientAdapter.GetPatientFromId(paziente);
+                        var idPaziente = (string)carePlan.Subject.Annotations(typeof(string)).FirstOrDefault();
+                        var pz = patientAdapter.GetPatientFromId(idPaziente);
                         // Rows are matched to grid rows by CarePlan id, so the binding source must
                         // still be a List<PatientRow> holding that id; a missing row throws on
                         // DaInviare.
-                        var testoZoom = ((List<PatientRow>)bindingSource.DataSource).Find(x => x.Id == carePlan.Id).DaInviare;
+                        var daInviare = ((List<PatientRow>)bindingSource.DataSource).Find(x => x.Id == carePlan.Id).DaInviare;
                         // Admissions are counted per activity, not per patient: a plan with 3
                         // transfer activities adds 3 to the total but only one table row.
                         if (ricoveri.Count > 0 && frmReport.ricovero)
@@ -92,7 +92,7 @@ namespace Elvetia.Selrivo
                                 // When DaInviare is true the first cell shows a fixed label
                                 // instead of the CarePlan id, which also changes the row's sort
                                 // position in the final table.
-                                risultati.Add(@"<tr><td>" + ((testoZoom)? "Numero Prenotazione" : carePlan.Id) + @"</td><td>" + pz.Cognome + @"</td><td>" + pz.Nome + @"</td><td>" + pz.CodiceFiscale + @"</td><td>" + string.Join(Environment.NewLine + " ", listToString) + @"</td></tr>");
+                                risultati.Add(@"<tr><td>" + ((daInviare)? "Numero Prenotazione" : carePlan.Id) + @"</td><td>" + pz.Cognome + @"</td><td>" + pz.Nome + @"</td><td>" + pz.CodiceFiscale + @"</td><td>" + string.Join(Environment.NewLine + " ", listToString) + @"</td></tr>");
                                 risultatoReimpPrest += listToString.Count;
                             }
 
@@ -102,7 +102,7 @@ namespace Elvetia.Selrivo
                             var listToStringAOD = reimpegniPrestazioni.Where(x => x.Extension.Exists(ext => ext.Url == @"Missioni" + "/" + @"Prestazioni" + "/" + @"Codice Monitoraggio" && ext.Value.ToString() == "AOD")).Select(x => x.Extension.Find(ext=> ext.Url == @"Missioni" + "/" +  @"Prestazioni" + "/" + @"Codice Monitoraggio").Value.ToString()).ToList();
                             if (listToStringAOD.Count > 0 && frmReport.domiciliari)
                             {
-                                risultati.Add(@"<tr><td>"+ ((testoZoom) ? "Numero Prenotazione" : carePlan.Id) +@"</td><td>" + pz.Cognome + @"</td><td>" + pz.Nome + @"</td><td>" + pz.CodiceFiscale + @"</td><td>"+ string.Join(" ",listToStringAOD)+ @"</td></tr>");
+                                risultati.Add(@"<tr><td>"+ ((daInviare) ? "Numero Prenotazione" : carePlan.Id) +@"</td><td>" + pz.Cognome + @"</td><td>" + pz.Nome + @"</td><td>" + pz.CodiceFiscale + @"</td><td>"+ string.Join(" ",listToStringAOD)+ @"</td></tr>");
                                 // Only AOD activities feed this total even though the name
                                 // suggests IAD too; IAD goes to risultatoAdiPrest.
                                 risultatoAodIadi += listToStringAOD.Count;
@@ -111,7 +111,7 @@ namespace Elvetia.Selrivo
                             var listToStringIADI = reimpegniPrestazioni.Where(x => x.Extension.Exists(ext => ext.Url == @"Missioni" + "/" + @"Prestazioni" + "/" + @"Codice Monitoraggio" && ext.Value.ToString() == "IAD")).Select(x => x.Extension.Find(ext=> ext.Url == @"Missioni" + "/" +  @"Prestazioni" + "/" + @"Codice Monitoraggio").Value.ToString()).ToList();
                             if (listToStringIADI.Count > 0 && frmReport.adi)
                             {
-                                risultati.Add(@"<tr><td>"+((testoZoom) ? "Numero Prenotazione" : carePlan.Id) + "</td><td>" + pz.Cognome + "</td><td>" + pz.Nome + "</td><td>" + pz.CodiceFiscale + "</td><td>" + string.Join( Environment.NewLine + " ",listToStringIADI)+ @"</td></tr>");
+                                risultati.Add(@"<tr><td>"+((daInviare) ? "Numero Prenotazione" : carePlan.Id) + "</td><td>" + pz.Cognome + "</td><td>" + pz.Nome + "</td><td>" + pz.CodiceFiscale + "</td><td>" + string.Join( Environment.NewLine + " ",listToStringIADI)+ @"</td></tr>");
                                 risultatoAdiPrest += listToStringIADI.Count;
                             }
 
@@ -119,7 +119,7 @@ namespace Elvetia.Selrivo
 
                             if (listToStringADP.Count > 0 && frmReport.adp)
                             {
-                                risultati.Add(@"<tr><td>" + ((testoZoom) ? "Numero Prenotazione" : carePlan.Id) + @"</td><td>" + pz.Cognome + @"</td><td>" + pz.Nome + @"</td><td>" + pz.CodiceFiscale + @"</td><td>" + string.Join(" ", listToStringADP) + @"</td></tr>");
+                                risultati.Add(@"<tr><td>" + ((daInviare) ? "Numero Prenotazione" : carePlan.Id) + @"</td><td>" + pz.Cognome + @"</td><td>" + pz.Nome + @"</td><td>" + pz.CodiceFiscale + @"</td><td>" + string.Join(" ", listToStringADP) + @"</td></tr>");
                                 risultatoAdpPrest += listToStringADP.Count;
                             }
                         }
@@ -129,14 +129,14 @@ namespace Elvetia.Selrivo
                             // Blood draws with no TipoProvetta extension throw here, while the
                             // count below uses all draws, not only those listed.
                             var listToString = prelievi.Select(x => x.Extension.Find(ext=> ext.Url == @"Missioni" + "/" +  @"Prelievi"+ "/" + "TipoProvetta").Value.ToString()).ToList();
-                            risultati.Add(@"<tr><td>"+ ((testoZoom)? "Numero Prenotazione" : carePlan.Id) + @"</td><td>" + pz.Cognome + @"</td><td>" + pz.Nome + @"</td><td>" + pz.CodiceFiscale + @"</td><td>" + string.Join(" ",listToString) + @"</td></tr>");
+                            risultati.Add(@"<tr><td>"+ ((daInviare)? "Numero Prenotazione" : carePlan.Id) + @"</td><td>" + pz.Cognome + @"</td><td>" + pz.Nome + @"</td><td>" + pz.CodiceFiscale + @"</td><td>" + string.Join(" ",listToString) + @"</td></tr>");
                             risultatoPrelievi += prelievi.Count;
                         }
 
                         if (vaccini.Count > 0 && frmReport.vaccini)
                         {
                             var listToString = vaccini.Select(x => x.Extension.Find(ext=> ext.Url == @"Missioni"+ "/" + @"Vaccinazioni" + "/" + "Malattia").Value.ToString()).ToList();
-                            risultati.Add(@"<tr><td>"+((testoZoom) ? "Numero Prenotazione" : carePlan.Id) + @"</td><td>" + pz.Cognome + @"</td><td>" + pz.Nome + @"</td><td>" + pz.CodiceFiscale + @"</td><td>"+ string.Join(" ", listToString)+ @"</td></tr>");
+                            risultati.Add(@"<tr><td>"+((daInviare) ? "Numero Prenotazione" : carePlan.Id) + @"</td><td>" + pz.Cognome + @"</td><td>" + pz.Nome + @"</td><td>" + pz.CodiceFiscale + @"</td><td>"+ string.Join(" ", listToString)+ @"</td></tr>");
                             risultatoVaccini += vaccini.Count;
                         }
                     }
@@ -155,8 +155,8 @@ namespace Elvetia.Selrivo
                     string riepilogo = risultatoReimpPrest + "-" + risultatoAodIadi + "-" + risultatoRicoveri + "-" + risultatoVaccini + "-" + risultatoAdiPrest + "-" + risultatoAdpPrest + "-" + risultatoPrelievi;
                     // Rows are sorted as whole HTML strings, so ordering follows the first cell
                     // text, not numeric id value.
-                    json = @"<table>" + @"<tr>" + @"<th>Num. Prenotazione</th>" + @"<th>Cognome</th>" + @"<th>Nome</th>" + @"<th>CF</th>" + @"<th>Prestazioni</th>" + @"</tr>" + string.Join("", risultati.OrderBy(x => x)) + @"</table>";
-                    htmlForPdf = "<p align=\"center\"> " + numeroLotto + " </p>" + "<p align=\"center\"> " + header + " </p>" + json + "<p align=\"center\"> " + riepilogo + " </p>";
+                    tabella = @"<table>" + @"<tr>" + @"<th>Num. Prenotazione</th>" + @"<th>Cognome</th>" + @"<th>Nome</th>" + @"<th>CF</th>" + @"<th>Prestazioni</th>" + @"</tr>" + string.Join("", risultati.OrderBy(x => x)) + @"</table>";
+                    htmlForPdf = "<p align=\"center\"> " + numeroLotto + " </p>" + "<p align=\"center\"> " + header + " </p>" + tabella + "<p align=\"center\"> " + riepilogo + " </p>";
                 }
                 catch (Exception exc)
                 {
