@@ -107,13 +107,13 @@ namespace Elvetia.Selrivo
         /// </summary>
         private void lvGenPozior_SelectedIndexChanged(object sender, EventArgs e)
         {
-            string sId_based64 = null;
+            string idEsa = null;
 
             this.Cursor = Cursors.WaitCursor;
 
             foreach (ListViewItem item in ((ListView)sender).SelectedItems)
             {
-                sId_based64 = item.Tag.ToString();
+                idEsa = item.Tag.ToString();
                 this.Nominativo = item.Text;
 
                 // Nominativo becomes "surname, name" from the first subitem; without subitems it
@@ -126,13 +126,13 @@ namespace Elvetia.Selrivo
             }
 
             // No selected row, so SelectedID and the event are left untouched.
-            if (sId_based64 == null)
+            if (idEsa == null)
             {
                 this.Cursor = Cursors.Default;
                 return;
             }
 
-            m_Id = new IdMwPatient(sId_based64);
+            m_Id = new IdMwPatient(idEsa);
             // Listeners get null sender and args and must read SelectedID and Nominativo from the
             // form.
             if (OnSelectPatient != null)
