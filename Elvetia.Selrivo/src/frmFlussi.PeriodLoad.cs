@@ -210,14 +210,14 @@ namespace Elvetia.Selrivo
             }
         }
 
-        private async System.Threading.Tasks.Task RunPeriodLoadAsync(string dataInizioPeriodo, CancellationToken cts)
+        private async System.Threading.Tasks.Task RunPeriodLoadAsync(string dataInizioPeriodo, CancellationToken cancellationToken)
 		{
             bool result = false;
             try
             {
                 // The continuation comes back to the UI thread, where the grid and text box calls
                 // below must run.
-                result = await this.LoadCarePlansAsync(dataInizioPeriodo, cts).ConfigureAwait(continueOnCapturedContext: true);
+                result = await this.LoadCarePlansAsync(dataInizioPeriodo, cancellationToken).ConfigureAwait(continueOnCapturedContext: true);
 
                 if (result)
                 {

@@ -611,12 +611,12 @@ namespace Elvetia.Selrivo {
 		/// <summary>
 		/// Reads the care plans of the period; true when there is something to show.
 		/// </summary>
-		private System.Threading.Tasks.Task<bool> LoadCarePlansAsync(string dataInizioPeriodo, CancellationToken cts) {
+		private System.Threading.Tasks.Task<bool> LoadCarePlansAsync(string dataInizioPeriodo, CancellationToken cancellationToken) {
 			return System.Threading.Tasks.Task.Run(() => {
 				DateTime dataIni = DateTime.Parse(dataInizioPeriodo);
 				LoadCarePlans(dataIni, dataIni.AddMonths(1).AddDays(-1));
-				return !cts.IsCancellationRequested;
-			}, cts);
+				return !cancellationToken.IsCancellationRequested;
+			}, cancellationToken);
 		}
 		
 		private void BindObservationsGrid() {
