@@ -33,7 +33,7 @@ namespace Elvetia.Selrivo {
             this.txtCF = new System.Windows.Forms.TextBox();
             this.lblCF = new System.Windows.Forms.Label();
             this.btnSearch = new System.Windows.Forms.Button();
-            this.lvGenPozior = new System.Windows.Forms.ListView();
+            this.lvPazienti = new System.Windows.Forms.ListView();
             this.columnNome = new System.Windows.Forms.ColumnHeader();
             this.columnCog = new System.Windows.Forms.ColumnHeader();
             this.columnCF = new System.Windows.Forms.ColumnHeader();
@@ -102,27 +102,27 @@ namespace Elvetia.Selrivo {
             this.btnSearch.UseVisualStyleBackColor = true;
             this.btnSearch.Click += new System.EventHandler(this.btnSearch_Click);
             // 
-            // lvGenPozior
+            // lvPazienti
             // 
-            this.lvGenPozior.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.lvGenPozior.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
+            this.lvPazienti.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.lvPazienti.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
             this.columnNome,
             this.columnCog,
             this.columnCF});
-            this.lvGenPozior.Dock = System.Windows.Forms.DockStyle.Bottom;
-            this.lvGenPozior.Font = new System.Drawing.Font(this.Font.FontFamily, 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lvGenPozior.FullRowSelect = true;
-            this.lvGenPozior.GridLines = true;
-            this.lvGenPozior.Location = new System.Drawing.Point(0, 94);
-            this.lvGenPozior.MultiSelect = false;
-            this.lvGenPozior.Name = "lvGenPozior";
-            this.lvGenPozior.ShowItemToolTips = true;
-            this.lvGenPozior.Size = new System.Drawing.Size(612, 198);
-            this.lvGenPozior.TabIndex = 10;
-            this.lvGenPozior.UseCompatibleStateImageBehavior = false;
-            this.lvGenPozior.View = System.Windows.Forms.View.Details;
-            this.lvGenPozior.SelectedIndexChanged += new System.EventHandler(this.lvGenPozior_SelectedIndexChanged);
-            this.lvGenPozior.DoubleClick += new System.EventHandler(this.lvGenPozior_DoubleClick);
+            this.lvPazienti.Dock = System.Windows.Forms.DockStyle.Bottom;
+            this.lvPazienti.Font = new System.Drawing.Font(this.Font.FontFamily, 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lvPazienti.FullRowSelect = true;
+            this.lvPazienti.GridLines = true;
+            this.lvPazienti.Location = new System.Drawing.Point(0, 94);
+            this.lvPazienti.MultiSelect = false;
+            this.lvPazienti.Name = "lvPazienti";
+            this.lvPazienti.ShowItemToolTips = true;
+            this.lvPazienti.Size = new System.Drawing.Size(612, 198);
+            this.lvPazienti.TabIndex = 10;
+            this.lvPazienti.UseCompatibleStateImageBehavior = false;
+            this.lvPazienti.View = System.Windows.Forms.View.Details;
+            this.lvPazienti.SelectedIndexChanged += new System.EventHandler(this.lvPazienti_SelectedIndexChanged);
+            this.lvPazienti.DoubleClick += new System.EventHandler(this.lvPazienti_DoubleClick);
             // 
             // columnNome
             // 
@@ -156,7 +156,7 @@ namespace Elvetia.Selrivo {
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(612, 292);
             this.Controls.Add(this.btnClose);
-            this.Controls.Add(this.lvGenPozior);
+            this.Controls.Add(this.lvPazienti);
             this.Controls.Add(this.btnSearch);
             this.Controls.Add(this.txtCF);
             this.Controls.Add(this.lblCF);
@@ -186,7 +186,7 @@ namespace Elvetia.Selrivo {
         private System.Windows.Forms.TextBox txtCF;
         private System.Windows.Forms.Label lblCF;
         private System.Windows.Forms.Button btnSearch;
-        private System.Windows.Forms.ListView lvGenPozior;
+        private System.Windows.Forms.ListView lvPazienti;
         private System.Windows.Forms.ColumnHeader columnNome;
         private System.Windows.Forms.ColumnHeader columnCog;
         private System.Windows.Forms.ColumnHeader columnCF;

@@ -48,7 +48,7 @@ namespace Elvetia.Selrivo
         /// </summary>
         private void FilloutGrid(List<Paziente> pazienti)
         {
-            this.lvGenPozior.Items.Clear();
+            this.lvPazienti.Items.Clear();
 
             this.Cursor = Cursors.WaitCursor;
             foreach (Paziente paz in pazienti)
@@ -68,7 +68,7 @@ namespace Elvetia.Selrivo
                 item.SubItems.Add(itemCF);
                 item.SubItems.Add(itemSesso);
 
-                this.lvGenPozior.Items.Add(item);
+                this.lvPazienti.Items.Add(item);
             }
             // Pumps pending messages so the filled rows paint before the cursor is reset.
             Application.DoEvents();
@@ -105,7 +105,7 @@ namespace Elvetia.Selrivo
         /// Fires on every selection change, including deselection. With MultiSelect off, the loop
         /// sees at most one item.
         /// </summary>
-        private void lvGenPozior_SelectedIndexChanged(object sender, EventArgs e)
+        private void lvPazienti_SelectedIndexChanged(object sender, EventArgs e)
         {
             string idEsa = null;
 
@@ -195,7 +195,7 @@ namespace Elvetia.Selrivo
         /// <summary>
         /// A double-click closes the form, keeping the ID chosen by the selection change.
         /// </summary>
-        private void lvGenPozior_DoubleClick(object sender, EventArgs e)
+        private void lvPazienti_DoubleClick(object sender, EventArgs e)
         {
             Close();
         }
