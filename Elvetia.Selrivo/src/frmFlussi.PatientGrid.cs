@@ -85,7 +85,7 @@ namespace Elvetia.Selrivo
                     var idMW = new IdMwPatient((string)idMwProperty.GetValue(patientsGrid.Rows[rowIndex].DataBoundItem, null));
                     var data = new DateTime(monthPicker.Value.Year, monthPicker.Value.Month, 1).ToShortDateString();
                     var references = dataAccess.GetReferences(data, idMW);
-                    string filetostamp = "";
+                    string xml = "";
                     // A submission that is not in error is shown as the FHIR bundle rebuilt from
                     // memory. One in error is shown from its stored error value instead.
                     if (!references.Data[data].IsInError)
@@ -94,14 +94,14 @@ namespace Elvetia.Selrivo
                         // The bundle is the one that holds the row's CarePlan (IdCasoVen is its id).
                         var evento = bundles.Find(x => x.Entry.Exists(y => y.Resource is CarePlan && y.Resource.Id == ricovero));
                         var serializer = new FhirXmlSerializer(new SerializerSettings());
-                        filetostamp = serializer.SerializeToString(evento);
+                        xml = serializer.SerializeToString(evento);
                     }
                     else
                     {
                         Eu.Dedalus.MilleCommons.Utility.TopMostMessageBox.Show("ARRORE");
                         // Whatever text is stored as ErrorValueBase64 goes straight to
                         // XDocument.Parse below, so it must already be XML text to display.
-                        filetostamp = references.Data[data].ErrorValueBase64;
+                        xml = references.Data[data].ErrorValueBase64;
                     }
 
                     // A throwaway maximized modal window holding a read-only view of the
@@ -111,7 +111,7 @@ namespace Elvetia.Selrivo
                     textBox1.Dock = DockStyle.Fill;
                     textBox1.ScrollBars = ScrollBars.Both;
                     textBox1.Multiline = true;
-                    textBox1.Text = XDocument.Parse(filetostamp).ToString();
+                    textBox1.Text = XDocument.Parse(xml).ToString();
                     frm.WindowState = FormWindowState.Maximized;
                     frm.Controls.Add(textBox1);
                     frm.ShowDialog();
