@@ -153,12 +153,12 @@ namespace Elvetia.Selrivo
                         var vaccinoDb = vaccinoAdapter.GetVaccinoByID(idVaccino, idMwPatient.IdStr);
                         // Keeps the text before the first '|' of the first vaccination reason,
                         // e.g. "A01|note" gives "A01"; it is empty when there is no reason.
-                        var anamnesiFarmaogologica = vaccinoDb.MotivoVaccinazione.Count > 0 ? vaccinoDb.MotivoVaccinazione[0].Split('|')[0] : "";
+                        var anamnesiFarmacologica = vaccinoDb.MotivoVaccinazione.Count > 0 ? vaccinoDb.MotivoVaccinazione[0].Split('|')[0] : "";
                         // Writes the vaccine's additional data back locally: campaign maps to "3",
                         // pathway to "4", otherwise empty, and a null Oscurato counts as false.
                         vaccinoAdapter.SetInformazioniAggiuntiveVaccino(idMwPatient.IdStr, idVaccino, vaccinoDb.SitoInoculo,
                             vaccinoDb.ViaDiSomministrazione, vaccinoDb.CampagnaVaccinale == true ? "3" : "", vaccinoDb.PercorsoVaccinale == true ? "4" : "", "",
-                            anamnesiFarmaogologica, vaccinoDb.CodicePip, vaccinoDb.CodiceIstatLuogoVaccinazione, vaccinoDb.CodiceDistrettoLuogoVaccinazione,
+                            anamnesiFarmacologica, vaccinoDb.CodicePip, vaccinoDb.CodiceIstatLuogoVaccinazione, vaccinoDb.CodiceDistrettoLuogoVaccinazione,
                             vaccinoDb.Oscurato??false);
                     }
                  
@@ -268,8 +268,8 @@ namespace Elvetia.Selrivo
                         // stored as COD_SISTEMA.
                         var codiceFiscale = ((Patient)entryComponent.Resource).Identifier.Find(x => x.System == "https://sanita.regione.veneto.it/idsan-open/codiceFiscale").Value;
                         var codiceRegionale = ((Patient)entryComponent.Resource).Identifier.Find(x => x.System == "https://sanita.regione.veneto.it/idsan-open/codiceRegionale").Value;
-                        using (var c = CreateConnection())
-                        using (var cmd = c.CreateCommand())
+                        using (var connection = CreateConnection())
+                        using (var cmd = connection.CreateCommand())
                         {
                             // The tax code goes through EscapeSqlLiteral before being joined into
                             // the SQL.
@@ -337,12 +337,12 @@ namespace Elvetia.Selrivo
         public DbDataReader SqlReader(string sql)
         {
             DbDataReader result = null;
-            DbConnection c = null;
+            DbConnection connection = null;
 
             try
             {
-                c = CreateConnection();
-                using (var cmd = c.CreateCommand())
+                connection = CreateConnection();
+                using (var cmd = connection.CreateCommand())
                 {
 
                     cmd.CommandText = sql;
@@ -353,7 +353,7 @@ namespace Elvetia.Selrivo
             }
             catch (Exception ex)
             {
-                c?.Dispose();
+                connection?.Dispose();
                 throw ex;
             }
 
