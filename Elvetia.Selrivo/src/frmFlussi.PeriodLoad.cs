@@ -266,7 +266,7 @@ namespace Elvetia.Selrivo
             SelectMgiCode();
         }
 
-        private void linkRefreshPDS_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void ShowPdsSelectionToolTip(object sender, LinkLabelLinkClickedEventArgs e)
         {
             // The Tag holds either a date or a text starting with "PDS o MMG sconosciuto"; the
             // tooltip shows which case applies.
@@ -342,7 +342,7 @@ namespace Elvetia.Selrivo
                 }
                 else
                 {
-                    // With no code chosen the link shows the same marker text that linkRefreshPDS
+                    // With no code chosen the link shows the same marker text that ShowPdsSelectionToolTip
                     // checks for.
                     mgiLink.Text = "PDS o MMG sconosciuto";
                 }
