@@ -273,7 +273,7 @@ namespace Elvetia.Selrivo
             if (string.IsNullOrWhiteSpace((string)mgiLink.Tag)) { toolTip.SetToolTip(sender as Control, "PDS o MMG non selezionato da iti 41"); return; }
             if (((string)mgiLink.Tag).StartsWith("PDS o MMG sconosciuto")) { toolTip.SetToolTip(sender as Control, "PDS o MMG sconosciuto"); return; }
 
-            toolTip.SetToolTip(sender as Control, "PDS o MMG selezionato da iti 41 in data : " + (string)mgiLink.Tag);
+            toolTip.SetToolTip(sender as Control, "PDS o MMG selezionato da iti 41 in data : " + mgiLink.Tag);
         }
 
         private void OnPractitionerLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
