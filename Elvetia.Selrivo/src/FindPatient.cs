@@ -48,7 +48,7 @@ namespace Elvetia.Selrivo
         /// </summary>
         private void FilloutGrid(List<Paziente> pazienti)
         {
-            this.lvGenPozior.Items.Clear();
+            this.lvPazienti.Items.Clear();
 
             this.Cursor = Cursors.WaitCursor;
             foreach (Paziente paz in pazienti)
@@ -68,7 +68,7 @@ namespace Elvetia.Selrivo
                 item.SubItems.Add(itemCF);
                 item.SubItems.Add(itemSesso);
 
-                this.lvGenPozior.Items.Add(item);
+                this.lvPazienti.Items.Add(item);
             }
             // Pumps pending messages so the filled rows paint before the cursor is reset.
             Application.DoEvents();
@@ -105,15 +105,15 @@ namespace Elvetia.Selrivo
         /// Fires on every selection change, including deselection. With MultiSelect off, the loop
         /// sees at most one item.
         /// </summary>
-        private void lvGenPozior_SelectedIndexChanged(object sender, EventArgs e)
+        private void lvPazienti_SelectedIndexChanged(object sender, EventArgs e)
         {
-            string sId_based64 = null;
+            string idEsa = null;
 
             this.Cursor = Cursors.WaitCursor;
 
             foreach (ListViewItem item in ((ListView)sender).SelectedItems)
             {
-                sId_based64 = item.Tag.ToString();
+                idEsa = item.Tag.ToString();
                 this.Nominativo = item.Text;
 
                 // Nominativo becomes "surname, name" from the first subitem; without subitems it
@@ -126,13 +126,13 @@ namespace Elvetia.Selrivo
             }
 
             // No selected row, so SelectedID and the event are left untouched.
-            if (sId_based64 == null)
+            if (idEsa == null)
             {
                 this.Cursor = Cursors.Default;
                 return;
             }
 
-            m_Id = new IdMwPatient(sId_based64);
+            m_Id = new IdMwPatient(idEsa);
             // Listeners get null sender and args and must read SelectedID and Nominativo from the
             // form.
             if (OnSelectPatient != null)
@@ -195,7 +195,7 @@ namespace Elvetia.Selrivo
         /// <summary>
         /// A double-click closes the form, keeping the ID chosen by the selection change.
         /// </summary>
-        private void lvGenPozior_DoubleClick(object sender, EventArgs e)
+        private void lvPazienti_DoubleClick(object sender, EventArgs e)
         {
             Close();
         }

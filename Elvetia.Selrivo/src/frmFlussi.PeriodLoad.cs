@@ -131,7 +131,7 @@ namespace Elvetia.Selrivo
                             {
                                 new Bundle.EntryComponent()
                                 {
-                                    Resource = (Observation)res
+                                    Resource = res
                                 }
                             }
                         };
@@ -210,21 +210,21 @@ namespace Elvetia.Selrivo
             }
         }
 
-        private async System.Threading.Tasks.Task RunPeriodLoadAsync(string dataInizioPeriodo, CancellationToken cts)
+        private async System.Threading.Tasks.Task RunPeriodLoadAsync(string dataInizioPeriodo, CancellationToken cancellationToken)
 		{
             bool result = false;
             try
             {
                 // The continuation comes back to the UI thread, where the grid and text box calls
                 // below must run.
-                result = await this.getAllMessages(dataInizioPeriodo, cts).ConfigureAwait(continueOnCapturedContext: true);
+                result = await this.LoadCarePlansAsync(dataInizioPeriodo, cancellationToken).ConfigureAwait(continueOnCapturedContext: true);
 
                 if (result)
                 {
                     observationsGrid.Rows.Clear();
-                    fillDGV1();
+                    BindObservationsGrid();
                     patientsGrid.Rows.Clear();
-                    fillDGV2();
+                    FillPatientsGrid();
 
                     try
                     {
@@ -266,14 +266,14 @@ namespace Elvetia.Selrivo
             SelectMgiCode();
         }
 
-        private void linkRefreshPDS_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void ShowPdsSelectionToolTip(object sender, LinkLabelLinkClickedEventArgs e)
         {
             // The Tag holds either a date or a text starting with "PDS o MMG sconosciuto"; the
             // tooltip shows which case applies.
             if (string.IsNullOrWhiteSpace((string)mgiLink.Tag)) { toolTip.SetToolTip(sender as Control, "PDS o MMG non selezionato da iti 41"); return; }
             if (((string)mgiLink.Tag).StartsWith("PDS o MMG sconosciuto")) { toolTip.SetToolTip(sender as Control, "PDS o MMG sconosciuto"); return; }
 
-            toolTip.SetToolTip(sender as Control, "PDS o MMG selezionato da iti 41 in data : " + (string)mgiLink.Tag);
+            toolTip.SetToolTip(sender as Control, "PDS o MMG selezionato da iti 41 in data : " + mgiLink.Tag);
         }
 
         private void OnPractitionerLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
@@ -302,7 +302,7 @@ namespace Elvetia.Selrivo
             }
         }
 
-        private void OnUnusedCancelEvent(object sender, System.ComponentModel.CancelEventArgs e)
+        private void OnRowContextMenuOpening(object sender, System.ComponentModel.CancelEventArgs e)
         {
 
         }
@@ -342,7 +342,7 @@ namespace Elvetia.Selrivo
                 }
                 else
                 {
-                    // With no code chosen the link shows the same marker text that linkRefreshPDS
+                    // With no code chosen the link shows the same marker text that ShowPdsSelectionToolTip
                     // checks for.
                     mgiLink.Text = "PDS o MMG sconosciuto";
                 }
@@ -382,7 +382,7 @@ namespace Elvetia.Selrivo
             }
         }
 
-        private void OnNoOpFirst(object sender, EventArgs e)
+        private void OnTabIndexChanged(object sender, EventArgs e)
         {
          
         }
@@ -462,12 +462,12 @@ namespace Elvetia.Selrivo
             cancellationSource.Cancel();
         }
 
-        private void OnNoOpThird(object sender, EventArgs e)
+        private void OnMenuButtonClick(object sender, EventArgs e)
         {
 
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void OnUncheckResendAllAndLimit(object sender, EventArgs e)
         {
             // Turning off force-resend clears both the local flag and the saved setting, and
             // empties the grids so results from the forced mode are not kept.
