@@ -66,7 +66,7 @@ namespace Elvetia.Tests
         [Fact]
         public void Job_RicercaListsTheMonthsAgreements_InviaReadsTheFileAndStopsAtTheHiddenHeaderKey()
         {
-            WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_1.flussi", TableTags.K.SikurezzaSanitariaRCKey);
+            WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_1.flussi", TableTags.K.SicurezzaSanitariaRCKey);
             frmFlussi form = OpenOnAgreements();
             var grid = HostFixture.Field<DataGridView>(form, "observationsGrid");
 
@@ -124,7 +124,7 @@ namespace Elvetia.Tests
         [Fact]
         public void LoadData_ReadsOnlyThePractitionersFileOfTheMonth_SkipsOneThatDoesNotDecrypt()
         {
-            string key = TableTags.K.SikurezzaSanitariaRCKey;
+            string key = TableTags.K.SicurezzaSanitariaRCKey;
             WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_1.flussi", key);
             WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_2.flussi", key + "-other");
             WriteFlussi("PAZ_" + Practitioner + "_0_202610_DEFINITIVO_1.flussi", key);
@@ -203,7 +203,7 @@ namespace Elvetia.Tests
         [Fact]
         public void InviaPattiAziendali_AnOutcomeWithoutDuplicateMarksTheMonthInError()
         {
-            WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_1.flussi", TableTags.K.SikurezzaSanitariaRCKey);
+            WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_1.flussi", TableTags.K.SicurezzaSanitariaRCKey);
             frmFlussi form = OpenOnAgreements();
             var flussi = HostFixture.Field<Flussi>(form, "observationFlussi");
             var data = HostFixture.Field<MillewinPattiAziendaliDataAccess>(form, "agreementDataAccess");
@@ -241,7 +241,7 @@ namespace Elvetia.Tests
         [Fact]
         public void ProcessBundleResponse_KeepsThePractitionerTheServerCreated()
         {
-            WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_1.flussi", TableTags.K.SikurezzaSanitariaRCKey);
+            WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_1.flussi", TableTags.K.SicurezzaSanitariaRCKey);
             var data = new MillewinPattiAziendaliDataAccess(HostFixture.Login().User.IdMw);
             data.LoadData(new IdMwPatient(), Month, Month.AddMonths(1).AddDays(-1));
             var response = new Bundle { Type = Bundle.BundleType.TransactionResponse };

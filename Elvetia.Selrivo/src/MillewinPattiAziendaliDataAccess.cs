@@ -121,7 +121,7 @@ namespace Elvetia.Selrivo
                 {
                     string flussidResult = "";
                     byte[] fileContentB = System.IO.File.ReadAllBytes(filePath);
-                    fileContentB = FlussiAcnVeneto.tools.RC4.Decrypt(flussidEncoding.GetBytes(FlussiAcnVeneto.tools.TableTags.K.SikurezzaSanitariaRCKey), fileContentB);
+                    fileContentB = FlussiAcnVeneto.tools.RC4.Decrypt(flussidEncoding.GetBytes(FlussiAcnVeneto.tools.TableTags.K.SicurezzaSanitariaRCKey), fileContentB);
                     flussidResult = flussidEncoding.GetString(fileContentB);
                     if (flussidResult.StartsWith(FlussiAcnVeneto.tools.TableTags.K.FlussiXmlPreamble))
                     {
