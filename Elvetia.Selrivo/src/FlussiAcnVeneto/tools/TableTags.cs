@@ -52,7 +52,7 @@ namespace FlussiAcnVeneto.tools
             /// <summary>
             /// The RC4 key of the .flussi files, from the host's settings.
             /// </summary>
-            public static string SicurezzaSanitariaRCKey => (string)DAO.Millewin.ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("Flussi", "SicurezzaSanitaria", "RCKey");
+            public static string SicurezzaSanitariaRCKey => DAO.Millewin.ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("Flussi", "SicurezzaSanitaria", "RCKey");
         }
     }
 }
