@@ -180,7 +180,7 @@ namespace Elvetia.Tests
                 connection.Open();
                 using (var command = new NpgsqlCommand("INSERT INTO utenti_opzioni (id_utente, opzione, valore) VALUES (1, @opzione, @valore)", connection))
                 {
-                    command.Parameters.AddWithValue("opzione", FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGR);
+                    command.Parameters.AddWithValue("opzione", FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGI);
                     command.Parameters.AddWithValue("valore", code);
                     command.ExecuteNonQuery();
                 }

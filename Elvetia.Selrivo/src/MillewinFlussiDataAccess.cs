@@ -278,7 +278,7 @@ namespace Elvetia.Selrivo
 
             string practitioner = ReadOption(FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_Practitioner);
             refs.PractitionerResource = string.IsNullOrEmpty(practitioner) ? FlussiAcnVeneto.tools.TableTags.K.PractitionerResourcePrefix + Guid.NewGuid() : practitioner;
-            refs.PractitionerMGI = ReadOption(FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGR) ?? string.Empty;
+            refs.PractitionerMGI = ReadOption(FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGI) ?? string.Empty;
             string organization = ReadOption(FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_Organization);
             refs.OrganizationResource = string.IsNullOrEmpty(organization) ? FlussiAcnVeneto.tools.TableTags.K.OrganizationResourcePrefix + Guid.NewGuid() : organization;
 

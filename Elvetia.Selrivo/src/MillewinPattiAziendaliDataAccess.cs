@@ -65,13 +65,13 @@ namespace Elvetia.Selrivo
                     references.PractitionerResource = recs.Find(o => o.opzione == FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_Practitioner).valore;
                 }
 
-                if (recs.FindIndex(o => o.opzione == FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGR) == -1)
+                if (recs.FindIndex(o => o.opzione == FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGI) == -1)
                 {
                     references.PractitionerMGI = "";
                 }
                 else
                 {
-                    references.PractitionerMGI = recs.Find(o => o.opzione == FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGR).valore;
+                    references.PractitionerMGI = recs.Find(o => o.opzione == FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGI).valore;
                 }
 
                 if (recs.FindIndex(o => o.opzione == FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_Organization) == -1)
@@ -279,7 +279,7 @@ namespace Elvetia.Selrivo
                 opzioni.Add(temp);
             }
 
-            var val3 = new KeyValuePair<string, string>(FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGR, data.PractitionerMGI);
+            var val3 = new KeyValuePair<string, string>(FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGI, data.PractitionerMGI);
             opzioni.Add(val3);
             storage.SetUserOpzioni(Practitioner.IdMw.IdStr, opzioni);
 

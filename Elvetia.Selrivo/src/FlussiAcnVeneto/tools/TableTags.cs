@@ -18,7 +18,7 @@ namespace FlussiAcnVeneto.tools
 
             public const string PractitionerMGR_Practitioner = PractitionerMGR + "_PRACTITIONER";
 
-            public const string PractitionerMGR_PractitionerMGR = PractitionerMGR + "_MGI";
+            public const string PractitionerMGR_PractitionerMGI = PractitionerMGR + "_MGI";
 
             public const string PractitionerMGR_Organization = PractitionerMGR + "_ORGANIZATION";
 
