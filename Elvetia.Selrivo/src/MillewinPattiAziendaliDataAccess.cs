@@ -275,12 +275,10 @@ namespace Elvetia.Selrivo
             List<KeyValuePair<string, string>> opzioni = new List<KeyValuePair<string, string>>();
             if (!string.IsNullOrEmpty(data.PractitionerResource) && (!data.PractitionerResource.StartsWith(FlussiAcnVeneto.tools.TableTags.K.PractitionerResourcePrefix)))
             {
-                var temp = new KeyValuePair<string, string>(FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_Practitioner, data.PractitionerResource);
-                opzioni.Add(temp);
+                opzioni.Add(new KeyValuePair<string, string>(FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_Practitioner, data.PractitionerResource));
             }
 
-            var val3 = new KeyValuePair<string, string>(FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGI, data.PractitionerMGI);
-            opzioni.Add(val3);
+            opzioni.Add(new KeyValuePair<string, string>(FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGI, data.PractitionerMGI));
             storage.SetUserOpzioni(Practitioner.IdMw.IdStr, opzioni);
 
             var utiIniA = new MilleBridge.Adapter.UserAdapter(conn);
