@@ -12,10 +12,10 @@ namespace Elvetia.Selrivo
     public class MillewinPattiAziendaliDataAccess : IDataRepository
     {
         Utility.DBConnectionParams conn;
-        List<Clinical.BundleEntryObservation> patiAziendali;
+        List<Clinical.BundleEntryObservation> pattiAziendali;
         public override object GetData(myDataTypes dataType)
         {
-            return patiAziendali;
+            return pattiAziendali;
         }
 
         public override List<Impegnativa> GetImpegnativeRicovero(Accertamento ric)
@@ -105,7 +105,7 @@ namespace Elvetia.Selrivo
 
         public override List<IIdentifier> LoadData(IIdentifier patientId, DateTime dataInizio, DateTime dataFine)
         {
-            patiAziendali = new List<Clinical.BundleEntryObservation>();
+            pattiAziendali = new List<Clinical.BundleEntryObservation>();
             Hl7.Fhir.Serialization.FhirXmlParser parser = new Hl7.Fhir.Serialization.FhirXmlParser();
 
             System.Text.Encoding flussidEncoding = System.Text.Encoding.GetEncoding("UTF-8");
@@ -152,7 +152,7 @@ namespace Elvetia.Selrivo
                         };
 
                         s.SetHttpMethod(entry.Request.Method);
-                        patiAziendali.Add(s);
+                        pattiAziendali.Add(s);
                     }
 
 
@@ -173,7 +173,7 @@ namespace Elvetia.Selrivo
                 refs.PractitionerResource = FlussiAcnVeneto.tools.TableTags.K.MilleFhirPractitionerTag + response.Entry.Find(o => o.Response.Location.Contains(FlussiAcnVeneto.tools.TableTags.K.MilleFhirPractitionerTag)).Response.Location.Split('/')[1];
             }
 
-            foreach (var item in patiAziendali)
+            foreach (var item in pattiAziendali)
             {
                 try
                 {
@@ -207,7 +207,7 @@ namespace Elvetia.Selrivo
             }
 
 
-            refs.Data[dataInizio].MessageHeader = patiAziendali[0].MessageHeader;
+            refs.Data[dataInizio].MessageHeader = pattiAziendali[0].MessageHeader;
             refs.Data[dataInizio].IsInError = false;
             refs.Data[dataInizio].ErrorDescription = "";
             refs.Data[dataInizio].ErrorValueBase64 = "";
@@ -230,7 +230,7 @@ namespace Elvetia.Selrivo
                 refs.Data[dataInizio].MessageHeader = loc;
                 refs.Data[dataInizio].IsInError = false;
                 refs.Data[dataInizio].ErrorValueBase64 = "";
-                foreach (var item in patiAziendali)
+                foreach (var item in pattiAziendali)
                 {
                     item.MessageHeader = loc;
                     item.SetIsDeleted(false);
@@ -257,7 +257,7 @@ namespace Elvetia.Selrivo
                     }
                 }
 
-                foreach (var item in patiAziendali)
+                foreach (var item in pattiAziendali)
                 {
                     item.SetIsDeleted(true);
                     item.SetResourceUrl(sVal);
