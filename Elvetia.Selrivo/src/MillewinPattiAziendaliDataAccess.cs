@@ -141,7 +141,7 @@ namespace Elvetia.Selrivo
                     foreach (var entry in respBundle.Entry)
                     {
                         Hl7.Fhir.Model.Observation obs = (Observation)entry.Resource;
-                        Clinical.BundleEntryObservation s = new Clinical.BundleEntryObservation()
+                        Clinical.BundleEntryObservation pattoAziendale = new Clinical.BundleEntryObservation()
                         {
                             Subject = obs.Subject,
                             Category = obs.Category,
@@ -151,8 +151,8 @@ namespace Elvetia.Selrivo
                             Effective = obs.Effective,
                         };
 
-                        s.SetHttpMethod(entry.Request.Method);
-                        pattiAziendali.Add(s);
+                        pattoAziendale.SetHttpMethod(entry.Request.Method);
+                        pattiAziendali.Add(pattoAziendale);
                     }
 
 
@@ -178,7 +178,7 @@ namespace Elvetia.Selrivo
                 try
                 {
                     item.MessageHeader = FlussiAcnVeneto.tools.TableTags.K.MessageBundleResponsePrefix + response.Entry.Find(o => o.Response.Location.Contains(FlussiAcnVeneto.tools.TableTags.K.MilleFhirMessageHeaderTag)).Response.Location.Split('/')[1];
-                    var ImpegnativaObsId = FlussiAcnVeneto.tools.TableTags.K.ObservationResourcePrefix + response.Entry.Find(o => o.Resource is Observation && ((Observation)o.Resource).Code.Coding[0].Code == item.Code.Coding[0].Code).Resource.Id;
+                    var observationId = FlussiAcnVeneto.tools.TableTags.K.ObservationResourcePrefix + response.Entry.Find(o => o.Resource is Observation && ((Observation)o.Resource).Code.Coding[0].Code == item.Code.Coding[0].Code).Resource.Id;
                     if (refs.Data[dataInizio].PattiAziendali == null)
                     {
                         refs.Data[dataInizio].PattiAziendali = new Dictionary<string, string>();
@@ -186,7 +186,7 @@ namespace Elvetia.Selrivo
 
                     if (!refs.Data[dataInizio].PattiAziendali.ContainsKey(item.Code.Coding[0].Code))
                     {
-                        refs.Data[dataInizio].PattiAziendali.Add(item.Code.Coding[0].Code, ImpegnativaObsId);
+                        refs.Data[dataInizio].PattiAziendali.Add(item.Code.Coding[0].Code, observationId);
                     }
 
                 }
@@ -281,7 +281,7 @@ namespace Elvetia.Selrivo
             opzioni.Add(new KeyValuePair<string, string>(FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGI, data.PractitionerMGI));
             storage.SetUserOpzioni(Practitioner.IdMw.IdStr, opzioni);
 
-            var utiIniA = new MilleBridge.Adapter.UserAdapter(conn);
+            var userAdapter = new MilleBridge.Adapter.UserAdapter(conn);
             Beans.ConfigManager.UserExtraInfo userExtra = new Beans.ConfigManager.UserExtraInfo();
             userExtra.defaultprinter = Practitioner.DefaultPrinter;
             userExtra.defaultprinter_nossn = Practitioner.DefaultPrinterNoSSN;
@@ -290,7 +290,7 @@ namespace Elvetia.Selrivo
             userExtra.stampadiretta = Practitioner.StampaDiretta == 1;
             userExtra.substitute = (Practitioner.SostitutoAttualeIdMw == null) ? Practitioner.IdMw.IdStr : Practitioner.SostitutoAttualeIdMw.IdStr;
             userExtra.flussiStore = Newtonsoft.Json.JsonConvert.SerializeObject(data);
-            utiIniA.SetUtIni(Practitioner.IdMw.IdStr, Newtonsoft.Json.JsonConvert.SerializeObject(userExtra));
+            userAdapter.SetUtIni(Practitioner.IdMw.IdStr, Newtonsoft.Json.JsonConvert.SerializeObject(userExtra));
             return true;
         }
 
