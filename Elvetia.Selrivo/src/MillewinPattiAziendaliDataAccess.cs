@@ -125,7 +125,7 @@ namespace Elvetia.Selrivo
                     flussidResult = flussidEncoding.GetString(fileContentB);
                     if (flussidResult.StartsWith(FlussiAcnVeneto.tools.TableTags.K.FlussiXmlPreamble))
                     {
-                        flussidResult = flussidResult.Remove(0, 3);
+                        flussidResult = flussidResult.Remove(0, FlussiAcnVeneto.tools.TableTags.K.FlussiXmlPreamble.Length);
                     }
 
                     Bundle respBundle = null;
