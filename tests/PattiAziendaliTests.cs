@@ -217,7 +217,7 @@ namespace Elvetia.Tests
             JsonMonthReference month = data.GetReferences(Key, null).Data[Key];
             Assert.True(month.IsInError);
             Assert.Contains("unsupported request PUT Observation", month.ErrorDescription);
-            Assert.All((List<BundleEntryObservation>)data.GetData(myDataTypes.PattiAziendali), o => Assert.True(o.GetIsDeleted()));
+            Assert.All((List<BundleEntryObservation>)data.GetData(myDataTypes.PattiAziendali), o => Assert.True(o.GetIsInError()));
             HostFixture.Dialogs("OK", () => HostFixture.Call(form, "btnConferma_Click", null, EventArgs.Empty));
             Assert.All(HostFixture.Field<DataGridView>(form, "observationsGrid").Rows.Cast<DataGridViewRow>(), r => Assert.True((bool)r.Cells["InErrore"].Value));
             Assert.Contains("unsupported request PUT Observation", ClickCell(form, "info_err"));

@@ -233,8 +233,8 @@ namespace Elvetia.Selrivo
                 foreach (var item in pattiAziendali)
                 {
                     item.MessageHeader = loc;
-                    item.SetIsDeleted(false);
-                    item.SetResourceUrl("");
+                    item.SetIsInError(false);
+                    item.SetErrorValueBase64("");
                 }
                 SetReferences(patientId, refs);
             }
@@ -259,9 +259,9 @@ namespace Elvetia.Selrivo
 
                 foreach (var item in pattiAziendali)
                 {
-                    item.SetIsDeleted(true);
-                    item.SetResourceUrl(sVal);
-                    item.SetSubject(displayDescription);
+                    item.SetIsInError(true);
+                    item.SetErrorValueBase64(sVal);
+                    item.SetErrorDescription(displayDescription);
                 }
                 refs.Data[dataInizio].ErrorValueBase64 = sVal;
                 refs.Data[dataInizio].ErrorDescription = displayDescription;

@@ -10,17 +10,17 @@ using Bundle = Hl7.Fhir.Model.Bundle;
 namespace Clinical
 {
     /// <summary>
-    /// An Observation that also carries routing data for building the bundle entry: target URL,
-    /// HTTP verb, subject and a deletion flag.
+    /// An Observation that also carries its patient and HTTP verb for building the bundle entry,
+    /// and the outcome of its send: the message header, and the error when the server refused it.
     /// </summary>
     internal class BundleEntryObservation : Observation
     {
       
         private IIdentifier patientId;
-        private string resourceUrl;
+        private string errorValueBase64;
         private string messageHeader;
-        private string subject;
-        private bool isDeleted;
+        private string errorDescription;
+        private bool isInError;
         /// <summary>
         /// Nullable so that an entry with no verb chosen can be told apart from any verb value.
         /// </summary>
@@ -38,14 +38,14 @@ namespace Clinical
             }
         }
 
-        public string GetResourceUrl()
+        public string GetErrorValueBase64()
         {
-            return resourceUrl;
+            return errorValueBase64;
         }
 
-        public void SetResourceUrl(string value)
+        public void SetErrorValueBase64(string value)
         {
-            resourceUrl = value;
+            errorValueBase64 = value;
         }
 
         public string MessageHeader
@@ -60,27 +60,24 @@ namespace Clinical
             }
         }
 
-        public string GetSubject()
+        public string GetErrorDescription()
         {
-            return subject;
+            return errorDescription;
         }
 
-        public void SetSubject(string value)
+        public void SetErrorDescription(string value)
         {
-            subject = value;
+            errorDescription = value;
         }
 
-        public bool GetIsDeleted()
+        public bool GetIsInError()
         {
-            return isDeleted;
+            return isInError;
         }
 
-        /// <summary>
-        /// Only stores the flag; nothing here changes the HTTP verb to match.
-        /// </summary>
-        public void SetIsDeleted(bool value)
+        public void SetIsInError(bool value)
         {
-            isDeleted = value;
+            isInError = value;
         }
 
         public Bundle.HTTPVerb? GetHttpMethod()
