@@ -12,11 +12,11 @@ namespace Elvetia.Selrivo
 {
 	public partial class Flussi : IImmunizationGateway
 	{
-		private Immunization BuildImmunization(Dictionary<string, object> a, JsonReference b)
+		private Immunization BuildImmunization(Dictionary<string, object> parameters, JsonReference references)
 		{
 			VaccineIdFilter vaccineFilter = new VaccineIdFilter();
 			string text = string.Empty;
-			vaccineFilter.VaccineId = (string)a[StringLookup.StringDecoder.Decode(9401552 ^ 9373180)];
+			vaccineFilter.VaccineId = (string)parameters[StringLookup.StringDecoder.Decode(9401552 ^ 9373180)];
 			Vaccino vaccino = ((List<Vaccino>)dataRepository.GetData(myDataTypes.Vaccini)).Find(vaccineFilter.MatchesVaccineId);
 			Immunization immunization = new Immunization
 			{
@@ -103,7 +103,7 @@ namespace Elvetia.Selrivo
 			};
 			immunization.Patient = new ResourceReference
 			{
-				Reference = b.PatientResource
+				Reference = references.PatientResource
 			};
 			immunization.PrimarySource = new bool?(true);
 			try
@@ -198,7 +198,7 @@ namespace Elvetia.Selrivo
 			// The patient lookup can fail; the contacts then stay empty and paziente stays null.
 			try
 			{
-				paziente = dataRepository.GetPatient((IIdentifier)a[StringLookup.StringDecoder.Decode(-1432857695 ^ -1432863285)]);
+				paziente = dataRepository.GetPatient((IIdentifier)parameters[StringLookup.StringDecoder.Decode(-1432857695 ^ -1432863285)]);
 				text4 = paziente.Cellulare;
 				// The patient's email is held in the variable named cellulare and is only used as
 				// an email fallback below.
@@ -248,7 +248,7 @@ namespace Elvetia.Selrivo
 				{
 					Actor = new ResourceReference
 					{
-						Reference = b.PractitionerResource
+						Reference = references.PractitionerResource
 					},
 					Role = new CodeableConcept
 					{
@@ -399,14 +399,14 @@ namespace Elvetia.Selrivo
 				}
 			};
 			// All missing-field messages are gathered into one string and flag the batch entry for
-			// BatchDate's short date string; that entry must already exist in b.Data.
+			// BatchDate's short date string; that entry must already exist in references.Data.
 			if (!string.IsNullOrEmpty(text))
 			{
 				string key = this.BatchDate.ToShortDateString();
-				b.Data[key].IsInError = true;
-				b.Data[key].ErrorDescription = text;
+				references.Data[key].IsInError = true;
+				references.Data[key].ErrorDescription = text;
 				// The patient id is taken from the parameters, since the lookup above may have failed.
-				dataRepository.SetReferences((IIdentifier)a[StringLookup.StringDecoder.Decode(-1432857695 ^ -1432863285)], b);
+				dataRepository.SetReferences((IIdentifier)parameters[StringLookup.StringDecoder.Decode(-1432857695 ^ -1432863285)], references);
 			}
 			return immunization;
 		}
@@ -454,24 +454,24 @@ namespace Elvetia.Selrivo
 			dbConnection.Open();
 			return dbConnection;
 		}
-		private MessageHeader BuildMessageHeader(Dictionary<string, object> a)
+		private MessageHeader BuildMessageHeader(Dictionary<string, object> parameters)
 		{
 			MessageHeader messageHeader = new MessageHeader();
 			messageHeader.Event = new Coding();
-			messageHeader.Event.Code = (string)a[StringLookup.StringDecoder.Decode(-1909248106 >> 1 ^ -954603565)];
+			messageHeader.Event.Code = (string)parameters[StringLookup.StringDecoder.Decode(-1909248106 >> 1 ^ -954603565)];
 			messageHeader.Event.System = StringLookup.StringDecoder.Decode(-1271115479 ^ -1271124757);
 			messageHeader.Sender = new ResourceReference
 			{
-				Reference = (string)a[StringLookup.StringDecoder.Decode(-567551729 ^ -567560303)]
+				Reference = (string)parameters[StringLookup.StringDecoder.Decode(-567551729 ^ -567560303)]
 			};
 			// Uses local time, so the offset is the machine's current offset.
 			messageHeader.Timestamp = new DateTimeOffset?(new DateTimeOffset(System.DateTime.Now));
 			messageHeader.Source = new MessageHeader.MessageSourceComponent
 			{
-				Endpoint = (string)a[StringLookup.StringDecoder.Decode(604889061 ^ 604876715)]
+				Endpoint = (string)parameters[StringLookup.StringDecoder.Decode(604889061 ^ 604876715)]
 			};
 			messageHeader.Focus = new List<ResourceReference>();
-			string text = (string)a[StringLookup.StringDecoder.Decode(unchecked(-(-1043785823)) ^ 1043761069)];
+			string text = (string)parameters[StringLookup.StringDecoder.Decode(unchecked(-(-1043785823)) ^ 1043761069)];
 			// The focus entry is a '|'-separated list of references, each becoming one focus
 			// entry; an empty string still yields one empty reference.
 			foreach (string reference in text.Split(new char[]{'|'}))
