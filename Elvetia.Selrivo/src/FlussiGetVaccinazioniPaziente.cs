@@ -471,10 +471,10 @@ namespace Elvetia.Selrivo
 				Endpoint = (string)parameters[StringLookup.StringDecoder.Decode(604889061 ^ 604876715)]
 			};
 			messageHeader.Focus = new List<ResourceReference>();
-			string text = (string)parameters[StringLookup.StringDecoder.Decode(unchecked(-(-1043785823)) ^ 1043761069)];
+			string focus = (string)parameters[StringLookup.StringDecoder.Decode(unchecked(-(-1043785823)) ^ 1043761069)];
 			// The focus entry is a '|'-separated list of references, each becoming one focus
 			// entry; an empty string still yields one empty reference.
-			foreach (string reference in text.Split(new char[]{'|'}))
+			foreach (string reference in focus.Split(new char[]{'|'}))
 			{
 				messageHeader.Focus.Add(new ResourceReference
 				{
