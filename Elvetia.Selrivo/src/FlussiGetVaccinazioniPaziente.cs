@@ -192,17 +192,15 @@ namespace Elvetia.Selrivo
 			{
 				text += StringLookup.StringDecoder.Decode(1566121916 ^ 1566140636);
 			}
+			string email = string.Empty;
 			string cellulare = string.Empty;
-			string text4 = string.Empty;
 			IPaziente paziente = null;
 			// The patient lookup can fail; the contacts then stay empty and paziente stays null.
 			try
 			{
 				paziente = dataRepository.GetPatient((IIdentifier)parameters[StringLookup.StringDecoder.Decode(-1432857695 ^ -1432863285)]);
-				text4 = paziente.Cellulare;
-				// The patient's email is held in the variable named cellulare and is only used as
-				// an email fallback below.
-				cellulare = paziente.Email;
+				cellulare = paziente.Cellulare;
+				email = paziente.Email;
 			}
 			catch (Exception)
 			{
@@ -216,11 +214,11 @@ namespace Elvetia.Selrivo
 					Text = StringLookup.StringDecoder.Decode(-358063556 ^ -358083130) + vaccino.RecapitoCellulare
 				});
 			}
-			else if (text4?.Length > 0)
+			else if (cellulare?.Length > 0)
 			{
 				immunization.Note.Add(new Annotation
 				{
-					Text = StringLookup.StringDecoder.Decode(459045476 ^ 459017630) + text4
+					Text = StringLookup.StringDecoder.Decode(459045476 ^ 459017630) + cellulare
 				});
 			}
 			if (vaccino.RecapitoEmail?.Length > 0)
@@ -230,11 +228,11 @@ namespace Elvetia.Selrivo
 					Text = StringLookup.StringDecoder.Decode(814860163 ^ -551539739 ^ -273574816) + vaccino.RecapitoEmail
 				});
 			}
-			else if (cellulare?.Length > 0 && cellulare.Contains(StringLookup.StringDecoder.Decode(unchecked(-(-1510137025)) ^ 1510122709)))
+			else if (email?.Length > 0 && email.Contains(StringLookup.StringDecoder.Decode(unchecked(-(-1510137025)) ^ 1510122709)))
 			{
 				immunization.Note.Add(new Annotation
 				{
-					Text = StringLookup.StringDecoder.Decode(-1671091117 >> 4 ^ -104453437) + cellulare
+					Text = StringLookup.StringDecoder.Decode(-1671091117 >> 4 ^ -104453437) + email
 				});
 			}
 			// Having neither a phone nor an email note counts as a batch error.
