@@ -15,7 +15,7 @@ namespace Elvetia.Selrivo
 		private Immunization BuildImmunization(Dictionary<string, object> parameters, JsonReference references)
 		{
 			VaccineIdFilter vaccineFilter = new VaccineIdFilter();
-			string text = string.Empty;
+			string errori = string.Empty;
 			vaccineFilter.VaccineId = (string)parameters[StringLookup.StringDecoder.Decode(9401552 ^ 9373180)];
 			Vaccino vaccino = ((List<Vaccino>)dataRepository.GetData(myDataTypes.Vaccini)).Find(vaccineFilter.MatchesVaccineId);
 			Immunization immunization = new Immunization
@@ -81,7 +81,7 @@ namespace Elvetia.Selrivo
 			{
 				// With no vaccine code, the record is still built but an error line, including the
 				// execution date, is appended to the batch message.
-				text = text + string.Empty + StringLookup.StringDecoder.Decode(1566121916 ^ 1566141188) + vaccino.DataEsecuzione.Value.ToString(StringLookup.StringDecoder.Decode(-1705999329 ^ -1705982715)) + StringLookup.StringDecoder.Decode(unchecked(-(-145239573)) ^ 145251131);
+				errori = errori + string.Empty + StringLookup.StringDecoder.Decode(1566121916 ^ 1566141188) + vaccino.DataEsecuzione.Value.ToString(StringLookup.StringDecoder.Decode(-1705999329 ^ -1705982715)) + StringLookup.StringDecoder.Decode(unchecked(-(-145239573)) ^ 145251131);
 			}
 			List<Tuple<string, string>> antigeni = dataRepository.GetAntigeni(vaccino);
 			foreach (Tuple<string, string> tuple in antigeni)
@@ -127,7 +127,7 @@ namespace Elvetia.Selrivo
 			}
 			if (string.IsNullOrEmpty(immunization.LotNumber) && immunization.NotGiven == false)
 			{
-				text += StringLookup.StringDecoder.Decode(274333811 ^ 274363869);
+				errori += StringLookup.StringDecoder.Decode(274333811 ^ 274363869);
 			}
 			try
 			{
@@ -170,7 +170,7 @@ namespace Elvetia.Selrivo
 			}
 			else if (immunization.NotGiven == false)
 			{
-				text += StringLookup.StringDecoder.Decode(-486754915 ^ -486751463);
+				errori += StringLookup.StringDecoder.Decode(-486754915 ^ -486751463);
 			}
 			if (!string.IsNullOrEmpty(vaccino.ViaDiSomministrazione) && Transcode.ViaDiSomministrazione.ContainsKey(vaccino.ViaDiSomministrazione))
 			{
@@ -190,7 +190,7 @@ namespace Elvetia.Selrivo
 			}
 			else if (immunization.NotGiven == false)
 			{
-				text += StringLookup.StringDecoder.Decode(1566121916 ^ 1566140636);
+				errori += StringLookup.StringDecoder.Decode(1566121916 ^ 1566140636);
 			}
 			string email = string.Empty;
 			string cellulare = string.Empty;
@@ -238,7 +238,7 @@ namespace Elvetia.Selrivo
 			// Having neither a phone nor an email note counts as a batch error.
 			if (immunization.Note.Count == 0)
 			{
-				text = text + StringLookup.StringDecoder.Decode(~1012589789 ^ -1012571336);
+				errori = errori + StringLookup.StringDecoder.Decode(~1012589789 ^ -1012571336);
 			}
 			immunization.Practitioner = new List<Immunization.PractitionerComponent>
 			{
@@ -398,11 +398,11 @@ namespace Elvetia.Selrivo
 			};
 			// All missing-field messages are gathered into one string and flag the batch entry for
 			// BatchDate's short date string; that entry must already exist in references.Data.
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(errori))
 			{
 				string key = this.BatchDate.ToShortDateString();
 				references.Data[key].IsInError = true;
-				references.Data[key].ErrorDescription = text;
+				references.Data[key].ErrorDescription = errori;
 				// The patient id is taken from the parameters, since the lookup above may have failed.
 				dataRepository.SetReferences((IIdentifier)parameters[StringLookup.StringDecoder.Decode(-1432857695 ^ -1432863285)], references);
 			}
