@@ -27,17 +27,17 @@ namespace Elvetia.Selrivo
 			// not-given record skips the location entirely.
 			if (immunization.NotGiven == false)
 			{
-				string text2 = (string)dataRepository.storage.ScalarExecute(StringLookup.StringDecoder.Decode(unchecked(-(-1841046318)) ^ 1841057836) + EscapeSqlValue(vaccineFilter.VaccineId) + StringLookup.StringDecoder.Decode(1009131803 ^ 1009144509));
-				if (text2 != null && text2.Length > 10)
+				string codiceLuogo = (string)dataRepository.storage.ScalarExecute(StringLookup.StringDecoder.Decode(unchecked(-(-1841046318)) ^ 1841057836) + EscapeSqlValue(vaccineFilter.VaccineId) + StringLookup.StringDecoder.Decode(1009131803 ^ 1009144509));
+				if (codiceLuogo != null && codiceLuogo.Length > 10)
 				{
 					// Keeps the three characters after the first ten of the stored value; PadRight
 					// guards against a value of 11 or 12 characters, e.g. "0123456789AB" gives
 					// "AB" after the trailing blank is trimmed.
-					text2 = text2.Substring(10).PadRight(3, ' ').Substring(0, 3).TrimEnd(Array.Empty<char>());
+					codiceLuogo = codiceLuogo.Substring(10).PadRight(3, ' ').Substring(0, 3).TrimEnd(Array.Empty<char>());
 				}
 				// When the query gives nothing usable, the place code falls back to one derived
 				// from the vaccination's place kind; a null or unlisted kind leaves it empty.
-				if (string.IsNullOrEmpty(text2))
+				if (string.IsNullOrEmpty(codiceLuogo))
 				{
 					LuogoEsecuzioneVaccino? luogo = vaccino.Luogo;
 					if (luogo != null)
@@ -45,13 +45,13 @@ namespace Elvetia.Selrivo
 						switch (luogo.GetValueOrDefault())
 						{
 						case LuogoEsecuzioneVaccino.Ambulatorio:
-							text2 = StringLookup.StringDecoder.Decode(-1143687037 ^ -1143682205);
+							codiceLuogo = StringLookup.StringDecoder.Decode(-1143687037 ^ -1143682205);
 							break;
 						case LuogoEsecuzioneVaccino.Domicilio:
-							text2 = StringLookup.StringDecoder.Decode(unchecked(-(-1841046318)) ^ 1841041064);
+							codiceLuogo = StringLookup.StringDecoder.Decode(unchecked(-(-1841046318)) ^ 1841041064);
 							break;
 						case LuogoEsecuzioneVaccino.AltraSede:
-							text2 = StringLookup.StringDecoder.Decode(1411513333 >> 6 ^ 22082575);
+							codiceLuogo = StringLookup.StringDecoder.Decode(1411513333 >> 6 ^ 22082575);
 							break;
 						}
 					}
@@ -61,7 +61,7 @@ namespace Elvetia.Selrivo
 					Identifier = new Identifier
 					{
 						System = StringLookup.StringDecoder.Decode(758608215 ^ 758579889),
-						Value = text2 + StringLookup.StringDecoder.Decode(-982375986 >> 5 ^ -30677712) + vaccino.CodiceIstatLuogoVaccinazione
+						Value = codiceLuogo + StringLookup.StringDecoder.Decode(-982375986 >> 5 ^ -30677712) + vaccino.CodiceIstatLuogoVaccinazione
 					}
 				};
 			}
@@ -134,12 +134,12 @@ namespace Elvetia.Selrivo
 				// Substring(14) throws for a lot shorter than 14 characters; the empty catch then
 				// leaves the expiry date unset, which is the intended outcome for a lot with no
 				// date part.
-				string text3 = vaccino.Lotto?.Substring(14).Trim();
-				if (!string.IsNullOrEmpty(text3))
+				string scadenza = vaccino.Lotto?.Substring(14).Trim();
+				if (!string.IsNullOrEmpty(scadenza))
 				{
 					// ParseExact with the invariant culture rejects any trailing text that does
 					// not match the format exactly, and the expiry date is then simply left unset.
-					DateTime dateTime = DateTime.ParseExact(text3, StringLookup.StringDecoder.Decode(~148344583 ^ -148371740), CultureInfo.InvariantCulture);
+					DateTime dateTime = DateTime.ParseExact(scadenza, StringLookup.StringDecoder.Decode(~148344583 ^ -148371740), CultureInfo.InvariantCulture);
 					immunization.ExpirationDate = dateTime.ToString(StringLookup.StringDecoder.Decode(-982375986 >> 5 ^ -30679606));
 				}
 			}
