@@ -33,7 +33,7 @@ namespace Elvetia.Selrivo
 					// Keeps the three characters after the first ten of the stored value; PadRight
 					// guards against a value of 11 or 12 characters, e.g. "0123456789AB" gives
 					// "AB" after the trailing blank is trimmed.
-					codiceLuogo = codiceLuogo.Substring(10).PadRight(3, ' ').Substring(0, 3).TrimEnd(Array.Empty<char>());
+					codiceLuogo = codiceLuogo.Substring(10).PadRight(3, ' ').Substring(0, 3).TrimEnd();
 				}
 				// When the query gives nothing usable, the place code falls back to one derived
 				// from the vaccination's place kind; a null or unlisted kind leaves it empty.
