@@ -66,10 +66,10 @@ namespace Elvetia.Selrivo
 				};
 			}
 			immunization.Date = vaccino.DataEsecuzione.Value.ToString(StringLookup.StringDecoder.Decode(153993771 ^ 153990767));
-			List<Coding> list2 = new List<Coding>();
+			List<Coding> vaccineCodings = new List<Coding>();
 			if (!string.IsNullOrEmpty(vaccino.CodiceCodifa))
 			{
-				list2.Add(new Coding
+				vaccineCodings.Add(new Coding
 				{
 					System = StringLookup.StringDecoder.Decode(188808394 ^ 977624143 ^ 822465771),
 					Version = StringLookup.StringDecoder.Decode(182169955 ^ -1075173913 ^ -1255032574),
@@ -86,7 +86,7 @@ namespace Elvetia.Selrivo
 			List<Tuple<string, string>> antigeni = dataRepository.GetAntigeni(vaccino);
 			foreach (Tuple<string, string> tuple in antigeni)
 			{
-				list2.Add(new Coding
+				vaccineCodings.Add(new Coding
 				{
 					System = StringLookup.StringDecoder.Decode(738247734 ^ 738242912),
 					Version = StringLookup.StringDecoder.Decode(1512169757 ^ 1512164507),
@@ -99,7 +99,7 @@ namespace Elvetia.Selrivo
 			}
 			immunization.VaccineCode = new CodeableConcept
 			{
-				Coding = list2
+				Coding = vaccineCodings
 			};
 			immunization.Patient = new ResourceReference
 			{
@@ -267,7 +267,7 @@ namespace Elvetia.Selrivo
 			vaccino.CampagnaVaccinale = new bool?(false);
 			if (antigeni.Count > 0)
 			{
-				List<string> list3 = new List<string>
+				List<string> antigeniCampagna = new List<string>
 				{
 					StringLookup.StringDecoder.Decode(1216699176 ^ 1216684758),
 					StringLookup.StringDecoder.Decode(222555289 ^ 222533267),
@@ -280,7 +280,7 @@ namespace Elvetia.Selrivo
 				};
 				foreach (Tuple<string, string> tuple2 in antigeni)
 				{
-					if (list3.Contains(tuple2.Item1))
+					if (antigeniCampagna.Contains(tuple2.Item1))
 					{
 						vaccino.CampagnaVaccinale = new bool?(true);
 						break;
@@ -353,15 +353,15 @@ namespace Elvetia.Selrivo
 					};
 				}
 			}
-			List<Coding> list4 = new List<Coding>();
-			foreach (string text8 in vaccino.MotivoVaccinazione)
+			List<Coding> targetDiseaseCodings = new List<Coding>();
+			foreach (string motivo in vaccino.MotivoVaccinazione)
 			{
 				// Each remaining entry must have the form "code|display"; an entry without '|'
 				// throws IndexOutOfRangeException on array[1].
-				if (text8 != StringLookup.StringDecoder.Decode(442303039 ^ 442331177))
+				if (motivo != StringLookup.StringDecoder.Decode(442303039 ^ 442331177))
 				{
-					string[] array = text8.Split(new char[]{'|'});
-					list4.Add(new Coding
+					string[] array = motivo.Split(new char[]{'|'});
+					targetDiseaseCodings.Add(new Coding
 					{
 						System = StringLookup.StringDecoder.Decode(unchecked(-1842243621 - -2017407946) ^ 175159257),
 						Version = StringLookup.StringDecoder.Decode(-358063556 ^ -358068294),
@@ -372,9 +372,9 @@ namespace Elvetia.Selrivo
 			}
 			// When no target disease is recorded, a fixed default coding is used so the protocol
 			// is never sent empty.
-			if (list4.Count == 0)
+			if (targetDiseaseCodings.Count == 0)
 			{
-				list4.Add(new Coding
+				targetDiseaseCodings.Add(new Coding
 				{
 					System = StringLookup.StringDecoder.Decode(~1485578294 ^ -1485593675),
 					Version = StringLookup.StringDecoder.Decode(494382904 ^ 494371518),
@@ -390,7 +390,7 @@ namespace Elvetia.Selrivo
 					{
 						new CodeableConcept
 						{
-							Coding = list4
+							Coding = targetDiseaseCodings
 						}
 					},
 					DoseStatus = new CodeableConcept(StringLookup.StringDecoder.Decode(1019589850 ^ 1019595262), (vaccino.PercorsoVaccinale == true) ? StringLookup.StringDecoder.Decode(1866720864 ^ 1866701796) : StringLookup.StringDecoder.Decode(~-1846809639 ^ 1846831444), (vaccino.PercorsoVaccinale == true) ? StringLookup.StringDecoder.Decode(-591018054 ^ -591021560) : StringLookup.StringDecoder.Decode(-486754915 ^ -486750193), null)
