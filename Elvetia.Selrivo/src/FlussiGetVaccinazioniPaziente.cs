@@ -300,55 +300,55 @@ namespace Elvetia.Selrivo
 			else
 			{
 				// With no stored reason, the reason is empty and is sent like an unrecognised one.
-				string text5 = (string)dataRepository.storage.ScalarExecute(StringLookup.StringDecoder.Decode(~148344583 ^ -148370470) + EscapeSqlValue(vaccineFilter.VaccineId) + StringLookup.StringDecoder.Decode(-1336212506 ^ -1336184768)) ?? string.Empty;
+				string motivoNonEseguita = (string)dataRepository.storage.ScalarExecute(StringLookup.StringDecoder.Decode(~148344583 ^ -148370470) + EscapeSqlValue(vaccineFilter.VaccineId) + StringLookup.StringDecoder.Decode(-1336212506 ^ -1336184768)) ?? string.Empty;
 				// The not-given reason is the part of the stored value before the first ':'.
 				// Values starting with the checked prefix are sent as the code itself with a
 				// substring removed, while the rest are mapped through the table below.
-				if (text5.Split(new char[]{':'})[0].Trim().StartsWith(StringLookup.StringDecoder.Decode(1735714043 ^ 1735696177)))
+				if (motivoNonEseguita.Split(new char[]{':'})[0].Trim().StartsWith(StringLookup.StringDecoder.Decode(1735714043 ^ 1735696177)))
 				{
 					immunization.Explanation = new Immunization.ExplanationComponent
 					{
 						ReasonNotGiven = new List<CodeableConcept>
 						{
-							new CodeableConcept(StringLookup.StringDecoder.Decode(-1700876047 ^ -1745962856 ^ 225473465), text5.Split(new char[]{':'})[0].Trim().Replace(StringLookup.StringDecoder.Decode(-163172087 ^ -20723158 ^ 142967017), ""), null)
+							new CodeableConcept(StringLookup.StringDecoder.Decode(-1700876047 ^ -1745962856 ^ 225473465), motivoNonEseguita.Split(new char[]{':'})[0].Trim().Replace(StringLookup.StringDecoder.Decode(-163172087 ^ -20723158 ^ 142967017), ""), null)
 						}
 					};
 				}
 				else
 				{
-					// An unrecognised reason leaves text6 empty, and the coding is then sent with
+					// An unrecognised reason leaves reasonNotGivenCode empty, and the coding is then sent with
 					// an empty code.
-					string text6 = string.Empty;
-					string a2 = text5.Split(new char[]{':'})[0].Trim();
-					if (a2 == StringLookup.StringDecoder.Decode(unchecked(-(-145239573)) ^ 145228565) || a2 == StringLookup.StringDecoder.Decode(-1472653523 ^ -1472632059) || a2 == StringLookup.StringDecoder.Decode(1735714043 ^ 1735694539))
+					string reasonNotGivenCode = string.Empty;
+					string codiceMotivo = motivoNonEseguita.Split(new char[]{':'})[0].Trim();
+					if (codiceMotivo == StringLookup.StringDecoder.Decode(unchecked(-(-145239573)) ^ 145228565) || codiceMotivo == StringLookup.StringDecoder.Decode(-1472653523 ^ -1472632059) || codiceMotivo == StringLookup.StringDecoder.Decode(1735714043 ^ 1735694539))
 					{
-						text6 = StringLookup.StringDecoder.Decode(941505831 ^ 941506887);
+						reasonNotGivenCode = StringLookup.StringDecoder.Decode(941505831 ^ 941506887);
 					}
-					else if (a2 == StringLookup.StringDecoder.Decode(~-1583063468 ^ 1583078803))
+					else if (codiceMotivo == StringLookup.StringDecoder.Decode(~-1583063468 ^ 1583078803))
 					{
-						text6 = StringLookup.StringDecoder.Decode(16246752 << 6 ^ 1039783302);
+						reasonNotGivenCode = StringLookup.StringDecoder.Decode(16246752 << 6 ^ 1039783302);
 					}
-					else if (a2 == StringLookup.StringDecoder.Decode(unchecked(1403992630 + -793734780) ^ 610252794))
+					else if (codiceMotivo == StringLookup.StringDecoder.Decode(unchecked(1403992630 + -793734780) ^ 610252794))
 					{
-						text6 = StringLookup.StringDecoder.Decode(-56901310 ^ -56905054);
+						reasonNotGivenCode = StringLookup.StringDecoder.Decode(-56901310 ^ -56905054);
 					}
-					else if (a2 == StringLookup.StringDecoder.Decode(unchecked(862386346 + 229597404) ^ 1091970510))
+					else if (codiceMotivo == StringLookup.StringDecoder.Decode(unchecked(862386346 + 229597404) ^ 1091970510))
 					{
-						text6 = StringLookup.StringDecoder.Decode(-1364799600 ^ -1364806666);
+						reasonNotGivenCode = StringLookup.StringDecoder.Decode(-1364799600 ^ -1364806666);
 					}
-					else if (a2 == StringLookup.StringDecoder.Decode(unchecked(-1282639470 - -267817989) ^ -1014816609) || a2 == StringLookup.StringDecoder.Decode(-591018054 ^ -591021078))
+					else if (codiceMotivo == StringLookup.StringDecoder.Decode(unchecked(-1282639470 - -267817989) ^ -1014816609) || codiceMotivo == StringLookup.StringDecoder.Decode(-591018054 ^ -591021078))
 					{
-						text6 = StringLookup.StringDecoder.Decode(2132805387 ^ 2132835175);
+						reasonNotGivenCode = StringLookup.StringDecoder.Decode(2132805387 ^ 2132835175);
 					}
-					else if (a2 == StringLookup.StringDecoder.Decode(459045476 ^ 459015740))
+					else if (codiceMotivo == StringLookup.StringDecoder.Decode(459045476 ^ 459015740))
 					{
-						text6 = StringLookup.StringDecoder.Decode(-1763924786 ^ -1763911494);
+						reasonNotGivenCode = StringLookup.StringDecoder.Decode(-1763924786 ^ -1763911494);
 					}
 					immunization.Explanation = new Immunization.ExplanationComponent
 					{
 						ReasonNotGiven = new List<CodeableConcept>
 						{
-							new CodeableConcept(StringLookup.StringDecoder.Decode(2077447129 ^ 2077435913), text6, null)
+							new CodeableConcept(StringLookup.StringDecoder.Decode(2077447129 ^ 2077435913), reasonNotGivenCode, null)
 						}
 					};
 				}
