@@ -88,11 +88,11 @@ namespace Elvetia.Selrivo
                     {
                         if (issue.Details != null)
                         {
-                            foreach (Coding iss in issue.Details.Coding)
+                            foreach (Coding coding in issue.Details.Coding)
                             {
                                 // Each coding adds "--Display-- !!", so two codings give "--A--
                                 // !!--B-- !!".
-                                UnderArchingInfo = UnderArchingInfo + "--" + iss.Display + "-- !!";
+                                UnderArchingInfo = UnderArchingInfo + "--" + coding.Display + "-- !!";
                             }
                             
                         }
