@@ -5,8 +5,8 @@ namespace ComContracts
 		/// <summary>
 		/// All inputs are strings; the caller supplies formatting for dates and codes.
 		/// </summary>
-		string GetLotto(string person_id, string birth_date, string fiscal_code, string gender, string ateco_code);
+		string GetLotto(string CodiceMinsan, string codiceMwVaccino, string codiceAsl, string patientId, string userId);
 
-		int SendPatientImmunizations(string certificate, string signature, string fiscal_code, string issued_date, string integrative_status, string activities);
+		int SendPatientImmunizations(string mwXml, string patientId, string userId, string dataVaccinazione, string username, string password);
 	}
 }
