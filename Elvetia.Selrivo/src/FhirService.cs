@@ -64,7 +64,7 @@ namespace Elvetia.Selrivo
         public void InviaPattiAziendali(Bundle bundle, IIdentifier practitionerId, string dataInizioPeriodo, IDataRepository dataRepository)
         {
             
-            string UnderArchingInfo = "";
+            string issueDescription = "";
             try
             {
                 Resource _r = base.SendBundle(bundle);
@@ -92,14 +92,14 @@ namespace Elvetia.Selrivo
                             {
                                 // Each coding adds "--Display-- !!", so two codings give "--A--
                                 // !!--B-- !!".
-                                UnderArchingInfo = UnderArchingInfo + "--" + coding.Display + "-- !!";
+                                issueDescription = issueDescription + "--" + coding.Display + "-- !!";
                             }
                             
                         }
                         else
                         {
                             // An issue without Details adds its Diagnostics to the text gathered so far.
-                            UnderArchingInfo = UnderArchingInfo + issue.Diagnostics;
+                            issueDescription = issueDescription + issue.Diagnostics;
                         }
                     }
                     // An outcome with no Duplicate issue counts as a failure; an Issue list that
@@ -122,7 +122,7 @@ namespace Elvetia.Selrivo
                 // that key must already exist in Data or the indexer throws.
                 JsonReference dataRef = dataRepository.GetReferences(dataInizioPeriodo, null);
                 dataRef.Data[dataInizioPeriodo].IsInError = true;
-                dataRef.Data[dataInizioPeriodo].ErrorDescription = String.IsNullOrEmpty(UnderArchingInfo) ? ex.Message : UnderArchingInfo;
+                dataRef.Data[dataInizioPeriodo].ErrorDescription = String.IsNullOrEmpty(issueDescription) ? ex.Message : issueDescription;
                 dataRepository.SetReferences(null, dataRef);
                 // Transport failures stop all processing; the friendly message is set after
                 // SetReferences, so it reaches the stored record only if dataRef is shared by
