@@ -66,7 +66,7 @@ namespace Elvetia.Tests
         [Fact]
         public void Job_RicercaListsTheMonthsAgreements_InviaReadsTheFileAndStopsAtTheHiddenHeaderKey()
         {
-            WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_1.flussi", TableTags.K.SikurezzaSanitariaRCKey);
+            WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_1.flussi", TableTags.K.SicurezzaSanitariaRCKey);
             frmFlussi form = OpenOnAgreements();
             var grid = HostFixture.Field<DataGridView>(form, "observationsGrid");
 
@@ -124,7 +124,7 @@ namespace Elvetia.Tests
         [Fact]
         public void LoadData_ReadsOnlyThePractitionersFileOfTheMonth_SkipsOneThatDoesNotDecrypt()
         {
-            string key = TableTags.K.SikurezzaSanitariaRCKey;
+            string key = TableTags.K.SicurezzaSanitariaRCKey;
             WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_1.flussi", key);
             WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_2.flussi", key + "-other");
             WriteFlussi("PAZ_" + Practitioner + "_0_202610_DEFINITIVO_1.flussi", key);
@@ -203,7 +203,7 @@ namespace Elvetia.Tests
         [Fact]
         public void InviaPattiAziendali_AnOutcomeWithoutDuplicateMarksTheMonthInError()
         {
-            WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_1.flussi", TableTags.K.SikurezzaSanitariaRCKey);
+            WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_1.flussi", TableTags.K.SicurezzaSanitariaRCKey);
             frmFlussi form = OpenOnAgreements();
             var flussi = HostFixture.Field<Flussi>(form, "observationFlussi");
             var data = HostFixture.Field<MillewinPattiAziendaliDataAccess>(form, "agreementDataAccess");
@@ -217,7 +217,7 @@ namespace Elvetia.Tests
             JsonMonthReference month = data.GetReferences(Key, null).Data[Key];
             Assert.True(month.IsInError);
             Assert.Contains("unsupported request PUT Observation", month.ErrorDescription);
-            Assert.All((List<BundleEntryObservation>)data.GetData(myDataTypes.PattiAziendali), o => Assert.True(o.GetIsDeleted()));
+            Assert.All((List<BundleEntryObservation>)data.GetData(myDataTypes.PattiAziendali), o => Assert.True(o.GetIsInError()));
             HostFixture.Dialogs("OK", () => HostFixture.Call(form, "btnConferma_Click", null, EventArgs.Empty));
             Assert.All(HostFixture.Field<DataGridView>(form, "observationsGrid").Rows.Cast<DataGridViewRow>(), r => Assert.True((bool)r.Cells["InErrore"].Value));
             Assert.Contains("unsupported request PUT Observation", ClickCell(form, "info_err"));
@@ -241,7 +241,7 @@ namespace Elvetia.Tests
         [Fact]
         public void ProcessBundleResponse_KeepsThePractitionerTheServerCreated()
         {
-            WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_1.flussi", TableTags.K.SikurezzaSanitariaRCKey);
+            WriteFlussi("PAZ_" + Practitioner + "_0_202611_DEFINITIVO_1.flussi", TableTags.K.SicurezzaSanitariaRCKey);
             var data = new MillewinPattiAziendaliDataAccess(HostFixture.Login().User.IdMw);
             data.LoadData(new IdMwPatient(), Month, Month.AddMonths(1).AddDays(-1));
             var response = new Bundle { Type = Bundle.BundleType.TransactionResponse };

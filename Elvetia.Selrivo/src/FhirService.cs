@@ -10,7 +10,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Utility;
 using VenetoCommon;
-using Placeholders;
 using Bundle = Hl7.Fhir.Model.Bundle;
 
 namespace Elvetia.Selrivo
@@ -65,7 +64,7 @@ namespace Elvetia.Selrivo
         public void InviaPattiAziendali(Bundle bundle, IIdentifier practitionerId, string dataInizioPeriodo, IDataRepository dataRepository)
         {
             
-            string UnderArchingInfo = "";
+            string issueDescription = "";
             try
             {
                 Resource _r = base.SendBundle(bundle);
@@ -89,18 +88,18 @@ namespace Elvetia.Selrivo
                     {
                         if (issue.Details != null)
                         {
-                            foreach (Coding iss in issue.Details.Coding)
+                            foreach (Coding coding in issue.Details.Coding)
                             {
                                 // Each coding adds "--Display-- !!", so two codings give "--A--
                                 // !!--B-- !!".
-                                UnderArchingInfo = UnderArchingInfo + "--" + iss.Display + "-- !!";
+                                issueDescription = issueDescription + "--" + coding.Display + "-- !!";
                             }
                             
                         }
                         else
                         {
                             // An issue without Details adds its Diagnostics to the text gathered so far.
-                            UnderArchingInfo = UnderArchingInfo + issue.Diagnostics;
+                            issueDescription = issueDescription + issue.Diagnostics;
                         }
                     }
                     // An outcome with no Duplicate issue counts as a failure; an Issue list that
@@ -123,7 +122,7 @@ namespace Elvetia.Selrivo
                 // that key must already exist in Data or the indexer throws.
                 JsonReference dataRef = dataRepository.GetReferences(dataInizioPeriodo, null);
                 dataRef.Data[dataInizioPeriodo].IsInError = true;
-                dataRef.Data[dataInizioPeriodo].ErrorDescription = String.IsNullOrEmpty(UnderArchingInfo) ? ex.Message : UnderArchingInfo;
+                dataRef.Data[dataInizioPeriodo].ErrorDescription = String.IsNullOrEmpty(issueDescription) ? ex.Message : issueDescription;
                 dataRepository.SetReferences(null, dataRef);
                 // Transport failures stop all processing; the friendly message is set after
                 // SetReferences, so it reaches the stored record only if dataRef is shared by

@@ -12,11 +12,11 @@ namespace Elvetia.Selrivo
 {
 	public partial class Flussi : IImmunizationGateway
 	{
-		private Immunization BuildImmunization(Dictionary<string, object> a, JsonReference b)
+		private Immunization BuildImmunization(Dictionary<string, object> parameters, JsonReference references)
 		{
 			VaccineIdFilter vaccineFilter = new VaccineIdFilter();
-			string text = string.Empty;
-			vaccineFilter.VaccineId = (string)a[StringLookup.StringDecoder.Decode(9401552 ^ 9373180)];
+			string errori = string.Empty;
+			vaccineFilter.VaccineId = (string)parameters[StringLookup.StringDecoder.Decode(9401552 ^ 9373180)];
 			Vaccino vaccino = ((List<Vaccino>)dataRepository.GetData(myDataTypes.Vaccini)).Find(vaccineFilter.MatchesVaccineId);
 			Immunization immunization = new Immunization
 			{
@@ -27,17 +27,17 @@ namespace Elvetia.Selrivo
 			// not-given record skips the location entirely.
 			if (immunization.NotGiven == false)
 			{
-				string text2 = (string)dataRepository.storage.ScalarExecute(StringLookup.StringDecoder.Decode(unchecked(-(-1841046318)) ^ 1841057836) + EscapeSqlValue(vaccineFilter.VaccineId) + StringLookup.StringDecoder.Decode(1009131803 ^ 1009144509));
-				if (text2 != null && text2.Length > 10)
+				string codiceLuogo = (string)dataRepository.storage.ScalarExecute(StringLookup.StringDecoder.Decode(unchecked(-(-1841046318)) ^ 1841057836) + EscapeSqlValue(vaccineFilter.VaccineId) + StringLookup.StringDecoder.Decode(1009131803 ^ 1009144509));
+				if (codiceLuogo != null && codiceLuogo.Length > 10)
 				{
 					// Keeps the three characters after the first ten of the stored value; PadRight
 					// guards against a value of 11 or 12 characters, e.g. "0123456789AB" gives
 					// "AB" after the trailing blank is trimmed.
-					text2 = text2.Substring(10).PadRight(3, ' ').Substring(0, 3).TrimEnd(Array.Empty<char>());
+					codiceLuogo = codiceLuogo.Substring(10).PadRight(3, ' ').Substring(0, 3).TrimEnd();
 				}
 				// When the query gives nothing usable, the place code falls back to one derived
 				// from the vaccination's place kind; a null or unlisted kind leaves it empty.
-				if (string.IsNullOrEmpty(text2))
+				if (string.IsNullOrEmpty(codiceLuogo))
 				{
 					LuogoEsecuzioneVaccino? luogo = vaccino.Luogo;
 					if (luogo != null)
@@ -45,13 +45,13 @@ namespace Elvetia.Selrivo
 						switch (luogo.GetValueOrDefault())
 						{
 						case LuogoEsecuzioneVaccino.Ambulatorio:
-							text2 = StringLookup.StringDecoder.Decode(-1143687037 ^ -1143682205);
+							codiceLuogo = StringLookup.StringDecoder.Decode(-1143687037 ^ -1143682205);
 							break;
 						case LuogoEsecuzioneVaccino.Domicilio:
-							text2 = StringLookup.StringDecoder.Decode(unchecked(-(-1841046318)) ^ 1841041064);
+							codiceLuogo = StringLookup.StringDecoder.Decode(unchecked(-(-1841046318)) ^ 1841041064);
 							break;
 						case LuogoEsecuzioneVaccino.AltraSede:
-							text2 = StringLookup.StringDecoder.Decode(1411513333 >> 6 ^ 22082575);
+							codiceLuogo = StringLookup.StringDecoder.Decode(1411513333 >> 6 ^ 22082575);
 							break;
 						}
 					}
@@ -61,15 +61,15 @@ namespace Elvetia.Selrivo
 					Identifier = new Identifier
 					{
 						System = StringLookup.StringDecoder.Decode(758608215 ^ 758579889),
-						Value = text2 + StringLookup.StringDecoder.Decode(-982375986 >> 5 ^ -30677712) + vaccino.CodiceIstatLuogoVaccinazione
+						Value = codiceLuogo + StringLookup.StringDecoder.Decode(-982375986 >> 5 ^ -30677712) + vaccino.CodiceIstatLuogoVaccinazione
 					}
 				};
 			}
 			immunization.Date = vaccino.DataEsecuzione.Value.ToString(StringLookup.StringDecoder.Decode(153993771 ^ 153990767));
-			List<Coding> list2 = new List<Coding>();
+			List<Coding> vaccineCodings = new List<Coding>();
 			if (!string.IsNullOrEmpty(vaccino.CodiceCodifa))
 			{
-				list2.Add(new Coding
+				vaccineCodings.Add(new Coding
 				{
 					System = StringLookup.StringDecoder.Decode(188808394 ^ 977624143 ^ 822465771),
 					Version = StringLookup.StringDecoder.Decode(182169955 ^ -1075173913 ^ -1255032574),
@@ -81,12 +81,12 @@ namespace Elvetia.Selrivo
 			{
 				// With no vaccine code, the record is still built but an error line, including the
 				// execution date, is appended to the batch message.
-				text = text + string.Empty + StringLookup.StringDecoder.Decode(1566121916 ^ 1566141188) + vaccino.DataEsecuzione.Value.ToString(StringLookup.StringDecoder.Decode(-1705999329 ^ -1705982715)) + StringLookup.StringDecoder.Decode(unchecked(-(-145239573)) ^ 145251131);
+				errori = errori + string.Empty + StringLookup.StringDecoder.Decode(1566121916 ^ 1566141188) + vaccino.DataEsecuzione.Value.ToString(StringLookup.StringDecoder.Decode(-1705999329 ^ -1705982715)) + StringLookup.StringDecoder.Decode(unchecked(-(-145239573)) ^ 145251131);
 			}
 			List<Tuple<string, string>> antigeni = dataRepository.GetAntigeni(vaccino);
 			foreach (Tuple<string, string> tuple in antigeni)
 			{
-				list2.Add(new Coding
+				vaccineCodings.Add(new Coding
 				{
 					System = StringLookup.StringDecoder.Decode(738247734 ^ 738242912),
 					Version = StringLookup.StringDecoder.Decode(1512169757 ^ 1512164507),
@@ -99,11 +99,11 @@ namespace Elvetia.Selrivo
 			}
 			immunization.VaccineCode = new CodeableConcept
 			{
-				Coding = list2
+				Coding = vaccineCodings
 			};
 			immunization.Patient = new ResourceReference
 			{
-				Reference = b.PatientResource
+				Reference = references.PatientResource
 			};
 			immunization.PrimarySource = new bool?(true);
 			try
@@ -127,19 +127,19 @@ namespace Elvetia.Selrivo
 			}
 			if (string.IsNullOrEmpty(immunization.LotNumber) && immunization.NotGiven == false)
 			{
-				text += StringLookup.StringDecoder.Decode(274333811 ^ 274363869);
+				errori += StringLookup.StringDecoder.Decode(274333811 ^ 274363869);
 			}
 			try
 			{
 				// Substring(14) throws for a lot shorter than 14 characters; the empty catch then
 				// leaves the expiry date unset, which is the intended outcome for a lot with no
 				// date part.
-				string text3 = vaccino.Lotto?.Substring(14).Trim();
-				if (!string.IsNullOrEmpty(text3))
+				string scadenza = vaccino.Lotto?.Substring(14).Trim();
+				if (!string.IsNullOrEmpty(scadenza))
 				{
 					// ParseExact with the invariant culture rejects any trailing text that does
 					// not match the format exactly, and the expiry date is then simply left unset.
-					DateTime dateTime = DateTime.ParseExact(text3, StringLookup.StringDecoder.Decode(~148344583 ^ -148371740), CultureInfo.InvariantCulture);
+					DateTime dateTime = DateTime.ParseExact(scadenza, StringLookup.StringDecoder.Decode(~148344583 ^ -148371740), CultureInfo.InvariantCulture);
 					immunization.ExpirationDate = dateTime.ToString(StringLookup.StringDecoder.Decode(-982375986 >> 5 ^ -30679606));
 				}
 			}
@@ -170,7 +170,7 @@ namespace Elvetia.Selrivo
 			}
 			else if (immunization.NotGiven == false)
 			{
-				text += StringLookup.StringDecoder.Decode(-486754915 ^ -486751463);
+				errori += StringLookup.StringDecoder.Decode(-486754915 ^ -486751463);
 			}
 			if (!string.IsNullOrEmpty(vaccino.ViaDiSomministrazione) && Transcode.ViaDiSomministrazione.ContainsKey(vaccino.ViaDiSomministrazione))
 			{
@@ -190,19 +190,17 @@ namespace Elvetia.Selrivo
 			}
 			else if (immunization.NotGiven == false)
 			{
-				text += StringLookup.StringDecoder.Decode(1566121916 ^ 1566140636);
+				errori += StringLookup.StringDecoder.Decode(1566121916 ^ 1566140636);
 			}
+			string email = string.Empty;
 			string cellulare = string.Empty;
-			string text4 = string.Empty;
 			IPaziente paziente = null;
 			// The patient lookup can fail; the contacts then stay empty and paziente stays null.
 			try
 			{
-				paziente = dataRepository.GetPatient((IIdentifier)a[StringLookup.StringDecoder.Decode(-1432857695 ^ -1432863285)]);
-				text4 = paziente.Cellulare;
-				// The patient's email is held in the variable named cellulare and is only used as
-				// an email fallback below.
-				cellulare = paziente.Email;
+				paziente = dataRepository.GetPatient((IIdentifier)parameters[StringLookup.StringDecoder.Decode(-1432857695 ^ -1432863285)]);
+				cellulare = paziente.Cellulare;
+				email = paziente.Email;
 			}
 			catch (Exception)
 			{
@@ -216,11 +214,11 @@ namespace Elvetia.Selrivo
 					Text = StringLookup.StringDecoder.Decode(-358063556 ^ -358083130) + vaccino.RecapitoCellulare
 				});
 			}
-			else if (text4?.Length > 0)
+			else if (cellulare?.Length > 0)
 			{
 				immunization.Note.Add(new Annotation
 				{
-					Text = StringLookup.StringDecoder.Decode(459045476 ^ 459017630) + text4
+					Text = StringLookup.StringDecoder.Decode(459045476 ^ 459017630) + cellulare
 				});
 			}
 			if (vaccino.RecapitoEmail?.Length > 0)
@@ -230,17 +228,17 @@ namespace Elvetia.Selrivo
 					Text = StringLookup.StringDecoder.Decode(814860163 ^ -551539739 ^ -273574816) + vaccino.RecapitoEmail
 				});
 			}
-			else if (cellulare?.Length > 0 && cellulare.Contains(StringLookup.StringDecoder.Decode(unchecked(-(-1510137025)) ^ 1510122709)))
+			else if (email?.Length > 0 && email.Contains(StringLookup.StringDecoder.Decode(unchecked(-(-1510137025)) ^ 1510122709)))
 			{
 				immunization.Note.Add(new Annotation
 				{
-					Text = StringLookup.StringDecoder.Decode(-1671091117 >> 4 ^ -104453437) + cellulare
+					Text = StringLookup.StringDecoder.Decode(-1671091117 >> 4 ^ -104453437) + email
 				});
 			}
 			// Having neither a phone nor an email note counts as a batch error.
 			if (immunization.Note.Count == 0)
 			{
-				text = text + StringLookup.StringDecoder.Decode(~1012589789 ^ -1012571336);
+				errori = errori + StringLookup.StringDecoder.Decode(~1012589789 ^ -1012571336);
 			}
 			immunization.Practitioner = new List<Immunization.PractitionerComponent>
 			{
@@ -248,7 +246,7 @@ namespace Elvetia.Selrivo
 				{
 					Actor = new ResourceReference
 					{
-						Reference = b.PractitionerResource
+						Reference = references.PractitionerResource
 					},
 					Role = new CodeableConcept
 					{
@@ -269,7 +267,7 @@ namespace Elvetia.Selrivo
 			vaccino.CampagnaVaccinale = new bool?(false);
 			if (antigeni.Count > 0)
 			{
-				List<string> list3 = new List<string>
+				List<string> antigeniCampagna = new List<string>
 				{
 					StringLookup.StringDecoder.Decode(1216699176 ^ 1216684758),
 					StringLookup.StringDecoder.Decode(222555289 ^ 222533267),
@@ -282,7 +280,7 @@ namespace Elvetia.Selrivo
 				};
 				foreach (Tuple<string, string> tuple2 in antigeni)
 				{
-					if (list3.Contains(tuple2.Item1))
+					if (antigeniCampagna.Contains(tuple2.Item1))
 					{
 						vaccino.CampagnaVaccinale = new bool?(true);
 						break;
@@ -302,68 +300,68 @@ namespace Elvetia.Selrivo
 			else
 			{
 				// With no stored reason, the reason is empty and is sent like an unrecognised one.
-				string text5 = (string)dataRepository.storage.ScalarExecute(StringLookup.StringDecoder.Decode(~148344583 ^ -148370470) + EscapeSqlValue(vaccineFilter.VaccineId) + StringLookup.StringDecoder.Decode(-1336212506 ^ -1336184768)) ?? string.Empty;
+				string motivoNonEseguita = (string)dataRepository.storage.ScalarExecute(StringLookup.StringDecoder.Decode(~148344583 ^ -148370470) + EscapeSqlValue(vaccineFilter.VaccineId) + StringLookup.StringDecoder.Decode(-1336212506 ^ -1336184768)) ?? string.Empty;
 				// The not-given reason is the part of the stored value before the first ':'.
 				// Values starting with the checked prefix are sent as the code itself with a
 				// substring removed, while the rest are mapped through the table below.
-				if (text5.Split(new char[]{':'})[0].Trim().StartsWith(StringLookup.StringDecoder.Decode(1735714043 ^ 1735696177)))
+				if (motivoNonEseguita.Split(new char[]{':'})[0].Trim().StartsWith(StringLookup.StringDecoder.Decode(1735714043 ^ 1735696177)))
 				{
 					immunization.Explanation = new Immunization.ExplanationComponent
 					{
 						ReasonNotGiven = new List<CodeableConcept>
 						{
-							new CodeableConcept(StringLookup.StringDecoder.Decode(-1700876047 ^ -1745962856 ^ 225473465), text5.Split(new char[]{':'})[0].Trim().Replace(StringLookup.StringDecoder.Decode(-163172087 ^ -20723158 ^ 142967017), ""), null)
+							new CodeableConcept(StringLookup.StringDecoder.Decode(-1700876047 ^ -1745962856 ^ 225473465), motivoNonEseguita.Split(new char[]{':'})[0].Trim().Replace(StringLookup.StringDecoder.Decode(-163172087 ^ -20723158 ^ 142967017), ""), null)
 						}
 					};
 				}
 				else
 				{
-					// An unrecognised reason leaves text6 empty, and the coding is then sent with
+					// An unrecognised reason leaves reasonNotGivenCode empty, and the coding is then sent with
 					// an empty code.
-					string text6 = string.Empty;
-					string a2 = text5.Split(new char[]{':'})[0].Trim();
-					if (a2 == StringLookup.StringDecoder.Decode(unchecked(-(-145239573)) ^ 145228565) || a2 == StringLookup.StringDecoder.Decode(-1472653523 ^ -1472632059) || a2 == StringLookup.StringDecoder.Decode(1735714043 ^ 1735694539))
+					string reasonNotGivenCode = string.Empty;
+					string codiceMotivo = motivoNonEseguita.Split(new char[]{':'})[0].Trim();
+					if (codiceMotivo == StringLookup.StringDecoder.Decode(unchecked(-(-145239573)) ^ 145228565) || codiceMotivo == StringLookup.StringDecoder.Decode(-1472653523 ^ -1472632059) || codiceMotivo == StringLookup.StringDecoder.Decode(1735714043 ^ 1735694539))
 					{
-						text6 = StringLookup.StringDecoder.Decode(941505831 ^ 941506887);
+						reasonNotGivenCode = StringLookup.StringDecoder.Decode(941505831 ^ 941506887);
 					}
-					else if (a2 == StringLookup.StringDecoder.Decode(~-1583063468 ^ 1583078803))
+					else if (codiceMotivo == StringLookup.StringDecoder.Decode(~-1583063468 ^ 1583078803))
 					{
-						text6 = StringLookup.StringDecoder.Decode(16246752 << 6 ^ 1039783302);
+						reasonNotGivenCode = StringLookup.StringDecoder.Decode(16246752 << 6 ^ 1039783302);
 					}
-					else if (a2 == StringLookup.StringDecoder.Decode(unchecked(1403992630 + -793734780) ^ 610252794))
+					else if (codiceMotivo == StringLookup.StringDecoder.Decode(unchecked(1403992630 + -793734780) ^ 610252794))
 					{
-						text6 = StringLookup.StringDecoder.Decode(-56901310 ^ -56905054);
+						reasonNotGivenCode = StringLookup.StringDecoder.Decode(-56901310 ^ -56905054);
 					}
-					else if (a2 == StringLookup.StringDecoder.Decode(unchecked(862386346 + 229597404) ^ 1091970510))
+					else if (codiceMotivo == StringLookup.StringDecoder.Decode(unchecked(862386346 + 229597404) ^ 1091970510))
 					{
-						text6 = StringLookup.StringDecoder.Decode(-1364799600 ^ -1364806666);
+						reasonNotGivenCode = StringLookup.StringDecoder.Decode(-1364799600 ^ -1364806666);
 					}
-					else if (a2 == StringLookup.StringDecoder.Decode(unchecked(-1282639470 - -267817989) ^ -1014816609) || a2 == StringLookup.StringDecoder.Decode(-591018054 ^ -591021078))
+					else if (codiceMotivo == StringLookup.StringDecoder.Decode(unchecked(-1282639470 - -267817989) ^ -1014816609) || codiceMotivo == StringLookup.StringDecoder.Decode(-591018054 ^ -591021078))
 					{
-						text6 = StringLookup.StringDecoder.Decode(2132805387 ^ 2132835175);
+						reasonNotGivenCode = StringLookup.StringDecoder.Decode(2132805387 ^ 2132835175);
 					}
-					else if (a2 == StringLookup.StringDecoder.Decode(459045476 ^ 459015740))
+					else if (codiceMotivo == StringLookup.StringDecoder.Decode(459045476 ^ 459015740))
 					{
-						text6 = StringLookup.StringDecoder.Decode(-1763924786 ^ -1763911494);
+						reasonNotGivenCode = StringLookup.StringDecoder.Decode(-1763924786 ^ -1763911494);
 					}
 					immunization.Explanation = new Immunization.ExplanationComponent
 					{
 						ReasonNotGiven = new List<CodeableConcept>
 						{
-							new CodeableConcept(StringLookup.StringDecoder.Decode(2077447129 ^ 2077435913), text6, null)
+							new CodeableConcept(StringLookup.StringDecoder.Decode(2077447129 ^ 2077435913), reasonNotGivenCode, null)
 						}
 					};
 				}
 			}
-			List<Coding> list4 = new List<Coding>();
-			foreach (string text8 in vaccino.MotivoVaccinazione)
+			List<Coding> targetDiseaseCodings = new List<Coding>();
+			foreach (string motivo in vaccino.MotivoVaccinazione)
 			{
 				// Each remaining entry must have the form "code|display"; an entry without '|'
 				// throws IndexOutOfRangeException on array[1].
-				if (text8 != StringLookup.StringDecoder.Decode(442303039 ^ 442331177))
+				if (motivo != StringLookup.StringDecoder.Decode(442303039 ^ 442331177))
 				{
-					string[] array = text8.Split(new char[]{'|'});
-					list4.Add(new Coding
+					string[] array = motivo.Split(new char[]{'|'});
+					targetDiseaseCodings.Add(new Coding
 					{
 						System = StringLookup.StringDecoder.Decode(unchecked(-1842243621 - -2017407946) ^ 175159257),
 						Version = StringLookup.StringDecoder.Decode(-358063556 ^ -358068294),
@@ -374,9 +372,9 @@ namespace Elvetia.Selrivo
 			}
 			// When no target disease is recorded, a fixed default coding is used so the protocol
 			// is never sent empty.
-			if (list4.Count == 0)
+			if (targetDiseaseCodings.Count == 0)
 			{
-				list4.Add(new Coding
+				targetDiseaseCodings.Add(new Coding
 				{
 					System = StringLookup.StringDecoder.Decode(~1485578294 ^ -1485593675),
 					Version = StringLookup.StringDecoder.Decode(494382904 ^ 494371518),
@@ -392,21 +390,21 @@ namespace Elvetia.Selrivo
 					{
 						new CodeableConcept
 						{
-							Coding = list4
+							Coding = targetDiseaseCodings
 						}
 					},
 					DoseStatus = new CodeableConcept(StringLookup.StringDecoder.Decode(1019589850 ^ 1019595262), (vaccino.PercorsoVaccinale == true) ? StringLookup.StringDecoder.Decode(1866720864 ^ 1866701796) : StringLookup.StringDecoder.Decode(~-1846809639 ^ 1846831444), (vaccino.PercorsoVaccinale == true) ? StringLookup.StringDecoder.Decode(-591018054 ^ -591021560) : StringLookup.StringDecoder.Decode(-486754915 ^ -486750193), null)
 				}
 			};
 			// All missing-field messages are gathered into one string and flag the batch entry for
-			// BatchDate's short date string; that entry must already exist in b.Data.
-			if (!string.IsNullOrEmpty(text))
+			// BatchDate's short date string; that entry must already exist in references.Data.
+			if (!string.IsNullOrEmpty(errori))
 			{
 				string key = this.BatchDate.ToShortDateString();
-				b.Data[key].IsInError = true;
-				b.Data[key].ErrorDescription = text;
+				references.Data[key].IsInError = true;
+				references.Data[key].ErrorDescription = errori;
 				// The patient id is taken from the parameters, since the lookup above may have failed.
-				dataRepository.SetReferences((IIdentifier)a[StringLookup.StringDecoder.Decode(-1432857695 ^ -1432863285)], b);
+				dataRepository.SetReferences((IIdentifier)parameters[StringLookup.StringDecoder.Decode(-1432857695 ^ -1432863285)], references);
 			}
 			return immunization;
 		}
@@ -454,27 +452,27 @@ namespace Elvetia.Selrivo
 			dbConnection.Open();
 			return dbConnection;
 		}
-		private MessageHeader BuildMessageHeader(Dictionary<string, object> a)
+		private MessageHeader BuildMessageHeader(Dictionary<string, object> parameters)
 		{
 			MessageHeader messageHeader = new MessageHeader();
 			messageHeader.Event = new Coding();
-			messageHeader.Event.Code = (string)a[StringLookup.StringDecoder.Decode(-1909248106 >> 1 ^ -954603565)];
+			messageHeader.Event.Code = (string)parameters[StringLookup.StringDecoder.Decode(-1909248106 >> 1 ^ -954603565)];
 			messageHeader.Event.System = StringLookup.StringDecoder.Decode(-1271115479 ^ -1271124757);
 			messageHeader.Sender = new ResourceReference
 			{
-				Reference = (string)a[StringLookup.StringDecoder.Decode(-567551729 ^ -567560303)]
+				Reference = (string)parameters[StringLookup.StringDecoder.Decode(-567551729 ^ -567560303)]
 			};
 			// Uses local time, so the offset is the machine's current offset.
 			messageHeader.Timestamp = new DateTimeOffset?(new DateTimeOffset(System.DateTime.Now));
 			messageHeader.Source = new MessageHeader.MessageSourceComponent
 			{
-				Endpoint = (string)a[StringLookup.StringDecoder.Decode(604889061 ^ 604876715)]
+				Endpoint = (string)parameters[StringLookup.StringDecoder.Decode(604889061 ^ 604876715)]
 			};
 			messageHeader.Focus = new List<ResourceReference>();
-			string text = (string)a[StringLookup.StringDecoder.Decode(unchecked(-(-1043785823)) ^ 1043761069)];
+			string focus = (string)parameters[StringLookup.StringDecoder.Decode(unchecked(-(-1043785823)) ^ 1043761069)];
 			// The focus entry is a '|'-separated list of references, each becoming one focus
 			// entry; an empty string still yields one empty reference.
-			foreach (string reference in text.Split(new char[]{'|'}))
+			foreach (string reference in focus.Split(new char[]{'|'}))
 			{
 				messageHeader.Focus.Add(new ResourceReference
 				{

@@ -12,10 +12,10 @@ namespace Elvetia.Selrivo
     public class MillewinPattiAziendaliDataAccess : IDataRepository
     {
         Utility.DBConnectionParams conn;
-        List<Clinical.BundleEntryObservation> patiAziendali;
+        List<Clinical.BundleEntryObservation> pattiAziendali;
         public override object GetData(myDataTypes dataType)
         {
-            return patiAziendali;
+            return pattiAziendali;
         }
 
         public override List<Impegnativa> GetImpegnativeRicovero(Accertamento ric)
@@ -65,13 +65,13 @@ namespace Elvetia.Selrivo
                     references.PractitionerResource = recs.Find(o => o.opzione == FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_Practitioner).valore;
                 }
 
-                if (recs.FindIndex(o => o.opzione == FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGR) == -1)
+                if (recs.FindIndex(o => o.opzione == FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGI) == -1)
                 {
                     references.PractitionerMGI = "";
                 }
                 else
                 {
-                    references.PractitionerMGI = recs.Find(o => o.opzione == FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGR).valore;
+                    references.PractitionerMGI = recs.Find(o => o.opzione == FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGI).valore;
                 }
 
                 if (recs.FindIndex(o => o.opzione == FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_Organization) == -1)
@@ -105,7 +105,7 @@ namespace Elvetia.Selrivo
 
         public override List<IIdentifier> LoadData(IIdentifier patientId, DateTime dataInizio, DateTime dataFine)
         {
-            patiAziendali = new List<Clinical.BundleEntryObservation>();
+            pattiAziendali = new List<Clinical.BundleEntryObservation>();
             Hl7.Fhir.Serialization.FhirXmlParser parser = new Hl7.Fhir.Serialization.FhirXmlParser();
 
             System.Text.Encoding flussidEncoding = System.Text.Encoding.GetEncoding("UTF-8");
@@ -121,11 +121,11 @@ namespace Elvetia.Selrivo
                 {
                     string flussidResult = "";
                     byte[] fileContentB = System.IO.File.ReadAllBytes(filePath);
-                    fileContentB = FlussiAcnVeneto.tools.RC4.Decrypt(flussidEncoding.GetBytes(FlussiAcnVeneto.tools.TableTags.K.SikurezzaSanitariaRCKey), fileContentB);
+                    fileContentB = FlussiAcnVeneto.tools.RC4.Decrypt(flussidEncoding.GetBytes(FlussiAcnVeneto.tools.TableTags.K.SicurezzaSanitariaRCKey), fileContentB);
                     flussidResult = flussidEncoding.GetString(fileContentB);
                     if (flussidResult.StartsWith(FlussiAcnVeneto.tools.TableTags.K.FlussiXmlPreamble))
                     {
-                        flussidResult = flussidResult.Remove(0, 3);
+                        flussidResult = flussidResult.Remove(0, FlussiAcnVeneto.tools.TableTags.K.FlussiXmlPreamble.Length);
                     }
 
                     Bundle respBundle = null;
@@ -141,7 +141,7 @@ namespace Elvetia.Selrivo
                     foreach (var entry in respBundle.Entry)
                     {
                         Hl7.Fhir.Model.Observation obs = (Observation)entry.Resource;
-                        Clinical.BundleEntryObservation s = new Clinical.BundleEntryObservation()
+                        Clinical.BundleEntryObservation pattoAziendale = new Clinical.BundleEntryObservation()
                         {
                             Subject = obs.Subject,
                             Category = obs.Category,
@@ -151,8 +151,8 @@ namespace Elvetia.Selrivo
                             Effective = obs.Effective,
                         };
 
-                        s.SetHttpMethod(entry.Request.Method);
-                        patiAziendali.Add(s);
+                        pattoAziendale.SetHttpMethod(entry.Request.Method);
+                        pattiAziendali.Add(pattoAziendale);
                     }
 
 
@@ -173,12 +173,12 @@ namespace Elvetia.Selrivo
                 refs.PractitionerResource = FlussiAcnVeneto.tools.TableTags.K.MilleFhirPractitionerTag + response.Entry.Find(o => o.Response.Location.Contains(FlussiAcnVeneto.tools.TableTags.K.MilleFhirPractitionerTag)).Response.Location.Split('/')[1];
             }
 
-            foreach (var item in patiAziendali)
+            foreach (var item in pattiAziendali)
             {
                 try
                 {
                     item.MessageHeader = FlussiAcnVeneto.tools.TableTags.K.MessageBundleResponsePrefix + response.Entry.Find(o => o.Response.Location.Contains(FlussiAcnVeneto.tools.TableTags.K.MilleFhirMessageHeaderTag)).Response.Location.Split('/')[1];
-                    var ImpegnativaObsId = FlussiAcnVeneto.tools.TableTags.K.ObservationResourcePrefix + response.Entry.Find(o => o.Resource is Observation && ((Observation)o.Resource).Code.Coding[0].Code == item.Code.Coding[0].Code).Resource.Id;
+                    var observationId = FlussiAcnVeneto.tools.TableTags.K.ObservationResourcePrefix + response.Entry.Find(o => o.Resource is Observation && ((Observation)o.Resource).Code.Coding[0].Code == item.Code.Coding[0].Code).Resource.Id;
                     if (refs.Data[dataInizio].PattiAziendali == null)
                     {
                         refs.Data[dataInizio].PattiAziendali = new Dictionary<string, string>();
@@ -186,7 +186,7 @@ namespace Elvetia.Selrivo
 
                     if (!refs.Data[dataInizio].PattiAziendali.ContainsKey(item.Code.Coding[0].Code))
                     {
-                        refs.Data[dataInizio].PattiAziendali.Add(item.Code.Coding[0].Code, ImpegnativaObsId);
+                        refs.Data[dataInizio].PattiAziendali.Add(item.Code.Coding[0].Code, observationId);
                     }
 
                 }
@@ -207,7 +207,7 @@ namespace Elvetia.Selrivo
             }
 
 
-            refs.Data[dataInizio].MessageHeader = patiAziendali[0].MessageHeader;
+            refs.Data[dataInizio].MessageHeader = pattiAziendali[0].MessageHeader;
             refs.Data[dataInizio].IsInError = false;
             refs.Data[dataInizio].ErrorDescription = "";
             refs.Data[dataInizio].ErrorValueBase64 = "";
@@ -230,11 +230,11 @@ namespace Elvetia.Selrivo
                 refs.Data[dataInizio].MessageHeader = loc;
                 refs.Data[dataInizio].IsInError = false;
                 refs.Data[dataInizio].ErrorValueBase64 = "";
-                foreach (var item in patiAziendali)
+                foreach (var item in pattiAziendali)
                 {
                     item.MessageHeader = loc;
-                    item.SetIsDeleted(false);
-                    item.SetResourceUrl("");
+                    item.SetIsInError(false);
+                    item.SetErrorValueBase64("");
                 }
                 SetReferences(patientId, refs);
             }
@@ -257,11 +257,11 @@ namespace Elvetia.Selrivo
                     }
                 }
 
-                foreach (var item in patiAziendali)
+                foreach (var item in pattiAziendali)
                 {
-                    item.SetIsDeleted(true);
-                    item.SetResourceUrl(sVal);
-                    item.SetSubject(displayDescription);
+                    item.SetIsInError(true);
+                    item.SetErrorValueBase64(sVal);
+                    item.SetErrorDescription(displayDescription);
                 }
                 refs.Data[dataInizio].ErrorValueBase64 = sVal;
                 refs.Data[dataInizio].ErrorDescription = displayDescription;
@@ -275,15 +275,13 @@ namespace Elvetia.Selrivo
             List<KeyValuePair<string, string>> opzioni = new List<KeyValuePair<string, string>>();
             if (!string.IsNullOrEmpty(data.PractitionerResource) && (!data.PractitionerResource.StartsWith(FlussiAcnVeneto.tools.TableTags.K.PractitionerResourcePrefix)))
             {
-                var temp = new KeyValuePair<string, string>(FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_Practitioner, data.PractitionerResource);
-                opzioni.Add(temp);
+                opzioni.Add(new KeyValuePair<string, string>(FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_Practitioner, data.PractitionerResource));
             }
 
-            var val3 = new KeyValuePair<string, string>(FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGR, data.PractitionerMGI);
-            opzioni.Add(val3);
+            opzioni.Add(new KeyValuePair<string, string>(FlussiAcnVeneto.tools.TableTags.K.PractitionerMGR_PractitionerMGI, data.PractitionerMGI));
             storage.SetUserOpzioni(Practitioner.IdMw.IdStr, opzioni);
 
-            var utiIniA = new MilleBridge.Adapter.UserAdapter(conn);
+            var userAdapter = new MilleBridge.Adapter.UserAdapter(conn);
             Beans.ConfigManager.UserExtraInfo userExtra = new Beans.ConfigManager.UserExtraInfo();
             userExtra.defaultprinter = Practitioner.DefaultPrinter;
             userExtra.defaultprinter_nossn = Practitioner.DefaultPrinterNoSSN;
@@ -292,7 +290,7 @@ namespace Elvetia.Selrivo
             userExtra.stampadiretta = Practitioner.StampaDiretta == 1;
             userExtra.substitute = (Practitioner.SostitutoAttualeIdMw == null) ? Practitioner.IdMw.IdStr : Practitioner.SostitutoAttualeIdMw.IdStr;
             userExtra.flussiStore = Newtonsoft.Json.JsonConvert.SerializeObject(data);
-            utiIniA.SetUtIni(Practitioner.IdMw.IdStr, Newtonsoft.Json.JsonConvert.SerializeObject(userExtra));
+            userAdapter.SetUtIni(Practitioner.IdMw.IdStr, Newtonsoft.Json.JsonConvert.SerializeObject(userExtra));
             return true;
         }
 

@@ -18,7 +18,7 @@ namespace FlussiAcnVeneto.tools
 
             public const string PractitionerMGR_Practitioner = PractitionerMGR + "_PRACTITIONER";
 
-            public const string PractitionerMGR_PractitionerMGR = PractitionerMGR + "_MGI";
+            public const string PractitionerMGR_PractitionerMGI = PractitionerMGR + "_MGI";
 
             public const string PractitionerMGR_Organization = PractitionerMGR + "_ORGANIZATION";
 
@@ -52,7 +52,7 @@ namespace FlussiAcnVeneto.tools
             /// <summary>
             /// The RC4 key of the .flussi files, from the host's settings.
             /// </summary>
-            public static string SikurezzaSanitariaRCKey => (string)DAO.Millewin.ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("Flussi", "SicurezzaSanitaria", "RCKey");
+            public static string SicurezzaSanitariaRCKey => DAO.Millewin.ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("Flussi", "SicurezzaSanitaria", "RCKey");
         }
     }
 }
