@@ -94,7 +94,7 @@ namespace Elvetia.FhirManager
         {
             _fhirServiceName = "Transaction";
 
-            ServicePointManager.ServerCertificateValidationCallback = (p, q, r, s) => s == SslPolicyErrors.None;
+            ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
             FhirClient client = new FhirClient(BaseUrl, false);
@@ -147,7 +147,7 @@ namespace Elvetia.FhirManager
 
             _fhirServiceName = "Search" + typeof(TResource).Name;
 
-            ServicePointManager.ServerCertificateValidationCallback = (p, q, r, s) => s == SslPolicyErrors.None;
+            ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
             FhirClient client = new FhirClient(BaseUrl, false);
@@ -185,7 +185,7 @@ namespace Elvetia.FhirManager
             TResource res = null;
             _fhirServiceName = "Read" + typeof(TResource).Name;
 
-            ServicePointManager.ServerCertificateValidationCallback = (p, q, r, s) => s == SslPolicyErrors.None;
+            ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
             FhirClient client = new FhirClient(BaseUrl, false);
