@@ -246,7 +246,7 @@ namespace Elvetia.FhirManager
 
         private void Client_OnBeforeRequest(object sender, BeforeRequestEventArgs e)
         {
-            string finalhtml = string.Empty;
+            string requestLog = string.Empty;
 
             if (!string.IsNullOrEmpty(Base64SamlToken))
                 e.RawRequest.Headers.Add("Authorization", "IHE-SAML " + Base64SamlToken);
@@ -258,17 +258,17 @@ namespace Elvetia.FhirManager
 
             try
             {
-                finalhtml = e.RawRequest.Method + " " + e.RawRequest.Address.AbsoluteUri + "\r\n";
+                requestLog = e.RawRequest.Method + " " + e.RawRequest.Address.AbsoluteUri + "\r\n";
 
                 foreach (var key in e.RawRequest.Headers.AllKeys)
                 {
                     string value = string.Equals(key, "Authorization", StringComparison.OrdinalIgnoreCase) ? "***" : e.RawRequest.Headers[key];
-                    finalhtml += key + ":" + value + "\r\n";
+                    requestLog += key + ":" + value + "\r\n";
                 }
 
                 if (e.Body != null && e.Body.Length > 0)
                 {
-                    finalhtml = string.Format("{0}\r\n{1}", finalhtml, UTF8Encoding.UTF8.GetString(e.Body));
+                    requestLog = string.Format("{0}\r\n{1}", requestLog, UTF8Encoding.UTF8.GetString(e.Body));
                 }
             }
             catch (Exception ex)
@@ -276,23 +276,23 @@ namespace Elvetia.FhirManager
                 _delegateLog?.Invoke(ex.Message, LogLevel.ERROR, _fhirServiceName);
                 throw ex;
             }
-            LogRequest(finalhtml, _fhirServiceName, ".txt");
+            LogRequest(requestLog, _fhirServiceName, ".txt");
         }
 
         private void Client_OnAfterResponse(object sender, AfterResponseEventArgs e)
         {
-            string finalhtml = string.Empty;
+            string responseLog = string.Empty;
 
             try
             {
                 foreach (var key in e.RawResponse.Headers.AllKeys)
                 {
-                    finalhtml = string.Format("{0}{1}:{2}\r\n", finalhtml, key, e.RawResponse.Headers[key]);
+                    responseLog = string.Format("{0}{1}:{2}\r\n", responseLog, key, e.RawResponse.Headers[key]);
                 }
 
                 if (e.Body != null && e.Body.Length > 0)
                 {
-                    finalhtml = string.Format("{0}\r\n{1}", finalhtml, UTF8Encoding.UTF8.GetString(e.Body));
+                    responseLog = string.Format("{0}\r\n{1}", responseLog, UTF8Encoding.UTF8.GetString(e.Body));
                 }
             }
             catch (Exception ex)
@@ -301,7 +301,7 @@ namespace Elvetia.FhirManager
                 throw ex;
             }
 
-            LogResponse(finalhtml, _fhirServiceName, ".txt");
+            LogResponse(responseLog, _fhirServiceName, ".txt");
         }
 
         #endregion
