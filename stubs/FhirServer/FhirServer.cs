@@ -241,9 +241,8 @@ namespace Stubs.Fhir
             meta["lastUpdated"] = DateTimeOffset.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffzzz", CultureInfo.InvariantCulture);
             var stored = new JObject { ["resourceType"] = res["resourceType"], ["id"] = id, ["meta"] = meta };
             foreach (var p in res.Properties().Where(p => stored[p.Name] == null)) stored.Add(p.Name, p.Value.DeepClone());
-            res = stored;
-            versions.Add(res);
-            return (JObject)res.DeepClone();
+            versions.Add(stored);
+            return (JObject)stored.DeepClone();
         }
 
         internal List<JObject> All(string type)
