@@ -10,7 +10,7 @@ using Manager = Elvetia.FhirManager.FhirManager;
 
 namespace Elvetia.Tests
 {
-    /// <summary>The FHIR client library (002) called as the plug-in calls it, against the FHIR server stand-in.</summary>
+    /// <summary>The FHIR client library (Elvetia.FhirManager) called as the plug-in calls it, against the FHIR server stand-in.</summary>
     public class FhirManagerTests : IClassFixture<FhirServerFixture>
     {
         private const string CfSystem = "http://arsenal.it/fhir/NamingSystem/codicefiscale";

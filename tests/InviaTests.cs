@@ -70,7 +70,7 @@ namespace Elvetia.Tests
                     Assert.True(refs.Data[Key].IsInError);
                     Assert.Equal(StringDecoder.pCjQryxVRs(-982375986 >> 5 ^ -30678820), refs.Data[Key].ErrorDescription);
                     Assert.Equal("urn:uuid:" + onServer, refs.PatientResource);
-                    // The server's plan of the month is found for each patient (Flussi.8 SyncCarePlan).
+                    // The server's plan of the month is found for each patient (SyncCarePlan).
                     Assert.Equal("CarePlan/" + plan, refs.Data[Key].ResourceId);
                 }
                 Assert.True(HostFixture.Field<Button>(form, "actionButton").Enabled);
@@ -240,7 +240,7 @@ namespace Elvetia.Tests
 
         private CarePlan Sync(CarePlan local, CarePlan serverPlan) => (CarePlan)SyncBundle(local, serverPlan).Entry.Single().Resource;
 
-        /// <summary>Runs Flussi.6's SyncCarePlan on a bundle holding local, with serverPlan (if any) on the server as the month's plan.</summary>
+        /// <summary>Runs SyncCarePlan on a bundle holding local, with serverPlan (if any) on the server as the month's plan.</summary>
         private Bundle SyncBundle(CarePlan local, CarePlan serverPlan, Action<JsonReference> prepare = null)
         {
             var p = Of(Window());
