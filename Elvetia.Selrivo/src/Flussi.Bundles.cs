@@ -192,7 +192,7 @@ namespace Elvetia.Selrivo
                 // Observation
                 foreach (var item in carePlan.Activity.FindAll(DelegateCache.CompanyAgreementActivityFilter ??= new Predicate<CarePlan.ActivityComponent>(DelegateCache.Instance.IsCompanyAgreementActivity)))
                 {
-                    var context = new ObservationIdFilter();
+                    var context = new ImmunizationContext();
                     // The annotation pair ties this activity to its resource id and its list of
                     // references.
                     context.ResourceIdPair = (Tuple<string, List<ResourceReference>>)item.Detail.Annotations(typeof(Tuple<string, List<ResourceReference>>)).FirstOrDefault();

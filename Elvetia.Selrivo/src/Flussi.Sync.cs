@@ -179,20 +179,20 @@ namespace Elvetia.Selrivo
             // depends on the id that the built resource ends up with.
             ResolveResourceIds(list, riferimenti);
 
-            foreach (BundleEntryObservation c in list)
+            foreach (BundleEntryObservation patto in list)
             {
-                var p = new Dictionary<string, dynamic>();
+                var parameters = new Dictionary<string, dynamic>();
 
-                p.Add(Encoding.ASCII.GetString(new byte[] { 83, 112, 101, 115, 97 }), c);
-                p.Add(Encoding.ASCII.GetString(new byte[] { 80, 114, 97, 99, 116, 105, 116, 105, 111, 110, 101, 114 }), riferimenti.PractitionerResource);
+                parameters.Add(Encoding.ASCII.GetString(new byte[] { 83, 112, 101, 115, 97 }), patto);
+                parameters.Add(Encoding.ASCII.GetString(new byte[] { 80, 114, 97, 99, 116, 105, 116, 105, 111, 110, 101, 114 }), riferimenti.PractitionerResource);
                 // BuildObservation reads the record and the practitioner under these names.
-                p.Add("FhirObservation", c);
-                p.Add("Author", riferimenti.PractitionerResource);
-                p.Add(Encoding.ASCII.GetString(new byte[] { 79, 114, 103, 97, 110, 105, 122, 97, 116, 105, 111, 110 }), riferimenti.OrganizationResource);
+                parameters.Add("FhirObservation", patto);
+                parameters.Add("Author", riferimenti.PractitionerResource);
+                parameters.Add(Encoding.ASCII.GetString(new byte[] { 79, 114, 103, 97, 110, 105, 122, 97, 116, 105, 111, 110 }), riferimenti.OrganizationResource);
 
-                // p passes the record, the practitioner reference and the organisation reference
+                // The parameters pass the record, the practitioner reference and the organisation reference
                 // to the builder under fixed keys.
-                var observation = BuildResource<Observation>(p, riferimenti);
+                var observation = BuildResource<Observation>(parameters, riferimenti);
                 Bundle.HTTPVerb method = Bundle.HTTPVerb.POST;
 
                 // A resource that already has an id is written to that id. One without an id is
@@ -203,16 +203,16 @@ namespace Elvetia.Selrivo
                     method=Bundle.HTTPVerb.PUT;
                 }
 
-                Bundle.EntryComponent e;
+                Bundle.EntryComponent entry;
                 // A record already marked for PUT is a resend, so it goes out as a cancelled
                 // observation that replaces the one on the server.
-                if (c.GetHttpMethod() == Bundle.HTTPVerb.PUT)
+                if (patto.GetHttpMethod() == Bundle.HTTPVerb.PUT)
                 {
                     observation.Status = ObservationStatus.Cancelled;
                     method = Bundle.HTTPVerb.PUT;
                     try
                     {
-                        Observation toDelete = (Observation)fhirService.Read<Observation>(c.Id);
+                        Observation toDelete = (Observation)fhirService.Read<Observation>(patto.Id);
                     }
                     catch (System.Exception)
                     {
@@ -222,9 +222,9 @@ namespace Elvetia.Selrivo
 
                 // An id that already carries the uuid prefix is used as it is for FullUrl. Any
                 // other id has that prefix removed and a scheme put in front.
-                e = new Bundle.EntryComponent()
+                entry = new Bundle.EntryComponent()
                 {
-                    FullUrl = c.Id.StartsWith(Encoding.ASCII.GetString(new byte[] { 117, 114, 110, 58, 117, 117, 105, 100, 58 })) ? c.Id : Encoding.ASCII.GetString(new byte[] { 104, 116, 116, 112, 115, 58, 47, 47 }) + c.Id.Replace(Encoding.ASCII.GetString(new byte[] { 117, 114, 110, 58, 117, 117, 105, 100, 58 }), ""),
+                    FullUrl = patto.Id.StartsWith(Encoding.ASCII.GetString(new byte[] { 117, 114, 110, 58, 117, 117, 105, 100, 58 })) ? patto.Id : Encoding.ASCII.GetString(new byte[] { 104, 116, 116, 112, 115, 58, 47, 47 }) + patto.Id.Replace(Encoding.ASCII.GetString(new byte[] { 117, 114, 110, 58, 117, 117, 105, 100, 58 }), ""),
                     Resource = observation,
                     Request = new Bundle.RequestComponent
                     {
@@ -235,7 +235,7 @@ namespace Elvetia.Selrivo
 
                 // ReconcileObservation runs only for records that fail CheckTextUnit. It runs
                 // before the entry is sorted into a group.
-                if (!c.CheckTextUnit())
+                if (!patto.CheckTextUnit())
                 {
                     ReconcileObservation(observation);
                 }
@@ -243,7 +243,7 @@ namespace Elvetia.Selrivo
                 // New resources go straight into the first group and skip the error checks below.
                 if (method == Bundle.HTTPVerb.POST)
                 {
-                    observationSuccesslist.Add(e);
+                    observationSuccesslist.Add(entry);
                     continue;
                 }
 
@@ -252,15 +252,15 @@ namespace Elvetia.Selrivo
                 // default is false.
                 if (riferimenti.Data[BatchDate.ToShortDateString()].IsInError || (bool)(observation.Annotations(typeof(bool)).DefaultIfEmpty(false).FirstOrDefault()))
                 {
-                    observationError.Add(e);
+                    observationError.Add(entry);
                     continue;
                 }
 
                 // Verified updates are sent with an empty FullUrl. They are located by the request
                 // URL.
-                e.FullUrl = Encoding.ASCII.GetString(new byte[] { });
+                entry.FullUrl = Encoding.ASCII.GetString(new byte[] { });
 
-                observationSuccessVerified.Add(e);
+                observationSuccessVerified.Add(entry);
             }
 
             if (observationError.Count > 0)
@@ -293,7 +293,7 @@ namespace Elvetia.Selrivo
         /// </summary>
         private void ResolveResourceIds(List<BundleEntryObservation> list, JsonReference riferimenti)
         {
-            OperationOutcome mia = null;
+            OperationOutcome outcome = null;
             Bundle searchResult = null;
             bool mancante = false;
 
@@ -333,10 +333,10 @@ namespace Elvetia.Selrivo
             {
                 try
                 {
-                    searchResult = fhirService.Search<Observation>(parametri, ref mia);
-                    if (mia != null)
+                    searchResult = fhirService.Search<Observation>(parametri, ref outcome);
+                    if (outcome != null)
                     {
-                        GenerateErrorFromOperationOutcome(mia);
+                        GenerateErrorFromOperationOutcome(outcome);
                     }
                 }
                 catch (System.Exception)
@@ -408,7 +408,7 @@ namespace Elvetia.Selrivo
                 return;
             }
 
-            OperationOutcome mia = null;
+            OperationOutcome outcome = null;
 
             var parametri = new string[]
             {
@@ -418,10 +418,10 @@ namespace Elvetia.Selrivo
                 Encoding.ASCII.GetString(new byte[] { 100, 97, 116, 101, 61, 108, 101 }) + creationTime.ToString(Encoding.ASCII.GetString(new byte[] { 121, 121, 121, 121, 45, 77, 77, 45, 100, 100 }))
             };
 
-            Bundle searchResult = fhirService.Search<CarePlan>(parametri, ref mia);
-            if (mia != null)
+            Bundle searchResult = fhirService.Search<CarePlan>(parametri, ref outcome);
+            if (outcome != null)
             {
-                GenerateErrorFromOperationOutcome(mia);
+                GenerateErrorFromOperationOutcome(outcome);
             }
 
             if (searchResult != null)
@@ -444,7 +444,7 @@ namespace Elvetia.Selrivo
 
         /// <summary>
         /// Replaces a local organisation reference with the server reference. Results are kept in
-        /// lookupTable by the practitioner's CodiceFiscale, so the search runs at most once per
+        /// organizationCache by the practitioner's CodiceFiscale, so the search runs at most once per
         /// practitioner.
         /// </summary>
         private void SyncOrganization(JsonReference riferimenti)
@@ -459,38 +459,38 @@ namespace Elvetia.Selrivo
             if (riferimenti.OrganizationResource.StartsWith(Encoding.ASCII.GetString(new byte[] { 80, 65, 84, 84, 73 })))
             {
                 string cf = dataRepository.GetPractitioner().CodiceFiscale;
-                if (!lookupTable.ContainsKey(cf))
+                if (!organizationCache.ContainsKey(cf))
                 {
 
-                    OperationOutcome mia = null;
+                    OperationOutcome outcome = null;
 
                     var parametri = new string[]
                     {
                     Encoding.ASCII.GetString(new byte[] { 110, 97, 109, 101, 61, 82, 101, 103, 105, 111, 110, 101, 32, 45, 32, 65, 96, 32, 60 }) + dataRepository.GetPractitioner().CodiceRegione + dataRepository.GetPractitioner().CodiceAsl
                     };
 
-                    Bundle b1 = fhirService.Search<Organization>(parametri, ref mia);
-                    if (mia != null)
+                    Bundle organizations = fhirService.Search<Organization>(parametri, ref outcome);
+                    if (outcome != null)
                     {
-                        GenerateErrorFromOperationOutcome(mia);
+                        GenerateErrorFromOperationOutcome(outcome);
                     }
 
-                    if (b1 != null)
+                    if (organizations != null)
                     {
-                        if (b1?.Total > 0 && b1.Entry.Exists(e => e.Resource.Id.Contains("26DS")))
+                        if (organizations?.Total > 0 && organizations.Entry.Exists(e => e.Resource.Id.Contains("26DS")))
                         {
                             // Of the organisations returned, only the one whose id contains "26DS"
                             // is used; without one the local reference stays.
-                            Organization r = (Organization)b1.Entry.Find(e => e.Resource.Id.Contains("26DS")).Resource;
+                            Organization organization = (Organization)organizations.Entry.Find(e => e.Resource.Id.Contains("26DS")).Resource;
 
-                            string v = Encoding.ASCII.GetString(new byte[] { 79, 114, 103, 97, 110, 105, 122, 97, 116, 105, 111, 110, 47 }) + r.Id;
-                            riferimenti.OrganizationResource = v;
+                            string reference = Encoding.ASCII.GetString(new byte[] { 79, 114, 103, 97, 110, 105, 122, 97, 116, 105, 111, 110, 47 }) + organization.Id;
+                            riferimenti.OrganizationResource = reference;
 
                             // Checked again before adding, because Add throws on a key that is
                             // already present.
-                            if (!lookupTable.ContainsKey(cf))
+                            if (!organizationCache.ContainsKey(cf))
                             {
-                                lookupTable.Add(cf, v);
+                                organizationCache.Add(cf, reference);
                             }
                         }
                     }
@@ -498,7 +498,7 @@ namespace Elvetia.Selrivo
                 else
                 {
                     // A cached reference is reused without a server call.
-                    riferimenti.OrganizationResource = lookupTable[cf];
+                    riferimenti.OrganizationResource = organizationCache[cf];
                 }
             }
         }

@@ -55,7 +55,7 @@ namespace Elvetia.Selrivo
                     // the ICPC2 code linked to the transcoded service, then the generic O_SDS
                     // code.
                     Coding diagnosiFines = null;
-                    if (!String.IsNullOrEmpty(visit.Nota) && visit.Nota.Contains(DiagFinPrefix) && visit.Nota.Contains(DiagFinSufix))
+                    if (!String.IsNullOrEmpty(visit.Nota) && visit.Nota.Contains(DiagFinPrefix) && visit.Nota.Contains(DiagFinSuffix))
                     {
                         // This takes the text between the first '[' and the next ']'. For the note
                         // "xx[123]Flu", Code becomes "123" and Display becomes "Flu", which is

@@ -33,7 +33,7 @@ namespace Elvetia.Selrivo
         private readonly Settings settings;
         private DateTime creationTime;
         private DateTime BatchDate;
-        private Dictionary<string, string> lookupTable;
+        private Dictionary<string, string> organizationCache;
         private Dictionary<string, string> patientResourceCache;
         public ILog Logger => _logger;
 
@@ -58,7 +58,7 @@ namespace Elvetia.Selrivo
             currentPractitioner = practitionerId;
             this.settings = settings;
             this.dataRepository = dataRepository;
-            lookupTable = new Dictionary<string, string>();
+            organizationCache = new Dictionary<string, string>();
             patientResourceCache = new Dictionary<string, string>();
 
             string token = DAO.Millewin.ManagerProxy.getInstance().PropertiesManager.getResourceForRegion("AppName", "Millewin", "AuthenticationMethod");
@@ -82,7 +82,7 @@ namespace Elvetia.Selrivo
         public Flussi()
         {
             connectionParams = GenericUtils.GetParamsFromMillePs_dsn(GenericUtils.MilleDbCnnString());
-            lookupTable = new Dictionary<string, string>();
+            organizationCache = new Dictionary<string, string>();
             patientResourceCache = new Dictionary<string, string>();
         }
 

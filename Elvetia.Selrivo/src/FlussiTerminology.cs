@@ -24,7 +24,7 @@ namespace Elvetia.Selrivo
         /// </summary>
         private const string DiagFinPrefix = "[";
 
-        private const string DiagFinSufix = "]";
+        private const string DiagFinSuffix = "]";
 
         /// <summary>
         /// The code systems of the activities' codings, and the versions of the flows.

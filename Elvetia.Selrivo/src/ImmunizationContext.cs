@@ -8,7 +8,7 @@ namespace Elvetia.Selrivo
     /// <summary>
     /// Ties a company agreement activity to the observation it was built from.
     /// </summary>
-    internal sealed class ObservationIdFilter
+    internal sealed class ImmunizationContext
     {
         /// <summary>
         /// The observation id and the care plan authors, as AddCompanyAgreementActivities annotates them.
