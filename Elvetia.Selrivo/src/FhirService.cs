@@ -10,6 +10,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Utility;
 using VenetoCommon;
+using Placeholders;
 using Bundle = Hl7.Fhir.Model.Bundle;
 
 namespace Elvetia.Selrivo
