@@ -354,9 +354,9 @@ namespace Elvetia.Selrivo
 
                 Bundle bundle = null;
 
-                MillewinFlussiDataAccess locMilware = new MillewinFlussiDataAccess(database.User.IdMw);
-                IdMwUser loctempid = database.User.IdMw;
-                IPaziente paziente = locMilware.GetPatient(IdMwPatient.GetIdMw(patientId));
+                MillewinFlussiDataAccess flussiDataAccess = new MillewinFlussiDataAccess(database.User.IdMw);
+                IdMwUser idMedico = database.User.IdMw;
+                IPaziente paziente = flussiDataAccess.GetPatient(IdMwPatient.GetIdMw(patientId));
 
                 // The SAML assertion is requested for the patient together with the account holder's
                 // fiscal code. It must be obtained before the Flussi instance is created, because that
@@ -368,11 +368,11 @@ namespace Elvetia.Selrivo
                 // the identity passed on both switch to IDTitolare.
                 if (database.User.Tipo != TipoUtente.Medico)
                 {
-                    locMilware = new MillewinFlussiDataAccess(paziente.IDTitolare);
-                    loctempid = paziente.IDTitolare;
+                    flussiDataAccess = new MillewinFlussiDataAccess(paziente.IDTitolare);
+                    idMedico = paziente.IDTitolare;
                 }
 
-                Flussi flussi = new Flussi(loctempid, codiceRegione, new Settings(), locMilware, tokenSaml, Logger);
+                Flussi flussi = new Flussi(idMedico, codiceRegione, new Settings(), flussiDataAccess, tokenSaml, Logger);
 
                 flussi.LoadData(IdMwPatient.GetIdMw(patientId), Convert.ToDateTime(dtCorrente), dataFine: null);
 
@@ -383,7 +383,7 @@ namespace Elvetia.Selrivo
                 // catch turns that into return 2.
                 if (((CarePlan)bundle.Entry.Find(DelegateCache.Instance.IsCarePlanEntry).Resource).Activity.Find(DelegateCache.Instance.HasBoolAnnotation) != null)
                 {
-                    flussi.fhirService.SendBundleAndStoreId(bundle, IdMwPatient.GetIdMw(patientId), database.User.IdMw, Convert.ToDateTime(dtCorrente).ToShortDateString(), locMilware);
+                    flussi.fhirService.SendBundleAndStoreId(bundle, IdMwPatient.GetIdMw(patientId), database.User.IdMw, Convert.ToDateTime(dtCorrente).ToShortDateString(), flussiDataAccess);
                 }
                 else
                 {
@@ -394,7 +394,7 @@ namespace Elvetia.Selrivo
                 // failed lookup does not stop the success message.
                 try
                 {
-                    JsonReference jsonReference = locMilware.GetReferences(Convert.ToDateTime(dtCorrente).ToShortDateString(), IdMwPatient.GetIdMw(patientId));
+                    JsonReference jsonReference = flussiDataAccess.GetReferences(Convert.ToDateTime(dtCorrente).ToShortDateString(), IdMwPatient.GetIdMw(patientId));
 
                     if (jsonReference.Data[Convert.ToDateTime(dtCorrente).ToShortDateString()].IsInError)
                     {

@@ -141,13 +141,13 @@ namespace Elvetia.Selrivo
                 dataRepository.SetReferences(assisitito.IdMw, footprint);
             }
 
-            var assIsNome = new HumanName();
+            var nomeAssistito = new HumanName();
             // Text is written surname first, e.g. Cognome "Rossi" and Nome "Mario" give "Rossi
             // Mario".
-            assIsNome.Text = assisitito.Cognome + " " + assisitito.Nome;
-            assIsNome.Given = new[] {assisitito.Nome};
-            assIsNome.Family = assisitito.Cognome;
-            fhirPatient.Name.Add(assIsNome);
+            nomeAssistito.Text = assisitito.Cognome + " " + assisitito.Nome;
+            nomeAssistito.Given = new[] {assisitito.Nome};
+            nomeAssistito.Family = assisitito.Cognome;
+            fhirPatient.Name.Add(nomeAssistito);
 
             return fhirPatient;
         }
@@ -183,11 +183,11 @@ namespace Elvetia.Selrivo
                 throw (new Exception("Missing codice Regionale per il CF: "));
             }
 
-            var medIcOnome = new HumanName();
-            medIcOnome.Text = dataRepository.GetPractitioner().Cognome + " " + dataRepository.GetPractitioner().Nome;
-            medIcOnome.Given = new[] {dataRepository.GetPractitioner().Nome};
-            medIcOnome.Family = dataRepository.GetPractitioner().Cognome;
-            fhirPractitioner.Name.Add(medIcOnome);
+            var nomeMedico = new HumanName();
+            nomeMedico.Text = dataRepository.GetPractitioner().Cognome + " " + dataRepository.GetPractitioner().Nome;
+            nomeMedico.Given = new[] {dataRepository.GetPractitioner().Nome};
+            nomeMedico.Family = dataRepository.GetPractitioner().Cognome;
+            fhirPractitioner.Name.Add(nomeMedico);
             List<Coding> Quals = new List<Coding>();
             // Only the two contract types get a professional category. For any other contract the
             // qualification keeps an empty coding list.

@@ -526,7 +526,7 @@ namespace Elvetia.Selrivo
             this.selFlussoCorrente.Name = "selFlussoCorrente";
             this.selFlussoCorrente.Size = new System.Drawing.Size(257, 22);
             this.selFlussoCorrente.Text = "Seleziona il flusso corrente";
-            this.selFlussoCorrente.Click += new System.EventHandler(this.OnUncheckResendAllAndLimit);
+            this.selFlussoCorrente.Click += new System.EventHandler(this.selFlussoCorrente_Click);
             // 
             // segnaPazienteComeDaCancellare
             // 

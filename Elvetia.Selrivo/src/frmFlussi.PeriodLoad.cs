@@ -467,7 +467,7 @@ namespace Elvetia.Selrivo
 
         }
 
-        private void OnUncheckResendAllAndLimit(object sender, EventArgs e)
+        private void selFlussoCorrente_Click(object sender, EventArgs e)
         {
             // Turning off force-resend clears both the local flag and the saved setting, and
             // empties the grids so results from the forced mode are not kept.
