@@ -13,9 +13,7 @@ namespace Elvetia.Selrivo
             /// <summary>
             /// Rows sort by the text of the clicked column's property (its DataPropertyName).
             /// </summary>
-            public static readonly Func<PatientRow, string, string> SortKeyAscending = (row, column) => Convert.ToString(typeof(PatientRow).GetProperty(column)?.GetValue(row));
-
-            public static readonly Func<PatientRow, string, string> SortKeyDescending = (row, column) => Convert.ToString(typeof(PatientRow).GetProperty(column)?.GetValue(row));
+            public static readonly Func<PatientRow, string, string> SortKey = (row, column) => Convert.ToString(typeof(PatientRow).GetProperty(column)?.GetValue(row));
         }
     }
 }

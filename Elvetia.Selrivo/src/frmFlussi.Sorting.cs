@@ -17,11 +17,11 @@ namespace Elvetia.Selrivo
                 // clicks on the same column alternate ascending and descending.
                 string column = patientsGrid.Columns[e.ColumnIndex].DataPropertyName;
                 if (sortState == "ASC" || column != sortColumn){
-                    rows = rows.OrderBy(row => PredicateCache.KeySelectors.SortKeyAscending(row, column)).ToList();
+                    rows = rows.OrderBy(row => PredicateCache.KeySelectors.SortKey(row, column)).ToList();
                     sortState = "DESC";
                 }
                 else{
-                    rows = rows.OrderByDescending(row => PredicateCache.KeySelectors.SortKeyDescending(row, column)).ToList();
+                    rows = rows.OrderByDescending(row => PredicateCache.KeySelectors.SortKey(row, column)).ToList();
                     sortState = "ASC";
                 }
                 sortColumn = column;
